@@ -8,9 +8,9 @@ using RoR2.Projectile;
 using RoR2.Skills;
 using UnityEngine;
 using HG;
-using static HelldiversMod.Survivors.Helldiver.StratagemHeroController;
+using static HelldiversMod.Survivors.Helldiver.Components.StratagemHeroController;
 using HelldiversMod.Survivors.Helldiver;
-using Direction = HelldiversMod.Survivors.Helldiver.StratagemHeroController.Direction;
+using Direction = HelldiversMod.Survivors.Helldiver.Components.StratagemHeroController.Direction;
 
 namespace HelldiversMod.Survivors.Helldiver.Components
 {
@@ -240,10 +240,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // The short cooldown, 0.05 seconds, keeps one press from registering twice across
             // frames.
             if (inputCooldown > 0f) { inputCooldown -= Time.deltaTime; return; }
-            if (DialInputMode.Current == DialInput.ArrowKeys && PendingFire < 0)
+            if (DialInputMode.Current == DialInput.QuickKeys && PendingFire < 0)
             {
                 int key = PollQuickKey();
-                // Quick keys pick a slot outright, skipping the code, in ArrowKeys mode when no
+                // Quick keys pick a slot outright, skipping the code, in QuickKeys mode when no
                 // fire is pending.
                 if (key >= 0 && !Config.Typing()) { PendingFire = key; inputCooldown = InputCooldownTime; return; }
             }

@@ -128,8 +128,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             game.SetActive(false);
 
             resultText.text = ctrl.GameWon
-                ? Language.GetStringFormatted("GOBO_HELLDIVER_HERO_COMPLETE", ctrl.Score)
-                : Language.GetStringFormatted("GOBO_HELLDIVER_HERO_FAILED", ctrl.CurrentRound, ctrl.TotalRounds, ctrl.Score);
+                ? Language.GetStringFormatted("CALDAREX_HELLDIVER_HERO_COMPLETE", ctrl.Score)
+                : Language.GetStringFormatted("CALDAREX_HELLDIVER_HERO_FAILED", ctrl.CurrentRound, ctrl.TotalRounds, ctrl.Score);
             result.SetActive(true);
             // The banner hides itself after ResultTime seconds unless another game starts first
             // and cancels it.
@@ -274,10 +274,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             float leftCenter = pw * 0.1f - pairW / 2f;
             float rightCenter = pw * 0.9f - pairW / 2f;
 
-            Text("RoundLabel", contents, leftCenter, numY, pairW, labelW, LabelSize, NeonGreen, TextAlignmentOptions.Center, Language.GetString("GOBO_HELLDIVER_HERO_ROUND"));
+            Text("RoundLabel", contents, leftCenter, numY, pairW, labelW, LabelSize, NeonGreen, TextAlignmentOptions.Center, Language.GetString("CALDAREX_HELLDIVER_HERO_ROUND"));
             round = Text("Round", contents, leftCenter, numY + labelW, pairW, numW, NumberSize, NeonGreen, TextAlignmentOptions.Center, "");
 
-            Text("ScoreLabel", contents, rightCenter, numY, pairW, labelW, LabelSize, NeonGreen, TextAlignmentOptions.Center, Language.GetString("GOBO_HELLDIVER_HERO_SCORE"));
+            Text("ScoreLabel", contents, rightCenter, numY, pairW, labelW, LabelSize, NeonGreen, TextAlignmentOptions.Center, Language.GetString("CALDAREX_HELLDIVER_HERO_SCORE"));
             score = Text("Score", contents, rightCenter, numY + labelW, pairW, numW, NumberSize, NeonGreen, TextAlignmentOptions.Center, "");
 
             // ---- the icon the player has to watch, in its own yellow frame ----

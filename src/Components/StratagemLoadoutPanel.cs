@@ -53,7 +53,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             row.transform.SetSiblingIndex(Mathf.Max(0, panel.transform.childCount - 2));
 
             Transform labelTransform = row.transform.Find("SlotLabel");
-            labelTransform.GetComponent<LanguageTextMeshController>().token = "GOBO_HELLDIVER_LOADOUT_STRATAGEMS";
+            labelTransform.GetComponent<LanguageTextMeshController>().token = "CALDAREX_HELLDIVER_LOADOUT_STRATAGEMS";
             labelTransform.GetComponent<HGTextMeshProUGUI>().color = bodyColor;
 
             // border around the row, tinted with the body colour
@@ -172,19 +172,19 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             editNav.mode = Navigation.Mode.Automatic;
             editButton.navigation = editNav;
 
-            string editHint = Language.GetString("GOBO_HELLDIVER_LOADOUT_EDIT_HINT");
+            string editHint = Language.GetString("CALDAREX_HELLDIVER_LOADOUT_EDIT_HINT");
             TooltipProvider editTooltip = editButton.GetComponent<TooltipProvider>();
             if (editTooltip != null)
             {
                 editTooltip.titleColor = bodyColor;
-                editTooltip.overrideTitleText = Language.GetString("GOBO_HELLDIVER_LOADOUT_EDIT");
+                editTooltip.overrideTitleText = Language.GetString("CALDAREX_HELLDIVER_LOADOUT_EDIT");
                 editTooltip.overrideBodyText = editHint;
             }
 
             Color editDim = bodyColor;
             // The hover text gets the body colour at 20% alpha, passed as an RGBA hex string.
             editDim.a = 0.2f;
-            editButton.hoverToken = Language.GetStringFormatted("LOGBOOK_HOVER_DESCRIPTION_FORMAT", Language.GetString("GOBO_HELLDIVER_LOADOUT_EDIT"), editHint, ColorUtility.ToHtmlStringRGBA(editDim));
+            editButton.hoverToken = Language.GetStringFormatted("LOGBOOK_HOVER_DESCRIPTION_FORMAT", Language.GetString("CALDAREX_HELLDIVER_LOADOUT_EDIT"), editHint, ColorUtility.ToHtmlStringRGBA(editDim));
 
             // This is a global event. Clear and OnDestroy both remove the handler.
             RoR2.UserProfile.onLoadoutChangedGlobal += OnLoadoutChanged;

@@ -49,7 +49,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // The section head, in the body's own colour.
             var label = (Transform)row.Find("SlotLabel");
             label.GetComponent<LanguageTextMeshController>().token =
-                "GOBO_HELLDIVER_LOADOUT_STRATAGEMS";
+                "CALDAREX_HELLDIVER_LOADOUT_STRATAGEMS";
             label.GetComponent<HGTextMeshProUGUI>().color = bodyColor;
 
             // A "Rim" drawn from a copy of the highlight sprite, expanded by
@@ -175,11 +175,11 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             editButton.navigation = editNav;
             editButton.onClick.AddListener(() => StratagemPicker.Open(panel, profile, bodyIndex,
                 body, this.slots, slotIndex, 0));
-            var editHint = Language.GetString("GOBO_HELLDIVER_LOADOUT_EDIT_HINT");
+            var editHint = Language.GetString("CALDAREX_HELLDIVER_LOADOUT_EDIT_HINT");
             if (tooltip != null)
             {
                 tooltip.titleColor = bodyColor;
-                tooltip.overrideTitleText = Language.GetString("GOBO_HELLDIVER_LOADOUT_EDIT");
+                tooltip.overrideTitleText = Language.GetString("CALDAREX_HELLDIVER_LOADOUT_EDIT");
                 tooltip.overrideBodyText = editHint;
             }
             var tint = bodyColor;
@@ -187,7 +187,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             tint.a = 0.2f;
             editButton.hoverToken = Language.GetStringFormatted(
                 "LOGBOOK_HOVER_DESCRIPTION_FORMAT",
-                Language.GetString("GOBO_HELLDIVER_LOADOUT_EDIT"), editHint,
+                Language.GetString("CALDAREX_HELLDIVER_LOADOUT_EDIT"), editHint,
                 ColorUtility.ToHtmlStringRGBA(tint));
 
             // OnEnable can run before Build has made the buttons, and Refresh returns early then,

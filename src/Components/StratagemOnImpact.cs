@@ -1,4 +1,3 @@
-using HelldiversMod.Survivors.Helldiver.Content;
 using RoR2;
 using RoR2.Projectile;
 using System;

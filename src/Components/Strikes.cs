@@ -1,4 +1,3 @@
-using HelldiversMod.Survivors.Helldiver.CustomGameModes;
 using RoR2;
 using RoR2.Projectile;
 using UnityEngine;

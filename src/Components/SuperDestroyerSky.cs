@@ -96,7 +96,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
                 CharacterMaster master = pcmc != null ? pcmc.master : null;
                 // Only masters whose body prefab is this survivor's count, so a lobby with no
                 // Helldivers gets no fleet.
-                if (master != null && master.bodyPrefab == Characters.CharacterBase<HelldiversSurvivor>.instance.bodyPrefab) n++;
+                if (master != null && master.bodyPrefab == Modules.Characters.CharacterBase<HelldiversSurvivor>.instance.bodyPrefab) n++;
             }
             return n;
         }

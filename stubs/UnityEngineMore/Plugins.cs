@@ -1,0 +1,135 @@
+// Stand-in for third-party plug-in libraries used by the game (KinematicCharacterController, Rewired, Wwise's AkSoundEngine, ThreeEyedGames decals): plain behaviour so the plug-in's code runs. Not their code.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace KinematicCharacterController
+{
+    public partial class KinematicCharacterMotor : MonoBehaviour
+    {
+        public float ungroundTimeLeft;
+
+        // Keeps the motor off the ground for the given time.
+        public void ForceUnground(float time = 0.1f)
+        {
+            ungroundTimeLeft = time;
+        }
+    }
+}
+
+namespace Rewired
+{
+    // Input values are set by the host (SetButton/SetAxis) and read by the game.
+    public partial class Player
+    {
+        private readonly Dictionary<string, bool> buttons = new Dictionary<string, bool>();
+        private readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+        private readonly Dictionary<string, int> downFrame = new Dictionary<string, int>();
+
+        // Host-side: hold or release a button. A press is reported by GetButtonDown during the
+        // first frame (Time.frameCount) in which the game asks for it.
+        public void SetButton(string actionName, bool held)
+        {
+            bool was;
+            buttons.TryGetValue(actionName, out was);
+            buttons[actionName] = held;
+            if (held && !was)
+            {
+                downFrame[actionName] = -1;
+            }
+            else if (!held)
+            {
+                downFrame.Remove(actionName);
+            }
+        }
+
+        // Host-side: set an axis value (-1..1).
+        public void SetAxis(string actionName, float value)
+        {
+            axes[actionName] = value;
+        }
+
+        public bool GetButtonDown(string actionName)
+        {
+            int frame;
+            if (!downFrame.TryGetValue(actionName, out frame))
+            {
+                return false;
+            }
+            if (frame == -1)
+            {
+                downFrame[actionName] = Time.frameCount;
+                return true;
+            }
+            return frame == Time.frameCount;
+        }
+
+        public float GetAxisRaw(string actionName)
+        {
+            float value;
+            return axes.TryGetValue(actionName, out value) ? value : 0f;
+        }
+    }
+}
+
+namespace ThreeEyedGames
+{
+    public partial class Decal : MonoBehaviour
+    {
+        public Material Material;
+        public float Fade = 1f;
+    }
+}
+
+// Wwise's component that registers a game object as a sound emitter.
+public partial class AkGameObj : MonoBehaviour
+{
+}
+
+// Wwise's listener component.
+public partial class AkAudioListener : MonoBehaviour
+{
+}
+
+// Wwise: events are accepted and given plain increasing ids; nothing is played.
+public static partial class AkSoundEngine
+{
+    private static uint lastPlayingId;
+    private static ulong lastObjectId;
+    private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object> objectIds =
+        new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object>();
+
+    public static uint PostEvent(string eventName, GameObject gameObject)
+    {
+        return ++lastPlayingId;
+    }
+
+    // The same object always gets the same id.
+    public static ulong GetAkGameObjectID(GameObject gameObject)
+    {
+        if (gameObject == null)
+        {
+            return ulong.MaxValue;
+        }
+        return (ulong)objectIds.GetValue(gameObject, _ => ++lastObjectId);
+    }
+
+    public static void SetGameObjectOutputBusVolume(ulong emitterId, ulong listenerId, float volume)
+    {
+    }
+
+    public static void RegisterGameObj(GameObject gameObject)
+    {
+    }
+
+    public static void SetSwitch(string switchGroup, string switchState, GameObject gameObject)
+    {
+    }
+
+    public static void SetRTPCValue(string rtpcName, float value)
+    {
+    }
+
+    public static void SetRTPCValue(string rtpcName, float value, GameObject gameObject, int valueChangeDuration = 0)
+    {
+    }
+}
