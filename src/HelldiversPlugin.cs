@@ -31,6 +31,9 @@ namespace HelldiversMod
             // First: the survivor's build reads the unlock and static settings this binds.
             HelldiversConfig.Init(Config);
 
+            // The sound events (Play_*) live in the plug-in's sound bank beside its dll.
+            AkSoundEngine.LoadBank(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Info.Location), "HelldiversBank.bnk"), out _);
+
             // Lifetime stats exist before any achievement reads them.
             HelldiversStats.Init();
             TrueDemocracy.Init();

@@ -71,7 +71,7 @@ namespace RoR2
         public Transform aimOriginTransform;
         public HurtBox mainHurtBox;
 
-        private readonly Dictionary<BuffDef, int> buffCounts = new Dictionary<BuffDef, int>();
+        private Dictionary<BuffDef, int> buffCounts = new Dictionary<BuffDef, int>();
         private readonly List<KeyValuePair<BuffDef, float>> timedBuffs = new List<KeyValuePair<BuffDef, float>>();
 
         public bool hasEffectiveAuthority => hasAuthority || (NetworkServer.active && !isPlayerControlled);
@@ -84,6 +84,8 @@ namespace RoR2
 
         protected virtual void Awake()
         {
+            // A clone keeps its own buffs instead of sharing the prefab's table.
+            buffCounts = new Dictionary<BuffDef, int>(buffCounts);
             healthComponent = GetComponent<HealthComponent>();
             skillLocator = GetComponent<SkillLocator>();
             teamComponent = GetComponent<TeamComponent>();
@@ -134,10 +136,23 @@ namespace RoR2
                     timedBuffs[i] = new KeyValuePair<BuffDef, float>(timedBuffs[i].Key, left);
                 }
             }
+            if (statsDirty)
+            {
+                RecalculateStats();
+            }
+        }
+
+        // Set when buffs or the inventory change; the next FixedUpdate recalculates the stats.
+        private bool statsDirty;
+
+        internal void MarkStatsDirty()
+        {
+            statsDirty = true;
         }
 
         public void RecalculateStats()
         {
+            statsDirty = false;
             R2API.RecalculateStatsAPI.StatHookEventArgs args = R2API.RecalculateStatsAPI.CollectStatArgs(this);
             maxHealth = baseMaxHealth;
             damage = baseDamage;
@@ -150,6 +165,10 @@ namespace RoR2
             if (skillLocator && skillLocator.primary)
             {
                 skillLocator.primary.bonusStockAdd = args.primarySkill.bonusStockAdd;
+            }
+            foreach (GenericSkill skill in GetComponents<GenericSkill>())
+            {
+                skill.RecalculateMaxStock();
             }
             hasCloakBuff = HasBuff(RoR2Content.Buffs.Cloak);
             if (healthComponent)
@@ -175,6 +194,7 @@ namespace RoR2
             }
             buffCounts.TryGetValue(buffDef, out int count);
             buffCounts[buffDef] = buffDef.canStack || count == 0 ? count + 1 : count;
+            statsDirty = true;
         }
 
         public void RemoveBuff(BuffDef buffDef)
@@ -189,6 +209,7 @@ namespace RoR2
                 {
                     buffCounts[buffDef] = count - 1;
                 }
+                statsDirty = true;
             }
         }
 
@@ -248,6 +269,7 @@ namespace RoR2
         public float fullHealth;
         public float fullShield;
 
+        // Receivers added through Add...Receiver; the ones on the same object are found at each hit.
         private readonly List<IOnIncomingDamageServerReceiver> incomingReceivers = new List<IOnIncomingDamageServerReceiver>();
         private readonly List<IOnTakeDamageServerReceiver> takeReceivers = new List<IOnTakeDamageServerReceiver>();
 
@@ -262,8 +284,6 @@ namespace RoR2
             {
                 body = GetComponent<CharacterBody>();
             }
-            incomingReceivers.AddRange(GetComponents<IOnIncomingDamageServerReceiver>());
-            takeReceivers.AddRange(GetComponents<IOnTakeDamageServerReceiver>());
         }
 
         public void AddOnIncomingDamageServerReceiver(IOnIncomingDamageServerReceiver receiver)
@@ -282,13 +302,29 @@ namespace RoR2
             }
         }
 
+        private static List<T> Receivers<T>(HealthComponent self, List<T> added)
+        {
+            var all = new List<T>(self.GetComponents<T>());
+            foreach (T r in added)
+            {
+                if (r != null && !all.Contains(r) && (!(r is UnityEngine.Object o) || o))
+                {
+                    all.Add(r);
+                }
+            }
+            return all;
+        }
+
+        // Shield takes the damage first, then health (not below 0). Reports to the receivers, the global
+        // damage event, the on-hit effects (GlobalEventManager.ServerHitEnemy) and, when health reaches 0,
+        // the global death event.
         public void TakeDamage(DamageInfo damageInfo)
         {
             if (damageInfo == null || !alive || damageInfo.rejected)
             {
                 return;
             }
-            foreach (IOnIncomingDamageServerReceiver r in incomingReceivers.ToArray())
+            foreach (IOnIncomingDamageServerReceiver r in Receivers(this, incomingReceivers))
             {
                 r.OnIncomingDamageServer(damageInfo);
             }
@@ -296,16 +332,18 @@ namespace RoR2
             {
                 return;
             }
-            float amount = damageInfo.damage;
+            float before = combinedHealth;
+            float amount = Mathf.Max(0f, damageInfo.damage);
             float fromShield = Mathf.Min(shield, amount);
             shield -= fromShield;
             health = Mathf.Max(0f, health - (amount - fromShield));
-            DamageReport report = new DamageReport(damageInfo, this, amount, health + amount - fromShield);
-            foreach (IOnTakeDamageServerReceiver r in takeReceivers.ToArray())
+            DamageReport report = new DamageReport(damageInfo, this, amount, before);
+            foreach (IOnTakeDamageServerReceiver r in Receivers(this, takeReceivers))
             {
                 r.OnTakeDamageServer(report);
             }
             GlobalEventManager.RaiseServerDamageDealt(report);
+            GlobalEventManager.ServerHitEnemy(damageInfo, gameObject);
             if (!alive)
             {
                 GlobalEventManager.RaiseCharacterDeathServer(report);
@@ -338,8 +376,10 @@ namespace RoR2
         public DamageModifier damageModifier;
         public bool isBullseye;
         public short indexInGroup;
-        public TeamIndex teamIndex = TeamIndex.None;
         public Collider collider;
+
+        // The team of the body whose health this box belongs to.
+        public TeamIndex teamIndex => healthComponent && healthComponent.body && healthComponent.body.teamComponent ? healthComponent.body.teamComponent.teamIndex : TeamIndex.None;
     }
 
     public partial class HurtBoxGroup : MonoBehaviour
@@ -391,6 +431,76 @@ namespace RoR2
         {
             return bodyInstanceObject;
         }
+
+        /// <summary>
+        /// Spawns this master's body (replacing one it already has): an instance of bodyPrefab at
+        /// the position, with body.master, the master's inventory and team, each GenericSkill on
+        /// the variant of its family that the player's loadout names (else the family's default),
+        /// stats recalculated and full health. A player's local user gets it as cachedBody.
+        /// </summary>
+        public CharacterBody SpawnBody(Vector3 position, Quaternion rotation)
+        {
+            if (!bodyPrefab)
+            {
+                return null;
+            }
+            if (bodyInstanceObject)
+            {
+                Destroy(bodyInstanceObject);
+            }
+            GameObject bodyObject = Instantiate(bodyPrefab, position, rotation);
+            CharacterBody body = bodyObject.GetComponent<CharacterBody>();
+            if (!body)
+            {
+                Destroy(bodyObject);
+                return null;
+            }
+            bodyInstanceObject = bodyObject;
+            body.master = this;
+            body.inventory = inventory;
+            body.isPlayerControlled = playerCharacterMasterController;
+            if (!body.inputBank)
+            {
+                body.inputBank = bodyObject.GetComponent<InputBankTest>();
+                if (!body.inputBank)
+                {
+                    body.inputBank = bodyObject.AddComponent<InputBankTest>();
+                }
+            }
+            if (body.teamComponent)
+            {
+                body.teamComponent.teamIndex = teamIndex;
+            }
+
+            LocalUser localUser = playerCharacterMasterController && playerCharacterMasterController.networkUser ? playerCharacterMasterController.networkUser.localUser : null;
+            Loadout loadout = localUser != null && localUser.userProfile != null ? localUser.userProfile.loadout : null;
+            GenericSkill[] skills = bodyObject.GetComponents<GenericSkill>();
+            for (int i = 0; i < skills.Length; i++)
+            {
+                RoR2.Skills.SkillFamily family = skills[i].skillFamily;
+                if (!family || family.variants.Length == 0)
+                {
+                    continue;
+                }
+                uint variant = family.defaultVariantIndex;
+                if (loadout != null && loadout.bodyLoadoutManager.TryGetSkillVariant(body.bodyIndex, i, out uint chosen) && chosen < family.variants.Length)
+                {
+                    variant = chosen;
+                }
+                skills[i].SetBaseSkill(family.variants[Mathf.Min((int)variant, family.variants.Length - 1)].skillDef);
+            }
+
+            body.RecalculateStats();
+            if (body.healthComponent)
+            {
+                body.healthComponent.health = body.healthComponent.fullHealth;
+            }
+            if (localUser != null)
+            {
+                localUser.cachedBody = body;
+            }
+            return body;
+        }
     }
 
     public partial class MinionOwnership : NetworkBehaviour
@@ -418,6 +528,19 @@ namespace RoR2
         public float acceleration = 30f;
         public bool disableAirControlUntilCollision;
         public bool isGrounded;
+
+        // The motor always moves through a KinematicCharacterMotor on its object (added if missing).
+        protected virtual void Awake()
+        {
+            if (!Motor)
+            {
+                Motor = GetComponent<KinematicCharacterController.KinematicCharacterMotor>();
+            }
+            if (!Motor)
+            {
+                Motor = gameObject.AddComponent<KinematicCharacterController.KinematicCharacterMotor>();
+            }
+        }
 
         public void RaiseHitGround(ref HitGroundInfo info)
         {
@@ -447,6 +570,12 @@ namespace RoR2
         }
     }
 
+    /// <summary>
+    /// The body's input: a host or AI holds a button by setting e.g. <c>skill1.down = true</c>;
+    /// justPressed holds for the first fixed step it is down (this runs last in each step and
+    /// copies down into wasDown).
+    /// </summary>
+    [DefaultExecutionOrder(32000)]
     public partial class InputBankTest : MonoBehaviour
     {
         public partial struct ButtonState
@@ -470,7 +599,28 @@ namespace RoR2
         public ButtonState skill3;
         public ButtonState skill4;
         public ButtonState jump;
+        public ButtonState sprint;
+        public ButtonState interact;
+        public ButtonState activateEquipment;
         public ButtonState ping;
+
+        protected virtual void FixedUpdate()
+        {
+            Latch(ref skill1);
+            Latch(ref skill2);
+            Latch(ref skill3);
+            Latch(ref skill4);
+            Latch(ref jump);
+            Latch(ref sprint);
+            Latch(ref interact);
+            Latch(ref activateEquipment);
+            Latch(ref ping);
+        }
+
+        private static void Latch(ref ButtonState button)
+        {
+            button.wasDown = button.down;
+        }
 
         public Vector3 aimOrigin
         {
@@ -550,42 +700,92 @@ namespace RoR2
 
         public float finalRechargeInterval => skillDef ? Mathf.Max(0.5f, skillDef.baseRechargeInterval * cooldownScale - flatCooldownReduction) : 0f;
 
+        // The machine the current skill def runs its activation state on.
+        internal EntityStateMachine stateMachine => skillDef ? EntityStateMachine.FindByCustomName(gameObject, skillDef.activationStateMachineName) : null;
+
         public void SetBonusStockFromBody(int newBonusStockFromBody)
         {
             bonusStockFromBody = newBonusStockFromBody;
+            RecalculateMaxStock();
+        }
+
+        // maxStock = the def's base stock + bonusStockAdd (RecalculateStats) + the body's bonus.
+        internal void RecalculateMaxStock()
+        {
             maxStock = (skillDef ? skillDef.baseMaxStock : 1) + bonusStockAdd + bonusStockFromBody;
         }
 
+        /// <summary>
+        /// Advances the recharge; each finalRechargeInterval adds rechargeStock (0 means no restock)
+        /// up to maxStock. attackSpeedBuffsRestockSpeed runs the clock at the body's attack speed.
+        /// </summary>
         public void RunRecharge(float dt)
         {
             if (stock >= maxStock)
             {
                 return;
             }
+            CharacterBody body = characterBody;
+            if (skillDef && skillDef.attackSpeedBuffsRestockSpeed && body && body.attackSpeed > 0f)
+            {
+                dt *= body.attackSpeed;
+            }
             rechargeStopwatch += dt;
             float interval = finalRechargeInterval;
             if (rechargeStopwatch >= interval)
             {
                 rechargeStopwatch -= interval;
-                stock = Mathf.Min(maxStock, stock + (skillDef ? Mathf.Max(1, skillDef.rechargeStock) : 1));
+                stock = Mathf.Min(maxStock, stock + (skillDef ? skillDef.rechargeStock : 1));
             }
         }
 
         protected virtual void Awake()
         {
-            if (!baseSkill && _skillFamily && _skillFamily.variants.Length > 0)
+            if (!baseSkill && _skillFamily)
             {
-                baseSkill = _skillFamily.variants[Mathf.Min((int)_skillFamily.defaultVariantIndex, _skillFamily.variants.Length - 1)].skillDef;
+                baseSkill = _skillFamily.defaultSkillDef;
             }
             PickCurrentOverride();
         }
 
         protected virtual void FixedUpdate()
         {
-            RunRecharge(Time.fixedDeltaTime);
+            // beginSkillCooldownOnSkillEnd: no recharge while the skill's own state runs.
+            EntityStateMachine machine = skillDef && skillDef.beginSkillCooldownOnSkillEnd ? stateMachine : null;
+            bool held = machine && machine.state != null && machine.state.GetType() == skillDef.activationState.stateType;
+            if (!held)
+            {
+                RunRecharge(Time.fixedDeltaTime);
+            }
             if (skillDef)
             {
                 skillDef.OnFixedUpdate(this, Time.fixedDeltaTime);
+            }
+        }
+
+        // The spawn's loadout choice: the slot's base skill (before overrides).
+        internal void SetBaseSkill(RoR2.Skills.SkillDef newBaseSkill)
+        {
+            baseSkill = newBaseSkill;
+            PickCurrentOverride();
+        }
+
+        /// <summary>Runs the skill if CanExecute (the hookable check) allows it; true when it ran.</summary>
+        public bool ExecuteIfReady()
+        {
+            if (!CanExecute())
+            {
+                return false;
+            }
+            OnExecute();
+            return true;
+        }
+
+        public void OnExecute()
+        {
+            if (skillDef)
+            {
+                skillDef.OnExecute(this);
             }
         }
 
@@ -630,7 +830,7 @@ namespace RoR2
             if (chosen != skillDef)
             {
                 skillDef = chosen;
-                maxStock = (skillDef ? skillDef.baseMaxStock : 1) + bonusStockAdd + bonusStockFromBody;
+                RecalculateMaxStock();
                 stock = skillDef && skillDef.fullRestockOnAssign ? maxStock : Mathf.Min(stock, maxStock);
                 skillInstanceData = skillDef ? skillDef.OnAssigned(this) : null;
                 onSkillChanged?.Invoke(this);
@@ -686,6 +886,7 @@ namespace RoR2
             return null;
         }
 
+        /// <summary>The state to enter on the next FixedUpdate.</summary>
         public void SetNextState(EntityStates.EntityState newNextState)
         {
             nextState = newNextState;
@@ -693,7 +894,94 @@ namespace RoR2
 
         public void SetNextStateToMain()
         {
-            nextState = mainStateType.stateType != null ? (EntityStates.EntityState)Activator.CreateInstance(mainStateType.stateType) : null;
+            SetNextState(NewState(mainStateType));
+        }
+
+        /// <summary>Sets the next state only if the current (or pending) state yields to the priority.</summary>
+        public bool SetInterruptState(EntityStates.EntityState newNextState, EntityStates.InterruptPriority interruptPriority)
+        {
+            if (!CanInterruptState(interruptPriority))
+            {
+                return false;
+            }
+            SetNextState(newNextState);
+            return true;
+        }
+
+        public bool CanInterruptState(EntityStates.InterruptPriority interruptPriority)
+        {
+            EntityStates.EntityState current = nextState ?? state;
+            return current == null || current.GetMinimumInterruptPriority() <= interruptPriority;
+        }
+
+        /// <summary>
+        /// Leaves the current state now (ModifyNextState, then OnExit) and enters the new one
+        /// (outer set, then OnEnter). A pending next state is dropped.
+        /// </summary>
+        public void SetState(EntityStates.EntityState newState)
+        {
+            nextState = null;
+            EntityStates.EntityState old = state;
+            if (old != null)
+            {
+                old.ModifyNextState(newState);
+                old.OnExit();
+            }
+            state = newState;
+            if (newState != null)
+            {
+                newState.outer = this;
+                newState.OnEnter();
+            }
+        }
+
+        private static EntityStates.EntityState NewState(EntityStates.SerializableEntityStateType stateType)
+        {
+            return stateType.stateType != null ? (EntityStates.EntityState)Activator.CreateInstance(stateType.stateType) : null;
+        }
+
+        // The initial state (else the main state) is entered before the first FixedUpdate.
+        protected virtual void Start()
+        {
+            if (state == null)
+            {
+                EntityStates.EntityState pending = nextState;
+                SetState(NewState(initialStateType.stateType != null ? initialStateType : mainStateType));
+                if (pending != null && nextState == null)
+                {
+                    nextState = pending;
+                }
+            }
+        }
+
+        protected virtual void FixedUpdate()
+        {
+            if (nextState != null)
+            {
+                SetState(nextState);
+            }
+            if (state != null)
+            {
+                state.FixedUpdate();
+            }
+        }
+
+        protected virtual void Update()
+        {
+            if (state != null)
+            {
+                state.Update();
+            }
+        }
+
+        protected virtual void OnDestroy()
+        {
+            if (state != null)
+            {
+                EntityStates.EntityState old = state;
+                state = null;
+                old.OnExit();
+            }
         }
     }
 

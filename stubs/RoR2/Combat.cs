@@ -140,28 +140,37 @@ namespace RoR2
         public float procCoefficient = 1f;
         public ProcChainMask procChainMask;
 
-        // Damages every living body within radius that the splash rules allow.
+        // Damages, once each, every living health whose nearest target point (hurtbox, or core of a
+        // body without hurtboxes) lies within radius of position, if the splash rules allow.
+        // Falloff by that distance: Linear 1 - d/radius; SweetSpot 1 within half the radius, 1/4 beyond; None 1.
         public void Fire()
         {
-            foreach (CharacterBody body in new List<CharacterBody>(CharacterBody.readOnlyInstancesList))
+            var nearest = new Dictionary<HealthComponent, float>();
+            foreach (StandInCombat.Target target in StandInCombat.Targets())
             {
-                if (!body || !body.healthComponent || !body.healthComponent.alive)
+                float distance = (target.position - position).magnitude;
+                if (distance <= radius && (!nearest.TryGetValue(target.health, out float d) || distance < d))
+                {
+                    nearest[target.health] = distance;
+                }
+            }
+            foreach (KeyValuePair<HealthComponent, float> pair in nearest)
+            {
+                HealthComponent victim = pair.Key;
+                if (!victim || !victim.alive || !FriendlyFireManager.ShouldSplashHitProceed(victim, teamIndex))
                 {
                     continue;
                 }
-                float distance = (body.corePosition - position).magnitude;
-                if (distance > radius || !FriendlyFireManager.ShouldSplashHitProceed(body.healthComponent, teamIndex))
-                {
-                    continue;
-                }
-                float t = radius > 0f ? Mathf.Clamp01(distance / radius) : 0f;
-                float falloff = falloffModel == FalloffModel.Linear ? 1f - t : falloffModel == FalloffModel.SweetSpot ? (t < 0.25f ? 1f : 0.5f) : 1f;
-                Vector3 away = distance > 0.01f ? (body.corePosition - position) / distance : Vector3.up;
-                body.healthComponent.TakeDamage(new DamageInfo
+                float t = radius > 0f ? Mathf.Clamp01(pair.Value / radius) : 0f;
+                float falloff = falloffModel == FalloffModel.Linear ? 1f - t : falloffModel == FalloffModel.SweetSpot ? (t <= 0.5f ? 1f : 0.25f) : 1f;
+                Vector3 at = victim.body ? victim.body.corePosition : victim.transform.position;
+                Vector3 away = at - position;
+                away = away.sqrMagnitude > 0.0001f ? away.normalized : Vector3.up;
+                DamageInfo damageInfo = new DamageInfo
                 {
                     attacker = attacker,
                     inflictor = inflictor,
-                    position = body.corePosition,
+                    position = at,
                     damage = baseDamage * falloff,
                     crit = crit,
                     force = away * baseForce * falloff + bonusForce,
@@ -169,7 +178,8 @@ namespace RoR2
                     damageColorIndex = damageColorIndex,
                     procCoefficient = procCoefficient,
                     procChainMask = procChainMask,
-                });
+                };
+                victim.TakeDamage(damageInfo);
             }
         }
     }
@@ -189,11 +199,13 @@ namespace RoR2
             public float distance;
             public Collider collider;
             public HurtBox hitHurtBox;
+            internal HealthComponent healthComponent;
         }
 
         public delegate bool HitCallback(BulletAttack bulletAttack, ref BulletHit hitInfo);
 
-        public static readonly HitCallback defaultHitCallback = (BulletAttack bulletAttack, ref BulletHit hitInfo) => hitInfo != null && hitInfo.hitHurtBox == null;
+        // Damages what was hit (if the direct-hit rules allow) and stops the bullet there.
+        public static readonly HitCallback defaultHitCallback = (BulletAttack bulletAttack, ref BulletHit hitInfo) => bulletAttack.DefaultHit(hitInfo);
 
         public GameObject owner;
         public GameObject weapon;
@@ -224,8 +236,181 @@ namespace RoR2
         public DamageColorIndex damageColorIndex;
         public HitCallback hitCallback = defaultHitCallback;
 
+        // Each bullet goes straight from origin along the aim (turned by a random spread between
+        // minSpread and maxSpread degrees) up to maxDistance. Targets whose point lies within the
+        // bullet's radius plus their own reach of that line are hit nearest first, each handed to
+        // hitCallback; the bullet stops at the first hit for which it returns true. The owner is never hit.
         public void Fire()
         {
+            HealthComponent ownHealth = owner ? owner.GetComponent<HealthComponent>() : null;
+            List<StandInCombat.Target> targets = StandInCombat.Targets();
+            for (uint i = 0; i < bulletCount; i++)
+            {
+                Vector3 direction = Spread(aimVector.sqrMagnitude > 0f ? aimVector.normalized : Vector3.forward);
+                var hits = new List<BulletHit>();
+                var seen = new HashSet<HealthComponent>();
+                foreach (StandInCombat.Target target in targets)
+                {
+                    if (target.health == ownHealth)
+                    {
+                        continue;
+                    }
+                    float along = Vector3.Dot(target.position - origin, direction);
+                    if (along < 0f || along > maxDistance)
+                    {
+                        continue;
+                    }
+                    Vector3 closest = origin + direction * along;
+                    if ((target.position - closest).magnitude > radius + target.reach)
+                    {
+                        continue;
+                    }
+                    hits.Add(new BulletHit
+                    {
+                        direction = direction,
+                        point = closest,
+                        distance = along,
+                        collider = target.hurtBox ? target.hurtBox.collider : null,
+                        hitHurtBox = target.hurtBox,
+                        healthComponent = target.health,
+                    });
+                }
+                hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+                foreach (BulletHit hit in hits)
+                {
+                    if (!seen.Add(hit.healthComponent))
+                    {
+                        continue;
+                    }
+                    BulletHit hitInfo = hit;
+                    if (hitCallback != null && hitCallback(this, ref hitInfo))
+                    {
+                        break;
+                    }
+                }
+            }
+        }
+
+        private Vector3 Spread(Vector3 forward)
+        {
+            if (maxSpread <= 0f && minSpread <= 0f)
+            {
+                return forward;
+            }
+            Vector3 right = Vector3.Cross(Vector3.up, forward);
+            right = right.sqrMagnitude > 0.0001f ? right.normalized : Vector3.right;
+            Vector3 up = Vector3.Cross(forward, right);
+            float angle = UnityEngine.Random.Range(minSpread, maxSpread) * Mathf.Deg2Rad;
+            float roll = UnityEngine.Random.Range(0f, 2f * Mathf.PI);
+            Vector3 turned = forward * Mathf.Cos(angle)
+                + right * (Mathf.Sin(angle) * Mathf.Cos(roll) * spreadYawScale)
+                + up * (Mathf.Sin(angle) * Mathf.Sin(roll) * spreadPitchScale);
+            return turned.normalized;
+        }
+
+        // DefaultBullet falloff: full damage up to 25 m, then linearly down to half at 60 m and beyond.
+        private bool DefaultHit(BulletHit hitInfo)
+        {
+            if (hitInfo == null)
+            {
+                return false;
+            }
+            HealthComponent victim = hitInfo.hitHurtBox ? hitInfo.hitHurtBox.healthComponent : hitInfo.healthComponent;
+            if (!victim || !victim.alive)
+            {
+                return false;
+            }
+            if (FriendlyFireManager.ShouldDirectHitProceed(victim, TeamComponent.GetObjectTeam(owner)))
+            {
+                float falloff = falloffModel == FalloffModel.DefaultBullet ? 1f - 0.5f * Mathf.Clamp01((hitInfo.distance - 25f) / 35f) : 1f;
+                victim.TakeDamage(new DamageInfo
+                {
+                    attacker = owner,
+                    inflictor = owner,
+                    position = hitInfo.point,
+                    damage = damage * falloff,
+                    crit = isCrit,
+                    force = hitInfo.direction * force * falloff,
+                    damageType = damageType,
+                    damageColorIndex = damageColorIndex,
+                    procCoefficient = procCoefficient,
+                    procChainMask = procChainMask,
+                });
+            }
+            return true;
+        }
+    }
+
+    // What attacks reach in the stand-in: every enabled HurtBox on an active object whose health is
+    // alive and whose group is not switched off (point: its collider's centre; reach: its collider's
+    // radius, else 0.5), and every living body with a HealthComponent that no HurtBox points to
+    // (point: its core position; reach: 1). Not the game's code.
+    internal static partial class StandInCombat
+    {
+        internal struct Target
+        {
+            public HealthComponent health;
+            public HurtBox hurtBox;
+            public Vector3 position;
+            public float reach;
+        }
+
+        internal static List<Target> Targets()
+        {
+            var targets = new List<Target>();
+            var withHurtBoxes = new HashSet<HealthComponent>();
+            foreach (GameObject go in StandInLoop.AllGameObjects())
+            {
+                foreach (HurtBox box in go.GetComponents<HurtBox>())
+                {
+                    if (!box.healthComponent)
+                    {
+                        continue;
+                    }
+                    withHurtBoxes.Add(box.healthComponent);
+                    if (!go.activeInHierarchy || !box.enabled || !box.healthComponent.alive
+                        || (box.hurtBoxGroup && box.hurtBoxGroup.hurtBoxesDeactivatorCounter > 0))
+                    {
+                        continue;
+                    }
+                    targets.Add(Place(box));
+                }
+            }
+            foreach (CharacterBody body in CharacterBody.readOnlyInstancesList)
+            {
+                HealthComponent health = body ? body.healthComponent : null;
+                if (health && health.alive && !withHurtBoxes.Contains(health))
+                {
+                    targets.Add(new Target { health = health, position = body.corePosition, reach = 1f });
+                }
+            }
+            return targets;
+        }
+
+        private static Target Place(HurtBox box)
+        {
+            Collider collider = box.collider ? box.collider : box.GetComponent<Collider>();
+            Transform t = collider ? collider.transform : box.transform;
+            Vector3 center = Vector3.zero;
+            float reach = 0.5f;
+            if (collider is SphereCollider sphere)
+            {
+                center = sphere.center;
+                reach = sphere.radius;
+            }
+            else if (collider is CapsuleCollider capsule)
+            {
+                center = capsule.center;
+                reach = Mathf.Max(capsule.radius, capsule.height * 0.5f);
+            }
+            else if (collider is BoxCollider boxCollider)
+            {
+                center = boxCollider.center;
+                reach = Mathf.Max(boxCollider.size.x, Mathf.Max(boxCollider.size.y, boxCollider.size.z)) * 0.5f;
+            }
+            Vector3 scale = t.lossyScale;
+            reach *= Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
+            return new Target { health = box.healthComponent, hurtBox = box, position = t.TransformPoint(center), reach = reach };
         }
     }
 
@@ -243,6 +428,23 @@ namespace RoR2
         public static void RaiseCharacterDeathServer(DamageReport report)
         {
             onCharacterDeathServer?.Invoke(report);
+        }
+
+        // What a landed hit sets off on the server: IgniteOnHit sets the victim burning for 4 s.
+        internal static void ServerHitEnemy(DamageInfo damageInfo, GameObject victim)
+        {
+            if (!victim || damageInfo == null || damageInfo.rejected || (damageInfo.damageType.damageType & DamageType.IgniteOnHit) == 0)
+            {
+                return;
+            }
+            InflictDotInfo dot = new InflictDotInfo
+            {
+                victimObject = victim,
+                attackerObject = damageInfo.attacker,
+                dotIndex = DotController.DotIndex.Burn,
+                duration = 4f,
+            };
+            DotController.InflictDot(ref dot);
         }
 
         public static void RaiseInteraction(Interactor interactor, IInteractable interactable, GameObject interactableObject)
@@ -414,6 +616,10 @@ namespace RoR2
         None = -1,
     }
 
+    // While enabled, every interval (the first on its first step) gives each living body within radius of
+    // its team (TeamFilter on the same object; with invertTeamFilter, the other teams) the buff for
+    // buffDuration, replacing the timed stacks of that buff the body had; with expires, the object is
+    // destroyed after expireDuration of running.
     public partial class BuffWard : NetworkBehaviour
     {
         public float radius;
@@ -423,15 +629,88 @@ namespace RoR2
         public bool expires;
         public bool invertTeamFilter;
         public float expireDuration;
+
+        private float sinceTick = float.PositiveInfinity;
+        private float age;
+
+        protected virtual void FixedUpdate()
+        {
+            if (!NetworkServer.active)
+            {
+                return;
+            }
+            float dt = Time.fixedDeltaTime;
+            sinceTick += dt;
+            if (sinceTick >= interval)
+            {
+                sinceTick = 0f;
+                TeamFilter filter = GetComponent<TeamFilter>();
+                TeamIndex team = filter ? filter.teamIndex : TeamIndex.None;
+                foreach (CharacterBody body in new List<CharacterBody>(CharacterBody.readOnlyInstancesList))
+                {
+                    if (!body || (body.healthComponent && !body.healthComponent.alive) || (body.corePosition - transform.position).magnitude > radius)
+                    {
+                        continue;
+                    }
+                    TeamIndex bodyTeam = body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.None;
+                    if ((bodyTeam == team) == invertTeamFilter || !buffDef)
+                    {
+                        continue;
+                    }
+                    body.ClearTimedBuffs(buffDef);
+                    body.AddTimedBuff(buffDef, buffDuration);
+                }
+            }
+            age += dt;
+            if (expires && age >= expireDuration)
+            {
+                Destroy(gameObject);
+            }
+        }
     }
 
+    // While enabled, every interval (the first on its first step) heals each living body of its team
+    // (TeamFilter on the same object) within radius by healFraction of its full health.
     public partial class HealingWard : NetworkBehaviour
     {
         public float radius;
         public float interval = 1f;
         public float healFraction;
+
+        private float sinceTick = float.PositiveInfinity;
+
+        protected virtual void FixedUpdate()
+        {
+            if (!NetworkServer.active)
+            {
+                return;
+            }
+            sinceTick += Time.fixedDeltaTime;
+            if (sinceTick < interval)
+            {
+                return;
+            }
+            sinceTick = 0f;
+            TeamFilter filter = GetComponent<TeamFilter>();
+            TeamIndex team = filter ? filter.teamIndex : TeamIndex.None;
+            foreach (CharacterBody body in new List<CharacterBody>(CharacterBody.readOnlyInstancesList))
+            {
+                if (!body || !body.healthComponent || (body.corePosition - transform.position).magnitude > radius)
+                {
+                    continue;
+                }
+                if ((body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.None) == team)
+                {
+                    body.healthComponent.Heal(body.healthComponent.fullHealth * healFraction, default(ProcChainMask));
+                }
+            }
+        }
     }
 
+    // Keeps the damage-over-time effects on its victim: each lasts its duration (a new one of the
+    // same kind takes the longer time left) and gives the victim body the effect's buff (Burn: OnFire,
+    // StrongerBurn: StrongerBurn, Bleed: Bleeding, SuperBleed: SuperBleed) for that time.
+    // It deals no damage of its own in the stand-in.
     public partial class DotController : NetworkBehaviour
     {
         public enum DotIndex
@@ -456,6 +735,7 @@ namespace RoR2
 
         public GameObject victimObject;
         private readonly List<DotIndex> activeDots = new List<DotIndex>();
+        private readonly List<float> timeLeft = new List<float>();
 
         public static DotController FindDotController(GameObject victimObject)
         {
@@ -464,7 +744,7 @@ namespace RoR2
 
         public static void InflictDot(ref InflictDotInfo inflictDotInfo)
         {
-            if (!inflictDotInfo.victimObject)
+            if (!inflictDotInfo.victimObject || inflictDotInfo.dotIndex == DotIndex.None)
             {
                 return;
             }
@@ -474,13 +754,58 @@ namespace RoR2
                 controller = inflictDotInfo.victimObject.AddComponent<DotController>();
                 controller.victimObject = inflictDotInfo.victimObject;
             }
-            controller.activeDots.Add(inflictDotInfo.dotIndex);
+            int i = controller.activeDots.IndexOf(inflictDotInfo.dotIndex);
+            if (i < 0)
+            {
+                controller.activeDots.Add(inflictDotInfo.dotIndex);
+                controller.timeLeft.Add(inflictDotInfo.duration);
+            }
+            else
+            {
+                controller.timeLeft[i] = Mathf.Max(controller.timeLeft[i], inflictDotInfo.duration);
+            }
+            BuffDef buff = BuffOf(inflictDotInfo.dotIndex);
+            CharacterBody body = inflictDotInfo.victimObject.GetComponent<CharacterBody>();
+            if (buff && body)
+            {
+                body.AddTimedBuff(buff, inflictDotInfo.duration);
+            }
             onDotInflictedServerGlobal?.Invoke(controller, ref inflictDotInfo);
+        }
+
+        private static BuffDef BuffOf(DotIndex dotIndex)
+        {
+            switch (dotIndex)
+            {
+                case DotIndex.Burn:
+                    return RoR2Content.Buffs.OnFire;
+                case DotIndex.StrongerBurn:
+                    return DLC1Content.Buffs.StrongerBurn;
+                case DotIndex.Bleed:
+                    return RoR2Content.Buffs.Bleeding;
+                case DotIndex.SuperBleed:
+                    return RoR2Content.Buffs.SuperBleed;
+                default:
+                    return null;
+            }
         }
 
         public bool HasDotActive(DotIndex dotIndex)
         {
             return activeDots.Contains(dotIndex);
+        }
+
+        protected virtual void FixedUpdate()
+        {
+            for (int i = activeDots.Count - 1; i >= 0; i--)
+            {
+                timeLeft[i] -= Time.fixedDeltaTime;
+                if (timeLeft[i] <= 0f)
+                {
+                    activeDots.RemoveAt(i);
+                    timeLeft.RemoveAt(i);
+                }
+            }
         }
     }
 

@@ -235,8 +235,15 @@ namespace RoR2
     {
         public static readonly Func<ItemIndex, bool> defaultItemCopyFilterDelegate = itemIndex => true;
 
-        private readonly Dictionary<ItemIndex, int> itemCounts = new Dictionary<ItemIndex, int>();
-        private readonly Dictionary<ItemDef, int> itemDefCounts = new Dictionary<ItemDef, int>();
+        private Dictionary<ItemIndex, int> itemCounts = new Dictionary<ItemIndex, int>();
+        private Dictionary<ItemDef, int> itemDefCounts = new Dictionary<ItemDef, int>();
+
+        // A clone keeps its own counts instead of sharing the prefab's tables.
+        protected virtual void Awake()
+        {
+            itemCounts = new Dictionary<ItemIndex, int>(itemCounts);
+            itemDefCounts = new Dictionary<ItemDef, int>(itemDefCounts);
+        }
 
         public void GiveItemPermanent(ItemIndex itemIndex, int count)
         {
@@ -246,6 +253,7 @@ namespace RoR2
             }
             itemCounts.TryGetValue(itemIndex, out int c);
             itemCounts[itemIndex] = c + count;
+            MarkBodyStatsDirty();
         }
 
         public void GiveItemPermanent(ItemDef itemDef, int count)
@@ -256,6 +264,18 @@ namespace RoR2
             }
             itemDefCounts.TryGetValue(itemDef, out int c);
             itemDefCounts[itemDef] = c + count;
+            MarkBodyStatsDirty();
+        }
+
+        // The master's body recalculates its stats on its next FixedUpdate.
+        private void MarkBodyStatsDirty()
+        {
+            CharacterMaster master = GetComponent<CharacterMaster>();
+            CharacterBody body = master ? master.GetBody() : null;
+            if (body)
+            {
+                body.MarkStatsDirty();
+            }
         }
 
         public int GetItemCountEffective(ItemDef itemDef)
@@ -295,6 +315,7 @@ namespace RoR2
                     itemDefCounts[kv.Key] = kv.Value;
                 }
             }
+            MarkBodyStatsDirty();
         }
     }
 

@@ -35,8 +35,14 @@ namespace RoR2
             SpawnEffect(effectPrefab, new EffectData { origin = obj.transform.position }, transmit);
         }
 
+        // Plays the catalog's event name for the index (recorded in Util.playedSounds).
         public static void SimpleSoundEffect(NetworkSoundEventIndex soundEventIndex, Vector3 position, bool transmit)
         {
+            NetworkSoundEventDef def = NetworkSoundEventCatalog.GetNetworkSoundEventDef(soundEventIndex);
+            if (def)
+            {
+                Util.PlaySound(def.eventName, null);
+            }
         }
     }
 

@@ -37,29 +37,11 @@ namespace RoR2
 
     public static partial class LegacyResourcesAPI
     {
-        // path -> placeholder asset; the same path gives the same object back.
-        public static readonly Dictionary<string, UnityEngine.Object> loaded = new Dictionary<string, UnityEngine.Object>();
-
+        // The game's resources are missing art: the placeholders in Stubs' game-assets.txt (a blank
+        // object of the type for a path not listed there). The same path gives the same object back.
         public static T Load<T>(string path) where T : UnityEngine.Object
         {
-            string key = typeof(T).FullName + ":" + path;
-            if (loaded.TryGetValue(key, out UnityEngine.Object found))
-            {
-                return (T)found;
-            }
-            string name = path.Substring(path.LastIndexOf('/') + 1);
-            UnityEngine.Object made;
-            if (typeof(T) == typeof(GameObject) || typeof(T) == typeof(UnityEngine.Object))
-            {
-                made = new GameObject(name);
-            }
-            else
-            {
-                made = (UnityEngine.Object)Activator.CreateInstance(typeof(T), true);
-                made.name = name;
-            }
-            loaded[key] = made;
-            return (T)made;
+            return (T)PlaceholderAssets.Game.Load(path, typeof(T));
         }
     }
 
@@ -69,9 +51,14 @@ namespace RoR2
 
         public static bool loaded;
 
-        // Host: call once after the plug-in's Awake to run everything waiting for the game's load.
+        // Host: call once after ContentManager.LoadContentPacks: fills the catalogs (InitCatalogs,
+        // unless the host already did) and runs everything waiting for the game's load.
         public static void RaiseOnLoad()
         {
+            if (!catalogsInitialized)
+            {
+                InitCatalogs();
+            }
             loaded = true;
             onLoad?.Invoke();
         }

@@ -47,6 +47,71 @@ namespace RoR2
             }
         }
 
+        /// <summary>
+        /// Host: starts a run with one local player playing the survivor. The run before it ends
+        /// (Destroy: onRunDestroyGlobal; the player's old master and body go too). The Run object
+        /// (with a RunArtifactManager) is Run.instance at once; its onRunStartGlobal comes on the
+        /// next StandInLoop.Step. The player: the first local user (made if there is none, with a
+        /// UserProfile and a Rewired player), its NetworkUser (bodyIndexPreference = the
+        /// survivor's body), and a player master (CharacterMaster, Inventory,
+        /// PlayerCharacterMasterController, PlayerStatsComponent; team Player) whose bodyPrefab is
+        /// the survivor's body. Spawn the body with
+        /// LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(position, rotation).
+        /// </summary>
+        public static Run StartRun(SurvivorDef survivorDef, ulong runSeed = 0)
+        {
+            LocalUser localUser = LocalUserManager.GetFirstLocalUser();
+            if (localUser == null)
+            {
+                localUser = new LocalUser { inputPlayer = new Rewired.Player() };
+                LocalUserManager.localUsersList.Add(localUser);
+            }
+            NetworkUser networkUser = localUser.currentNetworkUser;
+            if (instance)
+            {
+                Destroy(instance.gameObject);
+            }
+            if (networkUser && networkUser.master)
+            {
+                if (networkUser.master.bodyInstanceObject)
+                {
+                    Destroy(networkUser.master.bodyInstanceObject);
+                }
+                Destroy(networkUser.master.gameObject);
+                localUser.cachedBody = null;
+            }
+
+            GameObject runObject = new GameObject("Run");
+            runObject.SetActive(false);
+            Run run = runObject.AddComponent<Run>();
+            runObject.AddComponent<RunArtifactManager>();
+            run.seed = runSeed;
+            runObject.SetActive(true);
+            instance = run;
+
+            if (!networkUser)
+            {
+                networkUser = new GameObject("NetworkUser").AddComponent<NetworkUser>();
+                networkUser.localUser = localUser;
+                networkUser.userName = localUser.userProfile != null && localUser.userProfile.name != null ? localUser.userProfile.name : "";
+                localUser.currentNetworkUser = networkUser;
+            }
+            networkUser.bodyIndexPreference = survivorDef ? BodyCatalog.FindBodyIndex(survivorDef.bodyPrefab) : BodyIndex.None;
+
+            GameObject masterObject = new GameObject("PlayerMaster");
+            masterObject.SetActive(false);
+            CharacterMaster master = masterObject.AddComponent<CharacterMaster>();
+            masterObject.AddComponent<Inventory>();
+            PlayerCharacterMasterController controller = masterObject.AddComponent<PlayerCharacterMasterController>();
+            masterObject.AddComponent<RoR2.Stats.PlayerStatsComponent>();
+            master.teamIndex = TeamIndex.Player;
+            master.bodyPrefab = survivorDef ? survivorDef.bodyPrefab : null;
+            masterObject.SetActive(true);
+            controller.networkUser = networkUser;
+            networkUser.master = master;
+            return run;
+        }
+
         // Host: end the run for the clients (raises onClientGameOverGlobal).
         public void BeginGameOver(GameEndingDef gameEndingDef)
         {
@@ -263,6 +328,12 @@ namespace RoR2
             public uint GetSkillVariant(BodyIndex bodyIndex, int skillSlot)
             {
                 return variants.TryGetValue(new KeyValuePair<BodyIndex, int>(bodyIndex, skillSlot), out uint v) ? v : 0u;
+            }
+
+            // Whether the loadout names a variant for the slot (GetSkillVariant gives 0 when not).
+            internal bool TryGetSkillVariant(BodyIndex bodyIndex, int skillSlot, out uint skillVariant)
+            {
+                return variants.TryGetValue(new KeyValuePair<BodyIndex, int>(bodyIndex, skillSlot), out skillVariant);
             }
 
             public void SetSkillVariant(BodyIndex bodyIndex, int skillSlot, uint skillVariant)
@@ -671,6 +742,7 @@ namespace RoR2
             if (master)
             {
                 preSpawnSetupCallback?.Invoke(master);
+                master.SpawnBody(position, rotation);
             }
             return master;
         }

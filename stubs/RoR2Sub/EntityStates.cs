@@ -250,8 +250,34 @@ namespace EntityStates
         }
     }
 
+    /// <summary>
+    /// The body's main state: each fixed step, a held skill button runs its slot's skill
+    /// (ExecuteIfReady); a mustKeyPress skill runs only on the step the button was pressed.
+    /// </summary>
     public partial class GenericCharacterMain : BaseState
     {
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            InputBankTest bank = inputBank;
+            SkillLocator locator = skillLocator;
+            if (!isAuthority || !bank || !locator)
+            {
+                return;
+            }
+            PerformSkill(locator.primary, bank.skill1);
+            PerformSkill(locator.secondary, bank.skill2);
+            PerformSkill(locator.utility, bank.skill3);
+            PerformSkill(locator.special, bank.skill4);
+        }
+
+        private static void PerformSkill(GenericSkill skill, InputBankTest.ButtonState button)
+        {
+            if (skill && skill.skillDef && (skill.skillDef.mustKeyPress ? button.justPressed : button.down))
+            {
+                skill.ExecuteIfReady();
+            }
+        }
     }
 
     /// <summary>The spawn state: hands over to the main state on its first tick.</summary>

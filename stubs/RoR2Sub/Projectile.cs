@@ -1,6 +1,7 @@
 // Stand-in for the game's RoR2.Projectile API (ProjectileManager, ProjectileController, ProjectileDamage...): plain data and behaviour so the plug-in's code runs. Not the game's code.
 using RoR2;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace RoR2.Projectile
 {
@@ -116,6 +117,9 @@ namespace RoR2.Projectile
         }
     }
 
+    // Owner, ghost and impacts of a projectile. On Start it puts a copy of ghostPrefab where the
+    // projectile is; the ghost follows it and goes when it goes.
+    // ReportImpact is how the host (the engine's collision in the game) tells the projectile it hit something.
     public partial class ProjectileController : MonoBehaviour
     {
         public GameObject ghostPrefab;
@@ -124,10 +128,114 @@ namespace RoR2.Projectile
         public float procCoefficient = 1f;
         public bool allowPrediction = true;
         public int catalogIndex = -1;
+
+        private int reporting;
+        private bool destroyAfterReport;
+
+        protected virtual void Start()
+        {
+            if (ghostPrefab && !ghost)
+            {
+                GameObject copy = Instantiate(ghostPrefab, transform.position, transform.rotation);
+                ghost = copy.GetComponent<ProjectileGhostController>();
+                if (!ghost)
+                {
+                    ghost = copy.AddComponent<ProjectileGhostController>();
+                }
+                ghost.authority = transform;
+            }
+        }
+
+        protected virtual void OnDestroy()
+        {
+            if (ghost)
+            {
+                Destroy(ghost.gameObject);
+            }
+        }
+
+        // Host-facing: the projectile hit impactInfo.collider (null: the world) at
+        // impactInfo.estimatedPointOfImpact. As the engine's collision would, sends OnCollisionEnter
+        // to the projectile's behaviours when a collider is given, then hands the impact to every
+        // IProjectileImpactBehavior on the projectile; a projectile that one of them ends is destroyed
+        // after all of them have had it.
+        public void ReportImpact(ProjectileImpactInfo impactInfo)
+        {
+            if (!this)
+            {
+                return;
+            }
+            reporting++;
+            try
+            {
+                if (impactInfo.collider)
+                {
+                    Physics.SendCollisionEnter(gameObject, new Collision { gameObject = impactInfo.collider.gameObject });
+                }
+                foreach (IProjectileImpactBehavior behavior in GetComponents<IProjectileImpactBehavior>())
+                {
+                    if (!(behavior is Object o) || o)
+                    {
+                        behavior.OnProjectileImpact(impactInfo);
+                    }
+                }
+            }
+            finally
+            {
+                reporting--;
+            }
+            if (reporting == 0 && destroyAfterReport && this)
+            {
+                Destroy(gameObject);
+            }
+        }
+
+        // Ends the projectile now, or once the impact being reported has reached every behaviour.
+        internal void End()
+        {
+            if (reporting > 0)
+            {
+                destroyAfterReport = true;
+            }
+            else
+            {
+                Destroy(gameObject);
+            }
+        }
+
+        // A character was hit: the collider has a HurtBox or belongs to an object with a HealthComponent.
+        internal static bool HitCharacter(ProjectileImpactInfo impactInfo)
+        {
+            Collider collider = impactInfo.collider;
+            return collider && (collider.GetComponent<HurtBox>() || collider.GetComponentInParent<HealthComponent>());
+        }
+
+        internal static void End(GameObject projectile)
+        {
+            ProjectileController controller = projectile ? projectile.GetComponent<ProjectileController>() : null;
+            if (controller)
+            {
+                controller.End();
+            }
+            else if (projectile)
+            {
+                Destroy(projectile);
+            }
+        }
     }
 
+    // The visible stand-in of a projectile: each frame it takes the projectile's position and rotation.
     public partial class ProjectileGhostController : MonoBehaviour
     {
+        internal Transform authority;
+
+        protected virtual void LateUpdate()
+        {
+            if (authority)
+            {
+                transform.SetPositionAndRotation(authority.position, authority.rotation);
+            }
+        }
     }
 
     public partial class ProjectileDamage : MonoBehaviour
@@ -139,13 +247,38 @@ namespace RoR2.Projectile
         public DamageTypeCombo damageType;
     }
 
+    // Moves the projectile along its forward at desiredForwardSpeed each fixed step (no gravity, no
+    // collision) and destroys it after lifetime seconds of running.
     public partial class ProjectileSimple : MonoBehaviour
     {
         public float desiredForwardSpeed;
         public float lifetime = 5f;
+
+        private float age;
+
+        protected virtual void FixedUpdate()
+        {
+            float dt = Time.fixedDeltaTime;
+            Vector3 velocity = transform.forward * desiredForwardSpeed;
+            transform.position += velocity * dt;
+            Rigidbody body = GetComponent<Rigidbody>();
+            if (body && !body.isKinematic)
+            {
+                body.velocity = velocity;
+            }
+            age += dt;
+            if (age >= lifetime)
+            {
+                ProjectileController.End(gameObject);
+            }
+        }
     }
 
-    public partial class ProjectileImpactExplosion : MonoBehaviour
+    // Explodes (a BlastAttack from the owner, the TeamFilter's team and the ProjectileDamage's damage
+    // times blastDamageCoefficient, then the projectile is destroyed) on an impact with a character
+    // (a collider with a HurtBox or under a HealthComponent) if destroyOnEnemy, with anything else if destroyOnWorld, or when
+    // lifetime runs out (counted from spawn, or from the first impact with timerAfterImpact).
+    public partial class ProjectileImpactExplosion : MonoBehaviour, IProjectileImpactBehavior
     {
         public GameObject explosionEffect;
         public float blastRadius;
@@ -155,12 +288,105 @@ namespace RoR2.Projectile
         public bool destroyOnWorld;
         public bool timerAfterImpact;
         public float lifetime;
+
+        private float fuse;
+        private bool impacted;
+        private bool detonated;
+
+        protected virtual void FixedUpdate()
+        {
+            if (detonated || (timerAfterImpact && !impacted))
+            {
+                return;
+            }
+            fuse += Time.fixedDeltaTime;
+            if (fuse >= lifetime)
+            {
+                Detonate(transform.position);
+            }
+        }
+
+        public void OnProjectileImpact(ProjectileImpactInfo impactInfo)
+        {
+            if (detonated)
+            {
+                return;
+            }
+            impacted = true;
+            bool character = ProjectileController.HitCharacter(impactInfo);
+            if (character ? destroyOnEnemy : destroyOnWorld)
+            {
+                Detonate(impactInfo.estimatedPointOfImpact);
+            }
+        }
+
+        private void Detonate(Vector3 position)
+        {
+            detonated = true;
+            ProjectileController controller = GetComponent<ProjectileController>();
+            ProjectileDamage damage = GetComponent<ProjectileDamage>();
+            TeamFilter teamFilter = GetComponent<TeamFilter>();
+            if (blastRadius > 0f && NetworkServer.active)
+            {
+                new BlastAttack
+                {
+                    attacker = controller ? controller.owner : null,
+                    inflictor = gameObject,
+                    teamIndex = teamFilter ? teamFilter.teamIndex : TeamIndex.None,
+                    position = position,
+                    radius = blastRadius,
+                    falloffModel = falloffModel,
+                    baseDamage = (damage ? damage.damage : 0f) * blastDamageCoefficient,
+                    baseForce = damage ? damage.force : 0f,
+                    crit = damage && damage.crit,
+                    damageType = damage ? damage.damageType : default(DamageTypeCombo),
+                    damageColorIndex = damage ? damage.damageColorIndex : DamageColorIndex.Default,
+                    procCoefficient = controller ? controller.procCoefficient : 1f,
+                }.Fire();
+            }
+            if (explosionEffect)
+            {
+                EffectManager.SpawnEffect(explosionEffect, new EffectData { origin = position, scale = blastRadius }, true);
+            }
+            ProjectileController.End(gameObject);
+        }
     }
 
-    public partial class ProjectileStickOnImpact : MonoBehaviour
+    // Sticks the projectile where it hit (it stops moving and follows what it hit), unless the hit
+    // is a character (a collider with a HurtBox or under a HealthComponent) and ignoreCharacters, or anything else and ignoreWorld.
+    public partial class ProjectileStickOnImpact : MonoBehaviour, IProjectileImpactBehavior
     {
         public bool ignoreCharacters;
         public bool ignoreWorld;
+
+        private bool stuck;
+
+        public void OnProjectileImpact(ProjectileImpactInfo impactInfo)
+        {
+            bool character = ProjectileController.HitCharacter(impactInfo);
+            if (stuck || (character ? ignoreCharacters : ignoreWorld))
+            {
+                return;
+            }
+            stuck = true;
+            ProjectileSimple simple = GetComponent<ProjectileSimple>();
+            if (simple)
+            {
+                simple.enabled = false;
+            }
+            Rigidbody body = GetComponent<Rigidbody>();
+            if (body)
+            {
+                body.velocity = Vector3.zero;
+                body.angularVelocity = Vector3.zero;
+                body.isKinematic = true;
+            }
+            transform.position = impactInfo.estimatedPointOfImpact;
+            if (impactInfo.collider)
+            {
+                transform.SetParent(impactInfo.collider.transform, true);
+            }
+        }
     }
 
     public partial class ProjectileNetworkTransform : MonoBehaviour
@@ -171,6 +397,8 @@ namespace RoR2.Projectile
 
     public partial struct ProjectileImpactInfo
     {
+        // What was hit (null: the world) and where.
+        public Collider collider;
         public Vector3 estimatedPointOfImpact;
     }
 

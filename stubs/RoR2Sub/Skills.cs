@@ -32,6 +32,9 @@ namespace RoR2.Skills
         public bool forceSprintDuringState;
         public bool attackSpeedBuffsRestockSpeed;
 
+        /// <summary>Position in SkillCatalog.skillDefs (-1 until the catalog is filled).</summary>
+        public int skillIndex = -1;
+
         /// <summary>Per-slot state a SkillDef keeps on the GenericSkill it is assigned to.</summary>
         public partial class BaseSkillInstanceData
         {
@@ -47,13 +50,55 @@ namespace RoR2.Skills
             return skillSlot != null && skillSlot.stock >= requiredStock;
         }
 
+        /// <summary>Ready, and the activation machine's current (or pending) state yields to this skill's interruptPriority.</summary>
         public virtual bool CanExecute(GenericSkill skillSlot)
         {
-            return IsReady(skillSlot);
+            EntityStateMachine machine = skillSlot ? skillSlot.stateMachine : null;
+            return IsReady(skillSlot) && machine && machine.CanInterruptState(interruptPriority);
         }
 
+        /// <summary>
+        /// Puts a new activationState on the activation machine, takes stockToConsume, restarts the
+        /// recharge if resetCooldownTimerOnUse, stops sprinting if cancelSprintingOnActivation, and
+        /// tells the body.
+        /// </summary>
         public virtual void OnExecute(GenericSkill skillSlot)
         {
+            EntityStateMachine machine = skillSlot.stateMachine;
+            EntityState state = InstantiateNextState(skillSlot);
+            if (machine && state != null)
+            {
+                machine.SetInterruptState(state, interruptPriority);
+            }
+            skillSlot.DeductStock(stockToConsume);
+            if (resetCooldownTimerOnUse)
+            {
+                skillSlot.rechargeStopwatch = 0f;
+            }
+            CharacterBody body = skillSlot.characterBody;
+            if (body)
+            {
+                if (cancelSprintingOnActivation)
+                {
+                    body.isSprinting = false;
+                }
+                body.OnSkillActivated(skillSlot);
+            }
+        }
+
+        /// <summary>A new activationState; a skill state learns which slot started it.</summary>
+        internal virtual EntityState InstantiateNextState(GenericSkill skillSlot)
+        {
+            if (activationState.stateType == null)
+            {
+                return null;
+            }
+            EntityState state = (EntityState)System.Activator.CreateInstance(activationState.stateType);
+            if (state is BaseSkillState skillState)
+            {
+                skillState.activatorSkillSlot = skillSlot;
+            }
+            return state;
         }
 
         public virtual void OnFixedUpdate(GenericSkill skillSlot, float deltaTime)
@@ -65,6 +110,11 @@ namespace RoR2.Skills
     {
         public Variant[] variants = new Variant[0];
         public uint defaultVariantIndex;
+
+        /// <summary>Position in SkillCatalog.skillFamilies (-1 until the catalog is filled).</summary>
+        public int catalogIndex = -1;
+
+        internal SkillDef defaultSkillDef => variants.Length > 0 ? variants[System.Math.Min((int)defaultVariantIndex, variants.Length - 1)].skillDef : null;
 
         public partial struct Variant
         {

@@ -239,9 +239,9 @@ namespace UnityEngine
         }
 
         // This object and its descendants, depth first; inactive ones (and their subtrees) are skipped unless includeInactive.
+        // Only the subtree's own active flags count, so a prefab kept under an inactive holder is searched like an asset.
         internal IEnumerable<GameObject> Walk(bool includeInactive)
         {
-            if (!includeInactive && !ActiveChain(true)) yield break;
             var stack = new Stack<Transform>();
             stack.Push(transform);
             while (stack.Count > 0)

@@ -1,8 +1,6 @@
 // Stand-in for the engine's small services (Debug, Random, AssetBundle, AnimationCurve, Keyframe, attributes): plain behaviour so the plug-in's code runs. Not the engine's code.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
@@ -74,24 +72,18 @@ namespace UnityEngine
         }
     }
 
-    // An asset bundle file here is a plain text placeholder: one asset name per line; a line
-    // "<asset path> : <sub-asset name>" lists a sub-asset of that asset (e.g. a mesh inside a model
-    // file). Any asset asked for by name is handed back as a blank object of the asked type with
-    // that name; lines starting with # are comments.
+    // An asset bundle file here is a plain text placeholder of missing art, in the format that
+    // PlaceholderAssets reads (Placeholders.cs): the assets it lists, with the structure of the
+    // prefabs the code looks into. Any other name gives a blank object of the asked type.
     public partial class AssetBundle : Object
     {
-        private readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
-        internal readonly List<string> assetNames = new List<string>();
+        private PlaceholderAssets assets;
 
         public static AssetBundle LoadFromFile(string path)
         {
             if (path == null || !File.Exists(path)) return null;
             var bundle = new AssetBundle { name = Path.GetFileName(path) };
-            foreach (string line in File.ReadAllLines(path))
-            {
-                string n = line.Trim();
-                if (n.Length > 0 && !n.StartsWith("#")) bundle.assetNames.Add(n);
-            }
+            bundle.assets = PlaceholderAssets.Parse(File.ReadAllText(path), path);
             return bundle;
         }
 
@@ -103,52 +95,15 @@ namespace UnityEngine
         // Blank objects of T for the sub-assets listed under the asset's path.
         public T[] LoadAssetWithSubAssets<T>(string name) where T : Object
         {
-            var found = new List<T>();
-            foreach (string line in assetNames)
-            {
-                int sep = line.IndexOf(" : ", StringComparison.Ordinal);
-                if (sep < 0 || line.Substring(0, sep).Trim() != name) continue;
-                found.Add((T)LoadAsset(line, typeof(T)));
-            }
-            return found.ToArray();
+            Object[] found = assets.LoadSubAssets(name, typeof(T));
+            var typed = new T[found.Length];
+            for (int i = 0; i < found.Length; i++) typed[i] = (T)found[i];
+            return typed;
         }
 
         public Object LoadAsset(string name, Type type)
         {
-            if (loaded.TryGetValue((name, type), out Object existing) && existing) return existing;
-            Object asset = BlankAsset(name, type);
-            loaded[(name, type)] = asset;
-            return asset;
-        }
-
-        // A blank object of the type, named; GameObjects (and components' objects) are inert assets.
-        internal static Object BlankAsset(string name, Type type)
-        {
-            name = name ?? "";
-            int sep = name.IndexOf(" : ", StringComparison.Ordinal);
-            string shortName = sep >= 0 ? name.Substring(sep + 3).Trim()
-                : name.Contains("/") ? Path.GetFileNameWithoutExtension(name) : name;
-            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
-            {
-                var go = new GameObject(shortName);
-                go.isAsset = true;
-                return type == typeof(GameObject) ? (Object)go : go.GetComponent(type) ?? go.AddComponent(type);
-            }
-            Object obj;
-            if (typeof(ScriptableObject).IsAssignableFrom(type)) obj = ScriptableObject.CreateInstance(type);
-            else
-            {
-                try
-                {
-                    obj = (Object)Activator.CreateInstance(type, true);
-                }
-                catch (MissingMethodException)
-                {
-                    obj = (Object)FormatterServices.GetUninitializedObject(type);
-                }
-            }
-            obj.name = shortName;
-            return obj;
+            return assets.Load(name, type);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the engine's physics (Physics, RaycastHit, Collider and its kinds, Rigidbody, Collision, PhysicMaterial): plain data, queries that hit nothing except overlap by position, so the plug-in's code runs. Not the engine's code.
+// Stand-in for the engine's physics (Physics, RaycastHit, Collider and its kinds, Rigidbody, Collision, PhysicMaterial): plain data, queries that hit nothing except overlap by position, collisions only as the host reports them, so the plug-in's code runs. Not the engine's code.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -73,6 +73,38 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
+        }
+    }
+
+    public static partial class Physics
+    {
+        // What the engine's collision does for the stand-in's reported impacts: OnCollisionEnter(Collision)
+        // on each behaviour of the object that has one (private too).
+        internal static void SendCollisionEnter(GameObject target, Collision collision)
+        {
+            foreach (MonoBehaviour mb in target.GetComponents<MonoBehaviour>())
+            {
+                if (!mb)
+                {
+                    continue;
+                }
+                for (System.Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    System.Reflection.MethodInfo m = t.GetMethod("OnCollisionEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, new[] { typeof(Collision) }, null);
+                    if (m != null)
+                    {
+                        try
+                        {
+                            m.Invoke(mb, new object[] { collision });
+                        }
+                        catch (System.Reflection.TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException ?? e);
+                        }
+                        break;
+                    }
+                }
+            }
         }
     }
 

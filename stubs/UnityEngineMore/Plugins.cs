@@ -90,10 +90,36 @@ public partial class AkAudioListener : MonoBehaviour
 {
 }
 
+// Wwise's result codes: only the two the stand-in gives.
+public enum AKRESULT
+{
+    AK_Success = 1,
+    AK_Fail = 2,
+}
+
 // Wwise: events are accepted and given plain increasing ids; nothing is played.
 public static partial class AkSoundEngine
 {
     private static uint lastPlayingId;
+    private static readonly System.Collections.Generic.Dictionary<string, uint> loadedBanks = new System.Collections.Generic.Dictionary<string, uint>();
+
+    // A sound bank is a file (here a blank placeholder of missing art): loading it gives it an id,
+    // the same id again for the same file; a file that isn't there fails.
+    public static AKRESULT LoadBank(string bankPath, out uint bankId)
+    {
+        bankId = 0;
+        if (string.IsNullOrEmpty(bankPath) || !System.IO.File.Exists(bankPath))
+        {
+            return AKRESULT.AK_Fail;
+        }
+        string key = System.IO.Path.GetFullPath(bankPath);
+        if (!loadedBanks.TryGetValue(key, out bankId))
+        {
+            bankId = (uint)loadedBanks.Count + 1;
+            loadedBanks[key] = bankId;
+        }
+        return AKRESULT.AK_Success;
+    }
     private static ulong lastObjectId;
     private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object> objectIds =
         new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, object>();

@@ -1,0 +1,17 @@
+using System.IO;
+using Host;
+using Xunit;
+
+// The plug-in and the game stand-ins keep static state, as in the game: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace HelldiversMod.Tests
+{
+    /// <summary>The plug-in started once per test process, as the game starts it.</summary>
+    public static class Game
+    {
+        public static readonly string ConfigFolder = Path.Combine(Path.GetTempPath(), "helldivers-tests-" + System.Environment.ProcessId, "config");
+
+        public static HelldiversPlugin Start() => GameHost.Start(ConfigFolder);
+    }
+}
