@@ -59,5 +59,15 @@ namespace Host
             Step(1);
             return body;
         }
+
+        /// <summary>
+        /// The engine's collision: the projectile touched the collider (null: the world) at the
+        /// point, and its components are told as the engine tells them.
+        /// </summary>
+        public static void ReportImpact(GameObject projectile, Vector3 point, Collider hit = null)
+        {
+            projectile.transform.position = point;
+            projectile.GetComponent<RoR2.Projectile.ProjectileController>().ReportImpact(new RoR2.Projectile.ProjectileImpactInfo { collider = hit, estimatedPointOfImpact = point });
+        }
     }
 }

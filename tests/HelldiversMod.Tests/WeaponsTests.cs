@@ -1,0 +1,138 @@
+using System.Linq;
+using EntityStates;
+using HelldiversMod.Survivors.Helldiver;
+using HelldiversMod.Survivors.Helldiver.Components;
+using HelldiversMod.Survivors.Helldiver.SkillStates;
+using Host;
+using RoR2;
+using RoR2.Projectile;
+using UnityEngine;
+using Xunit;
+
+namespace HelldiversMod.Tests
+{
+    /// <summary>The survivor's own skills, played through the started plug-in: J1.5, J1.9, J2.1-J2.9, J3.1-J3.3, J4.1-J4.3.</summary>
+    public class WeaponsTests
+    {
+        /// <summary>A new run with the named variants picked in the loadout for their slots; the loadout is put back to the defaults.</summary>
+        private static CharacterBody Spawn(params string[] skillNames)
+        {
+            Game.Start();
+            if (LocalUserManager.GetFirstLocalUser() == null) GameHost.SpawnSurvivor();
+            GameObject prefab = GameHost.Survivor.bodyPrefab;
+            BodyIndex bodyIndex = BodyCatalog.FindBodyIndex(prefab);
+            Loadout.BodyLoadoutManager loadout = LocalUserManager.GetFirstLocalUser().userProfile.loadout.bodyLoadoutManager;
+            GenericSkill[] slots = prefab.GetComponents<GenericSkill>();
+            foreach (string name in skillNames)
+            {
+                int slot = System.Array.FindIndex(slots, s => s.skillFamily && s.skillFamily.variants.Any(v => v.skillDef.skillName == name));
+                loadout.SetSkillVariant(bodyIndex, slot, (uint)System.Array.FindIndex(slots[slot].skillFamily.variants, v => v.skillDef.skillName == name));
+            }
+            CharacterBody body = GameHost.SpawnSurvivor();
+            for (int i = 0; i < slots.Length; i++) loadout.SetSkillVariant(bodyIndex, i, 0);
+            return body;
+        }
+
+        /// <summary>Holds the button for that many frames, then lets go and steps on.</summary>
+        private static void Press(ref InputBankTest.ButtonState button, int held = 1)
+        {
+            button.down = true;
+            GameHost.Step(held);
+            button.down = false;
+        }
+
+        private static float Damage(CharacterBody enemy) => enemy.healthComponent.fullHealth - enemy.healthComponent.health;
+
+        private static EntityState State(CharacterBody body, string machine) => EntityStateMachine.FindByCustomName(body.gameObject, machine).state;
+
+        [Fact]
+        public void LiberatorShotHitsForItsCoefficientCountsAndKicks()
+        {
+            CharacterBody body = Spawn();
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f));
+            Press(ref body.inputBank.skill1);
+            Assert.IsType<Shoot>(State(body, "Weapon"));
+            GameHost.Step(2);
+
+            Assert.Equal(body.damage * 1.2f, Damage(enemy), 3);
+            Assert.Equal(44, body.skillLocator.primary.stock);
+            Assert.Equal(1, body.GetComponent<HelldiversWeaponComponent>().ConsecutiveShots);
+            Assert.True(body.GetComponent<HelldiverRecoil>().Kick.sqrMagnitude > 0f);
+            Object.Destroy(enemy.gameObject);
+        }
+
+        [Fact]
+        public void CoyoteShotsHitAndSomeIgnite()
+        {
+            CharacterBody body = Spawn("HelldiversCoyote");
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f), 100000f);
+            body.inputBank.skill1.down = true;
+            GameHost.Step(60);
+            body.inputBank.skill1.down = false;
+            int shots = 45 - body.skillLocator.primary.stock;
+
+            Assert.True(shots > 5);
+            Assert.Equal(shots * body.damage * 1.1f, Damage(enemy), 1);
+            Assert.True(enemy.HasBuff(RoR2Content.Buffs.OnFire));
+            Object.Destroy(enemy.gameObject);
+        }
+
+        [Fact]
+        public void PunisherFiresNinePelletsOnAPress()
+        {
+            CharacterBody body = Spawn("HelldiversPunisher");
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 10f));
+            Press(ref body.inputBank.skill1, 40);
+
+            Assert.Equal(15, body.skillLocator.primary.stock);
+            Assert.Equal(9 * body.damage * 0.8f, Damage(enemy), 2);
+            Object.Destroy(enemy.gameObject);
+        }
+
+        [Fact]
+        public void BreakerFiresElevenPellets()
+        {
+            CharacterBody body = Spawn("HelldiversBreaker");
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 5f));
+            Press(ref body.inputBank.skill1);
+            GameHost.Step(2);
+
+            Assert.Equal(15, body.skillLocator.primary.stock);
+            Assert.Equal(11 * body.damage * 0.55f, Damage(enemy), 2);
+            Object.Destroy(enemy.gameObject);
+        }
+
+        [Fact]
+        public void DominatorBoltFliesAndBurstsOnTheEnemy()
+        {
+            CharacterBody body = Spawn("HelldiversDominator");
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 30f), 100000f);
+            Collider hull = enemy.gameObject.AddComponent<CapsuleCollider>();
+            Press(ref body.inputBank.skill1);
+            ProjectileController bolt = Object.FindObjectOfType<ProjectileController>();
+            Assert.Equal("HelldiversDominatorBolt(Clone)", bolt.name);
+            GameHost.Step(5);
+            Assert.True(bolt.transform.position.z > 10f);
+
+            GameHost.ReportImpact(bolt.gameObject, enemy.corePosition, hull);
+            GameHost.Step(1);
+            Assert.False(bolt);
+            // The 3x blast, then the 8 shrapnel pellets at 15% of the bolt's damage.
+            Assert.Equal(3f * body.damage * (1f + 8 * 0.15f), Damage(enemy), 2);
+            Object.Destroy(enemy.gameObject);
+        }
+
+        [Fact]
+        public void DiligenceReachesPastTheLiberatorsRange()
+        {
+            CharacterBody body = Spawn("HelldiversDiligenceCS");
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 500f));
+            Press(ref body.inputBank.skill1);
+            GameHost.Step(2);
+
+            Assert.Equal(body.damage * 4f, Damage(enemy), 3);
+            Assert.Equal(1, body.GetComponent<HelldiversWeaponComponent>().ConsecutiveShots);
+            Object.Destroy(enemy.gameObject);
+        }
+    }
+}
