@@ -847,9 +847,16 @@ namespace RoR2
             return global::On.RoR2.GenericSkill.Run_CanExecute(s => s.skillDef && s.skillDef.CanExecute(s), this);
         }
 
+        // An ammo pack gives one restock (rechargeStock) to a slot below its max.
         public void ApplyAmmoPack()
         {
-            global::On.RoR2.GenericSkill.Run_ApplyAmmoPack(s => s.stock = Mathf.Max(s.stock, s.maxStock), this);
+            global::On.RoR2.GenericSkill.Run_ApplyAmmoPack(s =>
+            {
+                if (s.stock < s.maxStock)
+                {
+                    s.stock = Mathf.Min(s.maxStock, s.stock + (s.skillDef ? s.skillDef.rechargeStock : 1));
+                }
+            }, this);
         }
     }
 

@@ -134,5 +134,100 @@ namespace HelldiversMod.Tests
             Assert.Equal(1, body.GetComponent<HelldiversWeaponComponent>().ConsecutiveShots);
             Object.Destroy(enemy.gameObject);
         }
+            [Fact]
+        public void AnEmptiedGunReloadsItsWholeMagazine()
+        {
+            CharacterBody body = Spawn();
+            GenericSkill gun = body.skillLocator.primary;
+            gun.stock = 0;
+            GameHost.Step(110);
+            Assert.IsType<Reload>(State(body, "Weapon"));
+            GameHost.Step(110);
+
+            Assert.Equal(45, gun.stock);
+            Assert.IsType<Idle>(State(body, "Weapon"));
+        }
+
+        [Fact]
+        public void ReloadWaitsForTheGraceAfterTheLastShotAndAShotCutsIt()
+        {
+            CharacterBody body = Spawn();
+            GenericSkill gun = body.skillLocator.primary;
+            body.inputBank.skill1.down = true;
+            GameHost.Step(10);
+            body.inputBank.skill1.down = false;
+            int left = gun.stock;
+            Assert.True(left < 45);
+
+            // 2 s of grace from the last shot: not yet at 1.9 s, then the reload.
+            GameHost.Step(95);
+            Assert.IsType<Idle>(State(body, "Weapon"));
+            GameHost.Step(10);
+            Assert.IsType<Reload>(State(body, "Weapon"));
+
+            // A shot cuts the reload; the magazine was not refilled.
+            Press(ref body.inputBank.skill1);
+            Assert.IsType<Shoot>(State(body, "Weapon"));
+            Assert.True(gun.stock < 45);
+        }
+
+        [Fact]
+        public void ShellsGoInOneAtATimeUntilTheTubeIsFull()
+        {
+            CharacterBody body = Spawn("HelldiversPunisher");
+            GenericSkill gun = body.skillLocator.primary;
+            gun.stock = 12;
+            GameHost.Step(2);
+            Assert.IsType<ReloadShells>(State(body, "Weapon"));
+
+            // The first shell after 1.5 s, each later one at four times the pace.
+            GameHost.Step(77);
+            Assert.Equal(13, gun.stock);
+            Assert.Equal(1, ((ReloadShells)State(body, "Weapon")).loaded);
+            GameHost.Step(21);
+            Assert.Equal(14, gun.stock);
+            GameHost.Step(60);
+            Assert.Equal(16, gun.stock);
+            Assert.IsType<Idle>(State(body, "Weapon"));
+        }
+
+        [Fact]
+        public void BackupMagazinesAddAThirdOfTheMagazineEach()
+        {
+            CharacterBody body = Spawn();
+            GenericSkill gun = body.skillLocator.primary;
+            body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, 2);
+            GameHost.Step(1);
+            // A full magazine grows with its size.
+            Assert.Equal(75, gun.maxStock);
+            Assert.Equal(75, gun.stock);
+
+            // Taking them away cuts a fuller magazine down.
+            body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, -2);
+            GameHost.Step(1);
+            Assert.Equal(45, gun.maxStock);
+            Assert.Equal(45, gun.stock);
+
+            // The Punisher's 16 shells gain RoundToInt(16 / 3) = 5 per magazine.
+            body = Spawn("HelldiversPunisher");
+            body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, 1);
+            GameHost.Step(1);
+            Assert.Equal(21, body.skillLocator.primary.maxStock);
+            body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, -1);
+        }
+
+        [Fact]
+        public void AnAmmoPackFillsAMagazineGunButNotTheShellTube()
+        {
+            CharacterBody body = Spawn();
+            body.skillLocator.primary.stock = 3;
+            body.skillLocator.primary.ApplyAmmoPack();
+            Assert.Equal(45, body.skillLocator.primary.stock);
+
+            body = Spawn("HelldiversPunisher");
+            body.skillLocator.primary.stock = 3;
+            body.skillLocator.primary.ApplyAmmoPack();
+            Assert.Equal(4, body.skillLocator.primary.stock);
+        }
     }
 }
