@@ -7,6 +7,7 @@ using BepInEx;
 using HelldiversMod;
 using RoR2;
 using RoR2.ContentManagement;
+using RoR2.Projectile;
 using UnityEngine;
 
 namespace Host
@@ -45,6 +46,13 @@ namespace Host
         public static void Step(int frames, float deltaTime = 0.02f)
         {
             for (int i = 0; i < frames; i++) StandInLoop.Step(deltaTime);
+        }
+
+        /// <summary>The engine's collision: the projectile reached the point and hit the world there (or the collider given).</summary>
+        public static void ReportImpact(GameObject projectile, Vector3 point, Collider hit = null)
+        {
+            projectile.transform.position = point;
+            projectile.GetComponent<ProjectileController>().ReportImpact(new ProjectileImpactInfo { collider = hit, estimatedPointOfImpact = point });
         }
 
         /// <summary>A monster body with that much health at the point, in the scene from the next frame.</summary>

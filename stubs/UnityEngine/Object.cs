@@ -168,6 +168,20 @@ namespace UnityEngine
             }
             return null;
         }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            var found = new System.Collections.Generic.List<T>();
+            foreach (GameObject go in StandInLoop.AllGameObjects())
+            {
+                if (!go.activeInHierarchy) continue;
+                foreach (Component c in go.components)
+                {
+                    if (c is T t && !(c is Behaviour b && !b.enabled)) found.Add(t);
+                }
+            }
+            return found.ToArray();
+        }
     }
 
     public partial class ScriptableObject : Object

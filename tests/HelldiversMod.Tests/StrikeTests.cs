@@ -1,0 +1,95 @@
+using System.Linq;
+using HelldiversMod.Survivors.Helldiver;
+using HelldiversMod.Survivors.Helldiver.Components;
+using HelldiversMod.Survivors.Helldiver.SkillStates;
+using Host;
+using RoR2;
+using RoR2.Projectile;
+using UnityEngine;
+using Xunit;
+
+namespace HelldiversMod.Tests
+{
+    /// <summary>
+    /// The strikes that deliver sentries, support weapons, supplies, the shield relay and the SEAF
+    /// squad, from the stratagem's beacon thrown by the player's body to what lands.
+    /// </summary>
+    public class StrikeTests
+    {
+        /// <summary>The stratagem's beacon, fired by the player's body as ThrowBeacon fires it, lands at the point.</summary>
+        private static void CallIn(CharacterBody body, StratagemType type, Vector3 at)
+        {
+            ProjectileManager.instance.FireProjectile(new FireProjectileInfo
+            {
+                projectilePrefab = StratagemCatalog.Get(type).Beacon(),
+                position = body.aimOrigin,
+                rotation = Quaternion.identity,
+                owner = body.gameObject,
+                damage = body.damage,
+                speedOverride = ThrowBeacon.throwForce
+            });
+            StratagemOnImpact beacon = Object.FindObjectsOfType<StratagemOnImpact>()
+                .Single(b => b.GetComponent<ProjectileController>().owner == body.gameObject && b.LandPosition == Vector3.zero);
+            GameHost.ReportImpact(beacon.gameObject, at);
+        }
+
+        /// <summary>Every projectile in flight that the body fired hits the ground at the target's feet.</summary>
+        private static void LandShots(CharacterBody shooter, CharacterBody target)
+        {
+            foreach (ProjectileController shot in Object.FindObjectsOfType<ProjectileController>().Where(p => p.owner == shooter.gameObject))
+                GameHost.ReportImpact(shot.gameObject, target.corePosition);
+        }
+
+        /// <summary>Lets game time pass in coarse steps.</summary>
+        private static void Wait(float seconds)
+        {
+            float fixedStep = Time.fixedDeltaTime;
+            Time.fixedDeltaTime = 0.5f;
+            GameHost.Step((int)(seconds / 0.5f), 0.5f);
+            Time.fixedDeltaTime = fixedStep;
+        }
+
+        private static void Kill(params CharacterBody[] bodies)
+        {
+            foreach (CharacterBody b in bodies) b.healthComponent.health = 0f;
+        }
+
+        [Fact]
+        public void SentriesLandShootTheirTargetAndEndAfterTheirLifetime()
+        {
+            Game.Start();
+            CharacterBody player = GameHost.SpawnSurvivor();
+            var types = new[] { StratagemType.MGTurret, StratagemType.ACTurret, StratagemType.MortarTurret, StratagemType.FlameTurret };
+            var masters = new[] { HelldiversAssets.mgTurretMasterPrefab, HelldiversAssets.acTurretMasterPrefab, HelldiversAssets.mortarTurretMasterPrefab, HelldiversAssets.flameTurretMasterPrefab };
+            var enemies = new CharacterBody[4];
+            for (int i = 0; i < 4; i++)
+            {
+                enemies[i] = GameHost.PlaceEnemy(new Vector3(200f * (i + 1) + 15f, 0f, 0f), 1e6f);
+                CallIn(player, types[i], new Vector3(200f * (i + 1), 0f, 0f));
+            }
+            GameHost.Step(200);
+
+            var sentries = new CharacterBody[4];
+            for (int i = 0; i < 4; i++)
+            {
+                CharacterMaster master = CharacterMaster.readOnlyInstancesList.Single(m => m.name.StartsWith(masters[i].name));
+                Assert.Same(player.master, master.minionOwnership.ownerMaster);
+                sentries[i] = master.GetBody();
+                Assert.Equal(masters[i].GetComponent<CharacterMaster>().bodyPrefab.name + "(Clone)", sentries[i].name);
+            }
+            for (int s = 0; s < 30; s++)
+            {
+                GameHost.Step(5);
+                for (int i = 0; i < 4; i++) LandShots(sentries[i], enemies[i]);
+            }
+            for (int i = 0; i < 4; i++)
+                Assert.True(enemies[i].healthComponent.health < 1e6f, types[i] + " did no damage");
+
+            Kill(enemies);
+            Wait(110f);
+            Assert.All(sentries, s => Assert.True(s.healthComponent.alive));
+            Wait(10f);
+            Assert.All(sentries, s => Assert.False(s.healthComponent.alive));
+        }
+    }
+}
