@@ -55,6 +55,13 @@ namespace Host
             projectile.GetComponent<ProjectileController>().ReportImpact(new ProjectileImpactInfo { collider = hit, estimatedPointOfImpact = point });
         }
 
+        /// <summary>The engine's trigger: the body stands inside the trigger (moved to it) for this frame.</summary>
+        public static void ReportTriggerStay(Collider trigger, CharacterBody body)
+        {
+            body.transform.position = trigger.transform.position;
+            Physics.ReportTriggerStay(trigger, body.GetComponent<Collider>());
+        }
+
         /// <summary>A monster body with that much health at the point, in the scene from the next frame.</summary>
         public static CharacterBody PlaceEnemy(Vector3 position, float health = 1000f)
         {

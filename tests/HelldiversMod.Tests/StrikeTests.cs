@@ -91,5 +91,70 @@ namespace HelldiversMod.Tests
             Wait(10f);
             Assert.All(sentries, s => Assert.False(s.healthComponent.alive));
         }
+
+        /// <summary>The weapon crate the stratagem dropped: called in next to the player, landed, and lying there.</summary>
+        private static PowerWeaponPickup DropWeapon(CharacterBody player, StratagemType type)
+        {
+            CallIn(player, type, player.transform.position + new Vector3(5f, 0f, 0f));
+            GameHost.Step(250);
+            return Object.FindObjectsOfType<PowerWeaponPickup>().Single();
+        }
+
+        private static EntityStateMachine Weapon(CharacterBody body) => EntityStateMachine.FindByCustomName(body.gameObject, "Weapon");
+
+        [Fact]
+        public void SupportWeaponsDropAsPickupsThatSwapThePrimaryForTheirShootState()
+        {
+            Game.Start();
+            var cases = new (StratagemType type, RoR2.Skills.SkillDef def, System.Type state)[]
+            {
+                (StratagemType.RecoillessRifle, HelldiversAssets.recoillessSkillDef, typeof(ShootRecoilless)),
+                (StratagemType.AutocannonWeapon, HelldiversAssets.autocannonSkillDef, typeof(ShootAutocannon)),
+                (StratagemType.LexingtonWeapon, HelldiversAssets.lexingtonSkillDef, typeof(ShootLexington)),
+            };
+            foreach (var c in cases)
+            {
+                CharacterBody player = GameHost.SpawnSurvivor();
+                PowerWeaponPickup pickup = DropWeapon(player, c.type);
+                GameHost.ReportTriggerStay(pickup.GetComponent<Collider>(), player);
+                GameHost.Step(1);
+                Assert.False(pickup);
+                Assert.Same(c.def, player.skillLocator.primary.skillDef);
+
+                player.inputBank.skill1.down = true;
+                GameHost.Step(2);
+                player.inputBank.skill1.down = false;
+                Assert.IsType(c.state, Weapon(player).state);
+                GameHost.Step(100);
+            }
+        }
+
+        [Fact]
+        public void SupportWeaponRevertsToThePrimaryWhenDryAndAFullCarrierLeavesTheCrate()
+        {
+            Game.Start();
+            CharacterBody player = GameHost.SpawnSurvivor();
+            RoR2.Skills.SkillDef primary = player.skillLocator.primary.skillDef;
+            GameHost.ReportTriggerStay(DropWeapon(player, StratagemType.RecoillessRifle).GetComponent<Collider>(), player);
+            GameHost.Step(1);
+
+            // A second crate of the same weapon stays for someone else while the carrier is full.
+            PowerWeaponPickup second = DropWeapon(player, StratagemType.RecoillessRifle);
+            GameHost.ReportTriggerStay(second.GetComponent<Collider>(), player);
+            GameHost.Step(1);
+            Assert.True(second);
+
+            for (int shot = 0; shot < 4; shot++)
+            {
+                Assert.Same(HelldiversAssets.recoillessSkillDef, player.skillLocator.primary.skillDef);
+                player.inputBank.skill1.down = true;
+                GameHost.Step(2);
+                player.inputBank.skill1.down = false;
+                GameHost.Step(150);
+            }
+            Assert.Same(primary, player.skillLocator.primary.skillDef);
+            Assert.False(player.GetComponent<HelldiversPowerWeaponSync>().IsPowerWeaponActive);
+            Object.Destroy(second.gameObject);
+        }
     }
 }
