@@ -7,6 +7,7 @@ using BepInEx;
 using HelldiversMod;
 using RoR2;
 using RoR2.ContentManagement;
+using RoR2.UI;
 using UnityEngine;
 
 namespace Host
@@ -58,6 +59,72 @@ namespace Host
             body.baseMaxHealth = health;
             Step(1);
             return body;
+        }
+
+        /// <summary>
+        /// The game's camera rig for the first local user, following its body, and the HUD the rig
+        /// builds from the game's HUD prefab, targeting the user's master (the HUD then shows the
+        /// body's crosshair). The HUD's first frame runs before this returns.
+        /// </summary>
+        public static HUD ShowHud()
+        {
+            LocalUser user = LocalUserManager.GetFirstLocalUser();
+            CharacterBody body = user.cachedMaster.GetBody();
+            var rig = new GameObject("CameraRig").AddComponent<CameraRigController>();
+            rig.sceneCam = rig.gameObject.AddComponent<Camera>();
+            rig.target = body.gameObject;
+
+            HUD hud = Object.Instantiate(LegacyResourcesAPI.Load<GameObject>("Prefabs/HUDSimple")).GetComponent<HUD>();
+            hud.cameraRigController = rig;
+            hud.localUserViewer = user;
+            hud.targetMaster = user.cachedMaster;
+            if (body.defaultCrosshairPrefab)
+            {
+                GameObject crosshair = Object.Instantiate(body.defaultCrosshairPrefab, hud.mainContainer.transform, false);
+                HudElement element = crosshair.GetComponent<HudElement>();
+                element.hud = hud;
+                element.targetCharacterBody = body;
+            }
+            Step(2);
+            return hud;
+        }
+
+        /// <summary>The character select screen's loadout panel for the first local user, built as the game opens it.</summary>
+        public static LoadoutPanelController OpenLoadoutPanel()
+        {
+            LocalUser user = LocalUserManager.GetFirstLocalUser();
+            var eventSystem = new GameObject("MPEventSystem").AddComponent<MPEventSystem>();
+            eventSystem.localUser = user;
+            eventSystem.player = user.inputPlayer;
+            var canvas = new GameObject("CharacterSelectUI", typeof(RectTransform)).AddComponent<Canvas>();
+            canvas.gameObject.AddComponent<MPEventSystemProvider>().eventSystem = eventSystem;
+            var panelObject = new GameObject("LoadoutPanel", typeof(RectTransform));
+            panelObject.transform.SetParent(canvas.transform, false);
+            panelObject.AddComponent<MPEventSystemLocator>();
+            var panel = panelObject.AddComponent<LoadoutPanelController>();
+            panel.Rebuild();
+            return panel;
+        }
+
+        /// <summary>Loads the scene of that name as the run's next stage: its Stage starts on the next frame.</summary>
+        public static Stage LoadStage(string sceneName)
+        {
+            if (Stage.instance) Object.Destroy(Stage.instance.gameObject);
+            SceneDef scene = ScriptableObject.CreateInstance<SceneDef>();
+            scene.cachedName = sceneName;
+            SceneCatalog.currentSceneDef = scene;
+            Stage stage = new GameObject("Stage").AddComponent<Stage>();
+            Step(1);
+            return stage;
+        }
+
+        /// <summary>The character select's preview of the survivor, wearing the skin of that index.</summary>
+        public static GameObject ShowLobbyDisplay(int skinIndex)
+        {
+            GameObject display = Object.Instantiate(Survivor.displayPrefab);
+            display.GetComponent<ModelSkinController>().ApplySkin(skinIndex);
+            Step(1);
+            return display;
         }
     }
 }

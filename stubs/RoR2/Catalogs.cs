@@ -37,8 +37,10 @@ namespace RoR2
             buffs.AddRange(Gather(packs, p => p.buffDefs));
             BuffCatalog.SetBuffDefs(buffs.ToArray());
             ItemCatalog.SetItemDefs(StaticFieldsOf<ItemDef>(typeof(RoR2Content.Items), typeof(DLC1Content.Items)));
+            PickupCatalog.SetItemPickups(ItemCatalog.itemDefs);
 
             AchievementManager.CollectAchievementDefs();
+            AchievementManager.LinkUnlockables();
             catalogsInitialized = true;
         }
 

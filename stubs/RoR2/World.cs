@@ -327,10 +327,10 @@ namespace RoR2
 
             public uint GetSkillVariant(BodyIndex bodyIndex, int skillSlot)
             {
-                return variants.TryGetValue(new KeyValuePair<BodyIndex, int>(bodyIndex, skillSlot), out uint v) ? v : 0u;
+                return variants.TryGetValue(new KeyValuePair<BodyIndex, int>(bodyIndex, skillSlot), out uint v) ? v : DefaultSkillVariant(bodyIndex, skillSlot);
             }
 
-            // Whether the loadout names a variant for the slot (GetSkillVariant gives 0 when not).
+            // Whether the loadout names a variant for the slot (GetSkillVariant gives the default when not).
             internal bool TryGetSkillVariant(BodyIndex bodyIndex, int skillSlot, out uint skillVariant)
             {
                 return variants.TryGetValue(new KeyValuePair<BodyIndex, int>(bodyIndex, skillSlot), out skillVariant);

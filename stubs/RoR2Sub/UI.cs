@@ -173,7 +173,22 @@ namespace RoR2.UI
 
     public partial class MPEventSystemLocator : MonoBehaviour
     {
-        public MPEventSystem eventSystem;
+        private MPEventSystem assignedEventSystem;
+
+        // The event system set on it, else the one its screen's MPEventSystemProvider hands out.
+        public MPEventSystem eventSystem
+        {
+            get
+            {
+                if (assignedEventSystem)
+                {
+                    return assignedEventSystem;
+                }
+                MPEventSystemProvider provider = GetComponentInParent<MPEventSystemProvider>();
+                return provider ? provider.eventSystem : null;
+            }
+            set { assignedEventSystem = value; }
+        }
     }
 
     public partial class LoadoutPanelController : MonoBehaviour

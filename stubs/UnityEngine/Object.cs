@@ -321,8 +321,9 @@ namespace UnityEngine
             }
         }
 
-        // Arrays, lists, structs and [Serializable] classes are copied (not shared with the source);
-        // references to objects of the cloned tree point to their clones; delegates are dropped.
+        // Arrays, lists, structs and [Serializable] classes are copied (not shared with the source;
+        // their [NonSerialized] fields start new); references to objects of the cloned tree point to
+        // their clones; delegates are dropped.
         private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
         {
             if (value == null) return null;
@@ -349,6 +350,12 @@ namespace UnityEngine
                 object copy = type.IsValueType ? value : memberwiseClone.Invoke(value, null);
                 foreach (FieldInfo f in FieldsOf(type))
                 {
+                    // A field left out of serialization is not carried over: the copy gets a new one.
+                    if (f.IsNotSerialized)
+                    {
+                        f.SetValue(copy, f.FieldType.IsValueType || f.FieldType.GetConstructor(Type.EmptyTypes) == null ? null : Activator.CreateInstance(f.FieldType));
+                        continue;
+                    }
                     if (!NeedsCopy(f.FieldType)) continue;
                     object fieldValue = f.GetValue(copy);
                     if (fieldValue != null) f.SetValue(copy, CopyValue(fieldValue, map, depth + 1));

@@ -5,8 +5,12 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    // Serialized with the object that holds it; the listeners added at run time are not, so a copy
+    // made by Instantiate starts with none.
+    [System.Serializable]
     public partial class UnityEvent
     {
+        [System.NonSerialized]
         private readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call)

@@ -118,6 +118,7 @@ namespace UnityEngine.UI
     {
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
+        [System.Serializable]
         public partial class ButtonClickedEvent : UnityEvent
         {
         }
