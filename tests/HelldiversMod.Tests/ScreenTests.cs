@@ -124,5 +124,136 @@ namespace HelldiversMod.Tests
             Assert.False(picker);
             profile.SetLoadout(new Loadout());
         }
+
+        [Fact]
+        public void LockedStratagemsShowHowToUnlockAndPickNothingUntilUnlocked()
+        {
+            Game.Start();
+            GameHost.SpawnSurvivor();
+            GameObject picker = OpenPicker(out _);
+            GenericSkill[] slots = GameHost.Survivor.bodyPrefab.GetComponent<StratagemSlots>().slots;
+            SkillFamily.Variant gatling = slots[0].skillFamily.variants.Single(v => v.skillDef.skillName == "HelldiversOrbitalGatling");
+            AchievementDef achievement = AchievementManager.achievementDefs.Single(a => a.unlockableRewardIdentifier == gatling.unlockableDef.cachedName);
+
+            // Locked: the unlock icon, no name, the achievement that unlocks it, and no click.
+            HGButton locked = FamilyRow(picker, "ORBITAL").GetComponentsInChildren<HGButton>()
+                .Single(b => b.GetComponent<TooltipProvider>().overrideBodyText.Contains(Language.GetString(achievement.descriptionToken)));
+            Assert.NotEqual(gatling.skillDef.icon, ((Image)locked.targetGraphic).sprite);
+            Assert.DoesNotContain("CALDAREX", locked.GetComponent<TooltipProvider>().overrideBodyText);
+            Assert.True(locked.disablePointerClick && locked.disableGamepadClick);
+            Assert.Equal(1, FamilyRow(picker, "ORBITAL").GetComponentsInChildren<HGButton>().Count(b => !b.disablePointerClick));
+            picker.GetComponent<Button>().onClick.Invoke();
+            GameHost.Step(1);
+
+            // Unlocked on the profile, the next picker offers it.
+            UserProfile profile = LocalUserManager.GetFirstLocalUser().userProfile;
+            profile.unlockables.Add(gatling.unlockableDef);
+            picker = OpenPicker(out _);
+            HGButton entry = FamilyRow(picker, "ORBITAL").GetComponentsInChildren<HGButton>().Single(b => Title(b) == Language.GetString(gatling.skillDef.skillNameToken));
+            Assert.False(entry.disablePointerClick);
+            Assert.Same(gatling.skillDef.icon, ((Image)entry.targetGraphic).sprite);
+            picker.GetComponent<Button>().onClick.Invoke();
+            GameHost.Step(1);
+            profile.unlockables.Remove(gatling.unlockableDef);
+        }
+
+        private static Image[] CodeRow(HUD hud, int slot)
+        {
+            Transform row = hud.GetComponentsInChildren<Transform>(true).Single(t => t.name == "Row" + slot && t.parent.name == "Drawer");
+            return Enumerable.Range(0, 6).Select(j => row.Find("Code" + j).GetComponent<Image>()).ToArray();
+        }
+
+        private static void Tap(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            GameHost.Step(1);
+            Input.SetKey(key, false);
+            GameHost.Step(4);
+        }
+
+        [Fact]
+        public void DialHudOnTheHudShowsTheSlotsAndLightsTheTypedArrowsThenFlashesOnError()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            HUD hud = GameHost.ShowHud();
+            Assert.NotNull(hud.GetComponent<StratagemDialHud>());
+            SkillIcon[] icons = hud.GetComponentsInChildren<SkillIcon>(true).Where(i => i.name.StartsWith("StratagemIcon")).ToArray();
+            Assert.Equal(body.GetComponent<StratagemSlots>().slots, icons.Select(i => i.targetSkill));
+
+            // The uplink opens the dial: slot 1 (Orbital Precision, right right up) lights as it is typed.
+            body.inputBank.skill4.down = true;
+            GameHost.Step(3);
+            body.inputBank.skill4.down = false;
+            Assert.True(body.GetComponent<StratagemDialer>().IsOpen);
+            GameHost.Step(10);
+            Image[] precision = CodeRow(hud, 1);
+            Assert.Equal(new[] { true, true, true, false, false, false }, precision.Select(a => a.gameObject.activeSelf));
+            Tap(KeyCode.RightArrow);
+            Assert.Equal(new[] { CodeLit, CodeDim, CodeDim }, precision.Take(3).Select(a => a.color));
+            Assert.Equal(CodeDim, CodeRow(hud, 2)[0].color);
+            Assert.Equal(0.3f, CodeRow(hud, 2)[0].transform.parent.GetComponent<CanvasGroup>().alpha, 3);
+
+            // A wrong arrow flashes the code red, then shows it unlit.
+            Tap(KeyCode.LeftArrow);
+            Assert.Equal(CodeErr, precision[0].color);
+            GameHost.Step(20);
+            Assert.Equal(CodeDim, precision[0].color);
+            CloseHud(hud);
+        }
+
+        private static void CloseHud(HUD hud)
+        {
+            Object.Destroy(hud.cameraRigController.gameObject);
+            Object.Destroy(hud.gameObject);
+            GameHost.Step(1);
+        }
+
+        [Fact]
+        public void CrosshairBarsWidenWithTheRecoilOfFiring()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            HUD hud = GameHost.ShowHud();
+            HelldiverReticle reticle = hud.GetComponentInChildren<HelldiverReticle>();
+            RectTransform left = (RectTransform)reticle.transform.Find("BarLeft");
+            Assert.Equal(-HelldiverReticle.barRest, left.anchoredPosition.x, 3);
+
+            body.inputBank.skill1.down = true;
+            GameHost.Step(15);
+            body.inputBank.skill1.down = false;
+            float spread = body.GetComponent<HelldiverRecoil>().BarSpread;
+            Assert.True(spread > 0f);
+            Assert.Equal(-Mathf.Lerp(HelldiverReticle.barRest, HelldiverReticle.barWide, spread), left.anchoredPosition.x, 3);
+            Assert.Equal(-left.anchoredPosition.x, ((RectTransform)reticle.transform.Find("BarRight")).anchoredPosition.x, 3);
+            CloseHud(hud);
+        }
+
+        [Fact]
+        public void ShoulderCameraFollowsItsSetting()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            HUD hud = GameHost.ShowHud();
+            CameraRigController rig = hud.cameraRigController;
+            var camera = body.GetComponent<CameraTargetParams>();
+            camera.CalcParams(out CharacterCameraParamsData before);
+
+            HelldiversConfig.shoulderCamera.Value = true;
+            camera.CalcParams(out CharacterCameraParamsData over);
+            Assert.Equal(ShoulderCamera.offset, over.idealLocalCameraPos.value);
+            Assert.Equal((before.fov.value < 1f ? 60f : before.fov.value) + ShoulderCamera.fovAdd, over.fov.value, 3);
+            Assert.Equal(ShoulderCamera.fadeStart, rig.fadeStartDistance);
+
+            // A body spawned while it is on gets it too; turned off, the camera and the rig are as before.
+            body = GameHost.SpawnSurvivor();
+            body.GetComponent<CameraTargetParams>().CalcParams(out over);
+            Assert.Equal(ShoulderCamera.offset, over.idealLocalCameraPos.value);
+            HelldiversConfig.shoulderCamera.Value = false;
+            body.GetComponent<CameraTargetParams>().CalcParams(out CharacterCameraParamsData after);
+            Assert.Equal(before.idealLocalCameraPos.value, after.idealLocalCameraPos.value);
+            Assert.Equal(1f, rig.fadeStartDistance);
+            CloseHud(hud);
+        }
     }
 }
