@@ -1,0 +1,259 @@
+using System.Linq;
+using HelldiversMod.Survivors.Helldiver;
+using HelldiversMod.Survivors.Helldiver.Components;
+using Host;
+using RoR2;
+using RoR2.Skills;
+using RoR2.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Direction = HelldiversMod.Survivors.Helldiver.Components.StratagemHeroController.Direction;
+
+namespace HelldiversMod.Tests
+{
+    public class ScreenTests
+    {
+        private static readonly Color CodeDim = new Color(1f, 1f, 1f, 0.55f);
+        private static readonly Color CodeLit = new Color(1f, 0.85f, 0.2f, 1f);
+        private static readonly Color CodeErr = new Color(1f, 0.25f, 0.2f, 1f);
+
+        private static Transform StratagemRow(LoadoutPanelController panel)
+        {
+            return panel.transform.Cast<Transform>().SingleOrDefault(t => t.Find("SlotLabel")?.GetComponent<LanguageTextMeshController>().token == "CALDAREX_HELLDIVER_LOADOUT_STRATAGEMS");
+        }
+
+        private static HGButton[] SlotButtons(Transform row)
+        {
+            return row.Find("ButtonContainer").GetComponentsInChildren<HGButton>(true).Where(b => b.name != "Edit").ToArray();
+        }
+
+        private static SkillDef Variant(GenericSkill slot, uint variant) => slot.skillFamily.variants[variant].skillDef;
+
+        private static string Title(Component button) => button.GetComponent<TooltipProvider>().overrideTitleText;
+
+        // The picker's entry row under the family's header label.
+        private static Transform FamilyRow(GameObject picker, string family)
+        {
+            Transform column = picker.transform.Find("Column");
+            for (int i = 0; i < column.childCount - 1; i++)
+            {
+                var label = column.GetChild(i).GetComponent<LanguageTextMeshController>();
+                if (label != null && label.token == "CALDAREX_HELLDIVER_LOADOUT_FAMILY_" + family) return column.GetChild(i + 1);
+            }
+            return null;
+        }
+
+        private static GameObject OpenPicker(out LoadoutPanelController panel)
+        {
+            panel = GameHost.OpenLoadoutPanel();
+            SlotButtons(StratagemRow(panel))[1].onClick.Invoke();
+            return panel.GetComponentInParent<Canvas>().transform.Find("StratagemPicker").gameObject;
+        }
+
+        [Fact]
+        public void RebuiltLoadoutPanelShowsTheStratagemsRowWithFourSlotButtonsAndRepaints()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            LoadoutPanelController panel = GameHost.OpenLoadoutPanel();
+            panel.Rebuild();
+            GameHost.Step(1);
+
+            Transform row = StratagemRow(panel);
+            Assert.NotNull(row);
+            Assert.Equal("Stratagems", Language.GetString(row.Find("SlotLabel").GetComponent<LanguageTextMeshController>().token));
+            Assert.NotNull(row.Find("ButtonContainer/Edit"));
+            GenericSkill[] slots = GameHost.Survivor.bodyPrefab.GetComponent<StratagemSlots>().slots;
+            HGButton[] buttons = SlotButtons(row);
+            Assert.Equal(4, buttons.Length);
+            for (int i = 0; i < 4; i++)
+            {
+                SkillDef shown = Variant(slots[i], slots[i].skillFamily.defaultVariantIndex);
+                Assert.Equal(Language.GetString(shown.skillNameToken), Title(buttons[i]));
+                Assert.Same(shown.icon, ((Image)buttons[i].targetGraphic).sprite);
+            }
+
+            // A change to the loadout repaints the row.
+            UserProfile profile = LocalUserManager.GetFirstLocalUser().userProfile;
+            var loadout = new Loadout();
+            profile.CopyLoadout(loadout);
+            int slot3 = System.Array.IndexOf(GameHost.Survivor.bodyPrefab.GetComponents<GenericSkill>(), slots[2]);
+            loadout.bodyLoadoutManager.SetSkillVariant(body.bodyIndex, slot3, 0);
+            profile.SetLoadout(loadout);
+            Assert.Equal(Language.GetString(Variant(slots[2], 0).skillNameToken), Title(buttons[2]));
+            profile.SetLoadout(new Loadout());
+        }
+
+        [Fact]
+        public void PickerPicksAStratagemIntoTheClickedSlotAndClosesOnCancelOrBackdrop()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            GameObject picker = OpenPicker(out LoadoutPanelController panel);
+            Assert.True(StratagemPicker.IsOpen);
+            foreach (string family in new[] { "ORBITAL", "EAGLE", "SENTRY", "SUPPORTWEAPON", "SUPPORT" })
+                Assert.True(FamilyRow(picker, family).childCount > 0, family);
+
+            // Slot 2 was clicked: picking Orbital Precision puts it in slot 2 of the loadout.
+            GenericSkill[] slots = GameHost.Survivor.bodyPrefab.GetComponent<StratagemSlots>().slots;
+            SkillDef precision = Variant(slots[0], slots[0].skillFamily.defaultVariantIndex);
+            HGButton entry = FamilyRow(picker, "ORBITAL").GetComponentsInChildren<HGButton>().Single(b => Title(b) == Language.GetString(precision.skillNameToken));
+            entry.onClick.Invoke();
+            UserProfile profile = LocalUserManager.GetFirstLocalUser().userProfile;
+            var loadout = new Loadout();
+            profile.CopyLoadout(loadout);
+            int slot2 = System.Array.IndexOf(GameHost.Survivor.bodyPrefab.GetComponents<GenericSkill>(), slots[1]);
+            Assert.Same(precision, Variant(slots[1], loadout.bodyLoadoutManager.GetSkillVariant(body.bodyIndex, slot2)));
+            Assert.Equal(Language.GetString(precision.skillNameToken), Title(SlotButtons(StratagemRow(panel))[1]));
+
+            // The next spawn carries it.
+            CharacterBody next = GameHost.SpawnSurvivor();
+            Assert.Same(precision, next.GetComponent<StratagemSlots>().slots[1].skillDef);
+
+            // Cancel closes it, and so does the backdrop.
+            LocalUserManager.GetFirstLocalUser().inputPlayer.SetButton("UICancel", true);
+            GameHost.Step(2);
+            LocalUserManager.GetFirstLocalUser().inputPlayer.SetButton("UICancel", false);
+            Assert.False(StratagemPicker.IsOpen);
+            Assert.False(picker);
+            picker = OpenPicker(out panel);
+            picker.GetComponent<Button>().onClick.Invoke();
+            GameHost.Step(1);
+            Assert.False(StratagemPicker.IsOpen);
+            Assert.False(picker);
+            profile.SetLoadout(new Loadout());
+        }
+
+        [Fact]
+        public void LockedStratagemsShowHowToUnlockAndPickNothingUntilUnlocked()
+        {
+            Game.Start();
+            GameHost.SpawnSurvivor();
+            GameObject picker = OpenPicker(out _);
+            GenericSkill[] slots = GameHost.Survivor.bodyPrefab.GetComponent<StratagemSlots>().slots;
+            SkillFamily.Variant gatling = slots[0].skillFamily.variants.Single(v => v.skillDef.skillName == "HelldiversOrbitalGatling");
+            AchievementDef achievement = AchievementManager.achievementDefs.Single(a => a.unlockableRewardIdentifier == gatling.unlockableDef.cachedName);
+
+            // Locked: the unlock icon, no name, the achievement that unlocks it, and no click.
+            HGButton locked = FamilyRow(picker, "ORBITAL").GetComponentsInChildren<HGButton>()
+                .Single(b => b.GetComponent<TooltipProvider>().overrideBodyText.Contains(Language.GetString(achievement.descriptionToken)));
+            Assert.NotEqual(gatling.skillDef.icon, ((Image)locked.targetGraphic).sprite);
+            Assert.DoesNotContain("CALDAREX", locked.GetComponent<TooltipProvider>().overrideBodyText);
+            Assert.True(locked.disablePointerClick && locked.disableGamepadClick);
+            Assert.Equal(1, FamilyRow(picker, "ORBITAL").GetComponentsInChildren<HGButton>().Count(b => !b.disablePointerClick));
+            picker.GetComponent<Button>().onClick.Invoke();
+            GameHost.Step(1);
+
+            // Unlocked on the profile, the next picker offers it.
+            UserProfile profile = LocalUserManager.GetFirstLocalUser().userProfile;
+            profile.unlockables.Add(gatling.unlockableDef);
+            picker = OpenPicker(out _);
+            HGButton entry = FamilyRow(picker, "ORBITAL").GetComponentsInChildren<HGButton>().Single(b => Title(b) == Language.GetString(gatling.skillDef.skillNameToken));
+            Assert.False(entry.disablePointerClick);
+            Assert.Same(gatling.skillDef.icon, ((Image)entry.targetGraphic).sprite);
+            picker.GetComponent<Button>().onClick.Invoke();
+            GameHost.Step(1);
+            profile.unlockables.Remove(gatling.unlockableDef);
+        }
+
+        private static Image[] CodeRow(HUD hud, int slot)
+        {
+            Transform row = hud.GetComponentsInChildren<Transform>(true).Single(t => t.name == "Row" + slot && t.parent.name == "Drawer");
+            return Enumerable.Range(0, 6).Select(j => row.Find("Code" + j).GetComponent<Image>()).ToArray();
+        }
+
+        private static void Tap(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            GameHost.Step(1);
+            Input.SetKey(key, false);
+            GameHost.Step(4);
+        }
+
+        [Fact]
+        public void DialHudOnTheHudShowsTheSlotsAndLightsTheTypedArrowsThenFlashesOnError()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            HUD hud = GameHost.ShowHud();
+            Assert.NotNull(hud.GetComponent<StratagemDialHud>());
+            SkillIcon[] icons = hud.GetComponentsInChildren<SkillIcon>(true).Where(i => i.name.StartsWith("StratagemIcon")).ToArray();
+            Assert.Equal(body.GetComponent<StratagemSlots>().slots, icons.Select(i => i.targetSkill));
+
+            // The uplink opens the dial: slot 1 (Orbital Precision, right right up) lights as it is typed.
+            body.inputBank.skill4.down = true;
+            GameHost.Step(3);
+            body.inputBank.skill4.down = false;
+            Assert.True(body.GetComponent<StratagemDialer>().IsOpen);
+            GameHost.Step(10);
+            Image[] precision = CodeRow(hud, 1);
+            Assert.Equal(new[] { true, true, true, false, false, false }, precision.Select(a => a.gameObject.activeSelf));
+            Tap(KeyCode.RightArrow);
+            Assert.Equal(new[] { CodeLit, CodeDim, CodeDim }, precision.Take(3).Select(a => a.color));
+            Assert.Equal(CodeDim, CodeRow(hud, 2)[0].color);
+            Assert.Equal(0.3f, CodeRow(hud, 2)[0].transform.parent.GetComponent<CanvasGroup>().alpha, 3);
+
+            // A wrong arrow flashes the code red, then shows it unlit.
+            Tap(KeyCode.LeftArrow);
+            Assert.Equal(CodeErr, precision[0].color);
+            GameHost.Step(20);
+            Assert.Equal(CodeDim, precision[0].color);
+            CloseHud(hud);
+        }
+
+        private static void CloseHud(HUD hud)
+        {
+            Object.Destroy(hud.cameraRigController.gameObject);
+            Object.Destroy(hud.gameObject);
+            GameHost.Step(1);
+        }
+
+        [Fact]
+        public void CrosshairBarsWidenWithTheRecoilOfFiring()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            HUD hud = GameHost.ShowHud();
+            HelldiverReticle reticle = hud.GetComponentInChildren<HelldiverReticle>();
+            RectTransform left = (RectTransform)reticle.transform.Find("BarLeft");
+            Assert.Equal(-HelldiverReticle.barRest, left.anchoredPosition.x, 3);
+
+            body.inputBank.skill1.down = true;
+            GameHost.Step(15);
+            body.inputBank.skill1.down = false;
+            float spread = body.GetComponent<HelldiverRecoil>().BarSpread;
+            Assert.True(spread > 0f);
+            Assert.Equal(-Mathf.Lerp(HelldiverReticle.barRest, HelldiverReticle.barWide, spread), left.anchoredPosition.x, 3);
+            Assert.Equal(-left.anchoredPosition.x, ((RectTransform)reticle.transform.Find("BarRight")).anchoredPosition.x, 3);
+            CloseHud(hud);
+        }
+
+        [Fact]
+        public void ShoulderCameraFollowsItsSetting()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            HUD hud = GameHost.ShowHud();
+            CameraRigController rig = hud.cameraRigController;
+            var camera = body.GetComponent<CameraTargetParams>();
+            camera.CalcParams(out CharacterCameraParamsData before);
+
+            HelldiversConfig.shoulderCamera.Value = true;
+            camera.CalcParams(out CharacterCameraParamsData over);
+            Assert.Equal(ShoulderCamera.offset, over.idealLocalCameraPos.value);
+            Assert.Equal((before.fov.value < 1f ? 60f : before.fov.value) + ShoulderCamera.fovAdd, over.fov.value, 3);
+            Assert.Equal(ShoulderCamera.fadeStart, rig.fadeStartDistance);
+
+            // A body spawned while it is on gets it too; turned off, the camera and the rig are as before.
+            body = GameHost.SpawnSurvivor();
+            body.GetComponent<CameraTargetParams>().CalcParams(out over);
+            Assert.Equal(ShoulderCamera.offset, over.idealLocalCameraPos.value);
+            HelldiversConfig.shoulderCamera.Value = false;
+            body.GetComponent<CameraTargetParams>().CalcParams(out CharacterCameraParamsData after);
+            Assert.Equal(before.idealLocalCameraPos.value, after.idealLocalCameraPos.value);
+            Assert.Equal(1f, rig.fadeStartDistance);
+            CloseHud(hud);
+        }
+    }
+}
