@@ -42,6 +42,20 @@ namespace Host
             return body;
         }
 
+        /// <summary>The player signs in with a new, empty profile (its achievements installed); the next run plays it.</summary>
+        public static UserProfile NewProfile(string name = "Player")
+        {
+            return LocalUserManager.SignIn(new UserProfile { name = name }).userProfile;
+        }
+
+        /// <summary>The run ends for the clients, won or lost.</summary>
+        public static void EndRun(bool won)
+        {
+            var ending = ScriptableObject.CreateInstance<GameEndingDef>();
+            ending.isWin = won;
+            Run.instance.BeginGameOver(ending);
+        }
+
         public static void Step(int frames, float deltaTime = 0.02f)
         {
             for (int i = 0; i < frames; i++) StandInLoop.Step(deltaTime);

@@ -434,6 +434,10 @@ namespace RoR2
                 defs[i].index = i;
             }
             achievementDefs = defs.ToArray();
+            foreach (LocalUser localUser in LocalUserManager.localUsersList)
+            {
+                InstallFor(localUser);
+            }
         }
 
         public static AchievementDef GetAchievementDef(string identifier)

@@ -63,8 +63,7 @@ namespace RoR2
             LocalUser localUser = LocalUserManager.GetFirstLocalUser();
             if (localUser == null)
             {
-                localUser = new LocalUser { inputPlayer = new Rewired.Player() };
-                LocalUserManager.localUsersList.Add(localUser);
+                localUser = LocalUserManager.SignIn(new UserProfile());
             }
             NetworkUser networkUser = localUser.currentNetworkUser;
             if (instance)
