@@ -46,7 +46,8 @@ namespace R2API.Networking.Interfaces
         /// <summary>
         /// Writes the type code and the message, reads them back into a new message of that type and
         /// runs its OnReceived. This machine is server and client at once, so either destination
-        /// delivers here once. Unregistered types are dropped with an error line.
+        /// delivers here once; a message to the Server is received as the server even when the
+        /// host plays a client (NetworkServer.active false) to send it. Unregistered types are dropped with an error line.
         /// </summary>
         public static void Send(this INetMessage message, NetworkDestination destination)
         {
@@ -64,7 +65,11 @@ namespace R2API.Networking.Interfaces
             Type type = NetworkingAPI.TypeOf(reader.ReadInt32());
             var received = (INetMessage)Activator.CreateInstance(type);
             received.Deserialize(reader);
-            received.OnReceived();
+            // A client's message to the server is received on the host's side.
+            bool wasServer = NetworkServer.active;
+            if (destination == NetworkDestination.Server) NetworkServer.active = true;
+            try { received.OnReceived(); }
+            finally { NetworkServer.active = wasServer; }
         }
     }
 }
