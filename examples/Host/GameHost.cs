@@ -15,12 +15,24 @@ namespace Host
     {
         public static HelldiversPlugin Plugin { get; private set; }
 
+        /// <summary>The optional plug-ins this install has (their stand-ins are in stubs/); the chainloader loads them first.</summary>
+        public static readonly string[] OptionalPlugins =
+        {
+            "com.rune580.riskofoptions",
+            "LordVGames.CleanestHud",
+        };
+
         /// <summary>Starts the plug-in and loads the game once per process; later calls return the same plug-in.</summary>
         public static HelldiversPlugin Start(string configFolder)
         {
             if (Plugin != null) return Plugin;
             Paths.ConfigPath = configFolder;
             Directory.CreateDirectory(configFolder);
+
+            foreach (string guid in OptionalPlugins)
+            {
+                if (!BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey(guid)) BepInEx.Bootstrap.Chainloader.PluginInfos[guid] = new PluginInfo();
+            }
 
             var loader = new GameObject("BepInEx_Manager");
             Object.DontDestroyOnLoad(loader);

@@ -6,5 +6,11 @@ namespace CleanestHud.HudChanges
     public static partial class HudStructure
     {
         public static event Action OnHudStructureEditsFinished;
+
+        /// <summary>Host: CleanestHud has finished rearranging the HUD.</summary>
+        public static void FinishHudStructureEdits()
+        {
+            OnHudStructureEditsFinished?.Invoke();
+        }
     }
 }
