@@ -17,12 +17,24 @@ namespace Host
     {
         public static HelldiversPlugin Plugin { get; private set; }
 
+        /// <summary>The optional plug-ins this install has (their stand-ins are in stubs/); the chainloader loads them first.</summary>
+        public static readonly string[] OptionalPlugins =
+        {
+            "com.rune580.riskofoptions",
+            "LordVGames.CleanestHud",
+        };
+
         /// <summary>Starts the plug-in and loads the game once per process; later calls return the same plug-in.</summary>
         public static HelldiversPlugin Start(string configFolder)
         {
             if (Plugin != null) return Plugin;
             Paths.ConfigPath = configFolder;
             Directory.CreateDirectory(configFolder);
+
+            foreach (string guid in OptionalPlugins)
+            {
+                if (!BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey(guid)) BepInEx.Bootstrap.Chainloader.PluginInfos[guid] = new PluginInfo();
+            }
 
             var loader = new GameObject("BepInEx_Manager");
             Object.DontDestroyOnLoad(loader);
@@ -42,6 +54,20 @@ namespace Host
             CharacterBody body = LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(Vector3.zero, Quaternion.identity);
             Step(5);
             return body;
+        }
+
+        /// <summary>The player signs in with a new, empty profile (its achievements installed); the next run plays it.</summary>
+        public static UserProfile NewProfile(string name = "Player")
+        {
+            return LocalUserManager.SignIn(new UserProfile { name = name }).userProfile;
+        }
+
+        /// <summary>The run ends for the clients, won or lost.</summary>
+        public static void EndRun(bool won)
+        {
+            var ending = ScriptableObject.CreateInstance<GameEndingDef>();
+            ending.isWin = won;
+            Run.instance.BeginGameOver(ending);
         }
 
         public static void Step(int frames, float deltaTime = 0.02f)
