@@ -42,6 +42,7 @@ namespace HelldiversMod
             ProjectileLandedNet.Init();
             StratagemHeroNet.Init();
             HelldiverVoice.Init();
+            HelldiverVoice.RegisterSoundEvents();
 
             new HelldiversSurvivor().Initialize();
 

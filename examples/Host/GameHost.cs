@@ -15,12 +15,17 @@ namespace Host
     {
         public static HelldiversPlugin Plugin { get; private set; }
 
-        /// <summary>Starts the plug-in and loads the game once per process; later calls return the same plug-in.</summary>
-        public static HelldiversPlugin Start(string configFolder)
+        /// <summary>Starts the plug-in and loads the game once per process; later calls return the same plug-in.
+        /// The other plug-ins named (by GUID) are installed and loaded first, as the chainloader loads soft dependencies.</summary>
+        public static HelldiversPlugin Start(string configFolder, params string[] otherPlugins)
         {
             if (Plugin != null) return Plugin;
             Paths.ConfigPath = configFolder;
             Directory.CreateDirectory(configFolder);
+            foreach (string guid in otherPlugins)
+            {
+                BepInEx.Bootstrap.Chainloader.PluginInfos[guid] = new PluginInfo();
+            }
 
             var loader = new GameObject("BepInEx_Manager");
             Object.DontDestroyOnLoad(loader);

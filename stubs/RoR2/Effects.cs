@@ -113,6 +113,8 @@ namespace RoR2
                 return 0;
             }
             playedSounds.Add(soundString);
+            // The game plays it through the sound engine, on the object.
+            AkSoundEngine.PostEvent(soundString, gameObject);
             return (uint)playedSounds.Count;
         }
 

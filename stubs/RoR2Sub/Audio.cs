@@ -6,8 +6,14 @@ namespace RoR2.Audio
 {
     public static partial class EntitySoundManager
     {
+        // Every peer plays the catalog's event on the object (here: this machine).
         public static void EmitSoundServer(NetworkSoundEventIndex soundEventIndex, GameObject gameObject)
         {
+            NetworkSoundEventDef def = NetworkSoundEventCatalog.GetNetworkSoundEventDef(soundEventIndex);
+            if (def)
+            {
+                AkSoundEngine.PostEvent(def.eventName, gameObject);
+            }
         }
     }
 

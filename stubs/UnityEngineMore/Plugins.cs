@@ -97,10 +97,22 @@ public enum AKRESULT
     AK_Fail = 2,
 }
 
-// Wwise: events are accepted and given plain increasing ids; nothing is played.
+// Wwise: events are accepted and given plain increasing ids; nothing is played. What is posted
+// and the RTPC values set are kept, so the host can read them.
 public static partial class AkSoundEngine
 {
     private static uint lastPlayingId;
+
+    /// <summary>Every posted event, in order, with the object it was posted on.</summary>
+    public static readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, GameObject>> posted =
+        new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, GameObject>>();
+
+    /// <summary>The last value of each RTPC set globally (no object).</summary>
+    public static readonly System.Collections.Generic.Dictionary<string, float> rtpcValues = new System.Collections.Generic.Dictionary<string, float>();
+
+    /// <summary>The switches and RTPCs last set on each object.</summary>
+    public static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, System.Collections.Generic.Dictionary<string, object>> objectValues =
+        new System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, System.Collections.Generic.Dictionary<string, object>>();
     private static readonly System.Collections.Generic.Dictionary<string, uint> loadedBanks = new System.Collections.Generic.Dictionary<string, uint>();
 
     // A sound bank is a file (here a blank placeholder of missing art): loading it gives it an id,
@@ -126,6 +138,7 @@ public static partial class AkSoundEngine
 
     public static uint PostEvent(string eventName, GameObject gameObject)
     {
+        posted.Add(new System.Collections.Generic.KeyValuePair<string, GameObject>(eventName, gameObject));
         return ++lastPlayingId;
     }
 
@@ -149,13 +162,22 @@ public static partial class AkSoundEngine
 
     public static void SetSwitch(string switchGroup, string switchState, GameObject gameObject)
     {
+        if (gameObject != null)
+        {
+            objectValues.GetOrCreateValue(gameObject)[switchGroup] = switchState;
+        }
     }
 
     public static void SetRTPCValue(string rtpcName, float value)
     {
+        rtpcValues[rtpcName] = value;
     }
 
     public static void SetRTPCValue(string rtpcName, float value, GameObject gameObject, int valueChangeDuration = 0)
     {
+        if (gameObject != null)
+        {
+            objectValues.GetOrCreateValue(gameObject)[rtpcName] = value;
+        }
     }
 }

@@ -12,6 +12,9 @@ namespace HelldiversMod.Tests
     {
         public static readonly string ConfigFolder = Path.Combine(Path.GetTempPath(), "helldivers-tests-" + System.Environment.ProcessId, "config");
 
-        public static HelldiversPlugin Start() => GameHost.Start(ConfigFolder);
+        /// <summary>The optional plug-ins installed beside it.</summary>
+        public static readonly string[] OtherPlugins = { "com.weliveinasociety.CustomEmotesAPI" };
+
+        public static HelldiversPlugin Start() => GameHost.Start(ConfigFolder, OtherPlugins);
     }
 }

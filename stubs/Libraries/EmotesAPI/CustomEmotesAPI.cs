@@ -10,6 +10,11 @@ namespace EmotesAPI
         /// <summary>Raised when a body's emote animation changes ("none" when it stops).</summary>
         public static event AnimationChanged animChanged;
 
+        internal static void RaiseAnimChanged(string newAnimation, BoneMapper mapper)
+        {
+            animChanged?.Invoke(newAnimation, mapper);
+        }
+
         /// <summary>Puts a copy of the emote rig under the body prefab and maps it to the body.</summary>
         public static void ImportArmature(GameObject bodyPrefab, GameObject rigToAnimate)
         {
@@ -22,5 +27,10 @@ namespace EmotesAPI
     /// <summary>Sits on an imported emote rig, under the body it animates.</summary>
     public partial class BoneMapper : MonoBehaviour
     {
+        /// <summary>Host-side: the player plays an emote on this rig ("none" ends it); the plug-in tells its listeners.</summary>
+        public void PlayEmote(string animation)
+        {
+            CustomEmotesAPI.RaiseAnimChanged(animation, this);
+        }
     }
 }
