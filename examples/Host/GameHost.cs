@@ -31,6 +31,11 @@ namespace Host
             Object.DontDestroyOnLoad(loader);
             Plugin = loader.AddComponent<HelldiversPlugin>();
 
+            // The game's music player lives for the whole session.
+            var music = new GameObject("MusicController");
+            Object.DontDestroyOnLoad(music);
+            music.AddComponent<MusicController>();
+
             ContentManager.LoadContentPacks();
             RoR2Application.RaiseOnLoad();
             return Plugin;

@@ -73,5 +73,49 @@ namespace HelldiversMod.Tests
             rig.PlayEmote("none");
             Assert.False(cape.emoteActive);
         }
+    
+        [Fact]
+        public void EagleOneCallsTheRearmWhenAnEagleSlotRunsDry()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            GenericSkill eagle = body.GetComponent<StratagemSlots>().slots[1];
+            Assert.Equal("HelldiversEagleAirstrike", eagle.skillDef.skillName);
+            GameHost.Step(30);
+            int from = AkSoundEngine.posted.Count;
+
+            eagle.stock = 0;
+            GameHost.Step(250);
+            Assert.True(Posted("Play_VO_Eagle1_Rearm", body.gameObject, from));
+            eagle.stock = 2;
+        }
+
+        [Fact]
+        public void TheEscapeCallsTheShuttleAndPlaysTheExtractionMusicThenTheStingOnAWin()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            int from = AkSoundEngine.posted.Count;
+
+            var escape = new GameObject("EscapeSequence").AddComponent<EscapeSequenceController>();
+            escape.SetCountdownTime(120);
+            GameHost.Step(30);
+            Assert.True(Posted("Play_Extraction_Music", null, from));
+            Assert.True(Posted("Play_VO_MC_Shuttle", body.gameObject, from));
+
+            // Past the line gap, the countdown crossing one minute calls it.
+            GameHost.Step(200);
+            escape.SetCountdownTime(59);
+            GameHost.Step(1);
+            Assert.True(Posted("Play_VO_MC_Evac1Min", body.gameObject, from));
+
+            var win = ScriptableObject.CreateInstance<GameEndingDef>();
+            win.isWin = true;
+            Run.instance.BeginGameOver(win);
+            GameHost.Step(2);
+            Assert.True(Posted("Stop_Extraction_Music", null, from));
+            Assert.True(Posted("Play_Extraction_Sting", null, from));
+            Object.Destroy(escape.gameObject);
+        }
     }
 }
