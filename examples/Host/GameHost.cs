@@ -2,12 +2,14 @@
 // chainloader does, let the game collect the content packs and fill its catalogs, start a run
 // with the survivor, spawn its body, step frames and place enemies. The example program and the
 // tests both play the game through it.
+using System.Collections.Generic;
 using System.IO;
 using BepInEx;
 using HelldiversMod;
 using RoR2;
 using RoR2.ContentManagement;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Host
 {
@@ -55,6 +57,36 @@ namespace Host
         public static void Step(int frames, float deltaTime = 0.02f)
         {
             for (int i = 0; i < frames; i++) StandInLoop.Step(deltaTime);
+        }
+
+        private static GameObject[] sceneRoots = new GameObject[0];
+
+        /// <summary>
+        /// The game loads the named scene (a single load: the last scene's objects go). Scenes are not
+        /// written here: its root objects are the ones given, built by the caller with the few children
+        /// the code looks up. A stage scene also gets its Stage, which starts on the next step.
+        /// </summary>
+        public static Scene LoadScene(string sceneName, bool stage, params GameObject[] roots)
+        {
+            foreach (GameObject old in sceneRoots)
+            {
+                if (old) Object.Destroy(old);
+            }
+            var all = new List<GameObject>(roots);
+            if (stage)
+            {
+                var stageObject = new GameObject("Stage");
+                stageObject.AddComponent<Stage>();
+                all.Add(stageObject);
+            }
+            sceneRoots = all.ToArray();
+
+            SceneDef def = ScriptableObject.CreateInstance<SceneDef>();
+            def.cachedName = sceneName;
+            SceneCatalog.currentSceneDef = def;
+            var scene = new Scene(sceneName, sceneRoots);
+            SceneManager.RaiseSceneLoaded(scene, LoadSceneMode.Single);
+            return scene;
         }
 
         /// <summary>A monster body with that much health at the point, in the scene from the next frame.</summary>

@@ -72,6 +72,12 @@ namespace UnityEngine
             return gameObjects.ToArray().Where(g => !g.destroyed);
         }
 
+        /// <summary>Host side: the live GameObjects with that name, as the editor's hierarchy lists them.</summary>
+        public static GameObject[] FindAll(string name)
+        {
+            return AllGameObjects().Where(g => g.name == name).ToArray();
+        }
+
         private static int OrderOf(Type t)
         {
             if (orderCache.TryGetValue(t, out int order)) return order;

@@ -117,5 +117,79 @@ namespace HelldiversMod.Tests
             Assert.True(Posted("Play_Extraction_Sting", null, from));
             Object.Destroy(escape.gameObject);
         }
+    
+        [Fact]
+        public void SuperDestroyersHangOverAStageAndTheTitleScreen()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            body.transform.position = new Vector3(10f, 0f, 20f);
+
+            GameHost.LoadScene("golemplains", true);
+            GameHost.Step(1);
+            GameObject ship = StandInLoop.FindAll("SuperDestroyerSky_0").Last();
+            Assert.NotNull(ship);
+            Vector3 expected = body.footPosition + Quaternion.Euler(0f, SuperDestroyerSky.yaw, 0f) * Vector3.forward * SuperDestroyerSky.dist + Vector3.up * SuperDestroyerSky.height;
+            Assert.True((ship.transform.position - expected).magnitude < 0.01f);
+
+            GameHost.LoadScene("title", false);
+            Assert.Equal(SuperDestroyerSky.menuPos, StandInLoop.FindAll("SuperDestroyerMenu").Last().transform.position);
+        }
+    
+        private static GameObject Part(string name, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            if (parent) go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        [Fact]
+        public void TheIntroGetsTheSuperDestroyerHelldiversAndNewSubtitles()
+        {
+            Game.Start();
+            GameObject colonyShip = Part("Colony Ship");
+            MeshRenderer hull = Part("Hull", colonyShip.transform).AddComponent<MeshRenderer>();
+            GameObject crew = Part("Crew");
+            SkinnedMeshRenderer captain = Part("mdlCaptain", crew.transform).AddComponent<SkinnedMeshRenderer>();
+            Part("mdlCommandoDualies", crew.transform);
+            Part("mdlCommandoDualies (1)", crew.transform);
+            Part("mdlCommandoDualiesOLD", crew.transform);
+            GameObject subtitles = Part("Subtitles");
+            var typewriter = subtitles.AddComponent<RoR2.UI.TypewriteTextController>();
+            typewriter.delayBetweenKeys = 0.1f;
+            Part("Text", subtitles.transform).AddComponent<RoR2.UI.LanguageTextMeshController>().token = "CUTSCENE_INTRO_SUBTITLE_10";
+
+            GameHost.LoadScene("intro", false, colonyShip, crew, subtitles);
+
+            Assert.False(hull.enabled);
+            Assert.NotNull(colonyShip.transform.Find("SuperDestroyerIntro"));
+            Assert.False(captain.enabled);
+            Assert.NotNull(crew.transform.Find("mdlCaptain_Helldiver"));
+            Assert.NotNull(crew.transform.Find("mdlCommandoDualies_Helldiver"));
+            Assert.NotNull(crew.transform.Find("mdlCommandoDualies (1)_Helldiver"));
+            Assert.Null(crew.transform.Find("mdlCommandoDualiesOLD_Helldiver"));
+            Assert.Equal("Too late? Son, we're right on time.", Language.GetString("CUTSCENE_INTRO_SUBTITLE_10"));
+            Assert.True(typewriter.delayBetweenKeys < 0.1f);
+        }
+    
+        [Fact]
+        public void ThePelicanReplacesTheRescueShipOnTheMoon()
+        {
+            Game.Start();
+            GameObject zone = Part("Moon2DropshipZone");
+            Transform ship = Part("escapeship", Part("RescueshipMoon", zone.transform).transform).transform;
+            SkinnedMeshRenderer oldHull = Part("DropshipMesh", ship).AddComponent<SkinnedMeshRenderer>();
+            oldHull.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(4f, 3f, 30f)) };
+            Transform bone = Part("Base", Part("ROOT", Part("DropshipArmature", ship).transform).transform).transform;
+            BoxCollider collision = Part("Collision", ship).AddComponent<BoxCollider>();
+
+            GameHost.LoadScene("moon2", true, zone);
+
+            Assert.False(oldHull.enabled);
+            Assert.False(collision.enabled);
+            Transform pelican = bone.Find("PelicanRescue");
+            // The Pelican is 68% of the old ship's longest side (30 m); its own longest side is 20 m.
+            Assert.Equal(30f / 20f * RescueShipSwap.sizeMult, pelican.localScale.x, 4);
+        }
     }
 }
