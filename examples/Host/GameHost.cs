@@ -54,6 +54,16 @@ namespace Host
             return body;
         }
 
+        /// <summary>A new run whose player arrives as on a run's first stage: in the body's pod, at the point.</summary>
+        public static CharacterBody SpawnSurvivorInPod(Vector3 position, ulong seed = 0)
+        {
+            Run.StartRun(Survivor, seed);
+            CharacterBody body = LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(position, Quaternion.identity);
+            Run.instance.HandlePlayerFirstEntryAnimation(body, position, Quaternion.identity);
+            Step(1);
+            return body;
+        }
+
         public static void Step(int frames, float deltaTime = 0.02f)
         {
             for (int i = 0; i < frames; i++) StandInLoop.Step(deltaTime);

@@ -1133,6 +1133,16 @@ namespace RoR2
             if (currentPassengerBody && currentPassengerBody.gameObject == bodyObject)
             {
                 currentPassengerBody.currentVehicle = null;
+                // The rider steps out at the exit point, back in its main state.
+                if (exitPosition)
+                {
+                    bodyObject.transform.position = exitPosition.position;
+                }
+                EntityStateMachine bodyMachine = EntityStateMachine.FindByCustomName(bodyObject, "Body");
+                if (bodyMachine)
+                {
+                    bodyMachine.SetNextStateToMain();
+                }
                 currentPassengerBody = null;
             }
         }

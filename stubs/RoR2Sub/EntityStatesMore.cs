@@ -33,10 +33,22 @@ namespace EntityStates.SurvivorPod
         protected SurvivorPodController survivorPodController => GetComponent<SurvivorPodController>();
     }
 
+    /// <summary>The pod's fall: after <see cref="duration"/> seconds it has landed and moves on.</summary>
     public partial class Descent : SurvivorPodBaseState
     {
+        public static float duration = 2f;
+
         public virtual void TransitionIntoNextState()
         {
+        }
+
+        public override void FixedUpdate()
+        {
+            base.FixedUpdate();
+            if (fixedAge >= duration && outer.nextState == null)
+            {
+                TransitionIntoNextState();
+            }
         }
     }
 

@@ -191,5 +191,42 @@ namespace HelldiversMod.Tests
             // The Pelican is 68% of the old ship's longest side (30 m); its own longest side is 20 m.
             Assert.Equal(30f / 20f * RescueShipSwap.sizeMult, pelican.localScale.x, 4);
         }
+    
+        [Fact]
+        public void TheSurvivorArrivesInTheHellpodSalutesAndIsReleasedToPodMusic()
+        {
+            Game.Start();
+            int from = AkSoundEngine.posted.Count;
+            CharacterBody body = GameHost.SpawnSurvivorInPod(new Vector3(0f, 50f, 0f), 55);
+            VehicleSeat seat = body.currentVehicle;
+            Assert.Equal("HelldiverPod(Clone)", seat.name);
+            EntityStateMachine pod = EntityStateMachine.FindByCustomName(seat.gameObject, "Main");
+            EntityStateMachine rider = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
+            GameHost.Step(1);
+            Assert.IsType<HellpodDescent>(pod.state);
+            Assert.IsType<HellpodSalute>(rider.state);
+
+            // The first stage's pod music, its track picked from the seed (55 -> track 3), in the closed-pod mix.
+            Transform model = seat.GetComponent<HelldiverPodMarker>().model;
+            Assert.True(Posted("Play_Pod_Music", model.gameObject, from));
+            Assert.True(AkSoundEngine.objectValues.TryGetValue(model.gameObject, out var values));
+            Assert.Equal("track_3", values["Pod_Track"]);
+            Assert.Equal(0f, values["Pod_Open"]);
+
+            GameHost.Step(120);
+            Assert.IsType<HellpodLanded>(pod.state);
+            body.inputBank.interact.down = true;
+            GameHost.Step(2);
+            body.inputBank.interact.down = false;
+            Assert.IsType<HellpodRelease>(pod.state);
+            Assert.Equal(100f, values["Pod_Open"]);
+            Assert.True(body.modelLocator.modelTransform.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Emote1"));
+            Assert.NotEmpty(StandInLoop.FindAll("HellpodHatch"));
+
+            GameHost.Step(160);
+            Assert.Null(body.currentVehicle);
+            Assert.IsType<EntityStates.SurvivorPod.ReleaseFinished>(pod.state);
+            Assert.IsType<EntityStates.GenericCharacterMain>(rider.state);
+        }
     }
 }
