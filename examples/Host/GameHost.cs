@@ -2,6 +2,7 @@
 // chainloader does, let the game collect the content packs and fill its catalogs, start a run
 // with the survivor, spawn its body, step frames and place enemies. The example program and the
 // tests both play the game through it.
+using System.Collections.Generic;
 using System.IO;
 using BepInEx;
 using HelldiversMod;
@@ -10,6 +11,7 @@ using RoR2.ContentManagement;
 using RoR2.Projectile;
 using RoR2.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Host
 {
@@ -17,28 +19,26 @@ namespace Host
     {
         public static HelldiversPlugin Plugin { get; private set; }
 
-        /// <summary>The optional plug-ins this install has (their stand-ins are in stubs/); the chainloader loads them first.</summary>
-        public static readonly string[] OptionalPlugins =
-        {
-            "com.rune580.riskofoptions",
-            "LordVGames.CleanestHud",
-        };
-
-        /// <summary>Starts the plug-in and loads the game once per process; later calls return the same plug-in.</summary>
-        public static HelldiversPlugin Start(string configFolder)
+        /// <summary>Starts the plug-in and loads the game once per process; later calls return the same plug-in.
+        /// The other plug-ins named (by GUID) are installed and loaded first, as the chainloader loads soft dependencies.</summary>
+        public static HelldiversPlugin Start(string configFolder, params string[] otherPlugins)
         {
             if (Plugin != null) return Plugin;
             Paths.ConfigPath = configFolder;
             Directory.CreateDirectory(configFolder);
-
-            foreach (string guid in OptionalPlugins)
+            foreach (string guid in otherPlugins)
             {
-                if (!BepInEx.Bootstrap.Chainloader.PluginInfos.ContainsKey(guid)) BepInEx.Bootstrap.Chainloader.PluginInfos[guid] = new PluginInfo();
+                BepInEx.Bootstrap.Chainloader.PluginInfos[guid] = new PluginInfo();
             }
 
             var loader = new GameObject("BepInEx_Manager");
             Object.DontDestroyOnLoad(loader);
             Plugin = loader.AddComponent<HelldiversPlugin>();
+
+            // The game's music player lives for the whole session.
+            var music = new GameObject("MusicController");
+            Object.DontDestroyOnLoad(music);
+            music.AddComponent<MusicController>();
 
             ContentManager.LoadContentPacks();
             RoR2Application.RaiseOnLoad();
@@ -70,6 +70,16 @@ namespace Host
             Run.instance.BeginGameOver(ending);
         }
 
+        /// <summary>A new run whose player arrives as on a run's first stage: in the body's pod, at the point.</summary>
+        public static CharacterBody SpawnSurvivorInPod(Vector3 position, ulong seed = 0)
+        {
+            Run.StartRun(Survivor, seed);
+            CharacterBody body = LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(position, Quaternion.identity);
+            Run.instance.HandlePlayerFirstEntryAnimation(body, position, Quaternion.identity);
+            Step(1);
+            return body;
+        }
+
         public static void Step(int frames, float deltaTime = 0.02f)
         {
             for (int i = 0; i < frames; i++) StandInLoop.Step(deltaTime);
@@ -87,6 +97,36 @@ namespace Host
         {
             body.transform.position = trigger.transform.position;
             Physics.ReportTriggerStay(trigger, body.GetComponent<Collider>());
+        }
+
+        private static GameObject[] sceneRoots = new GameObject[0];
+
+        /// <summary>
+        /// The game loads the named scene (a single load: the last scene's objects go). Scenes are not
+        /// written here: its root objects are the ones given, built by the caller with the few children
+        /// the code looks up. A stage scene also gets its Stage, which starts on the next step.
+        /// </summary>
+        public static Scene LoadScene(string sceneName, bool stage, params GameObject[] roots)
+        {
+            foreach (GameObject old in sceneRoots)
+            {
+                if (old) Object.Destroy(old);
+            }
+            var all = new List<GameObject>(roots);
+            if (stage)
+            {
+                var stageObject = new GameObject("Stage");
+                stageObject.AddComponent<Stage>();
+                all.Add(stageObject);
+            }
+            sceneRoots = all.ToArray();
+
+            SceneDef def = ScriptableObject.CreateInstance<SceneDef>();
+            def.cachedName = sceneName;
+            SceneCatalog.currentSceneDef = def;
+            var scene = new Scene(sceneName, sceneRoots);
+            SceneManager.RaiseSceneLoaded(scene, LoadSceneMode.Single);
+            return scene;
         }
 
         /// <summary>A monster body with that much health at the point, in the scene from the next frame.</summary>
@@ -150,13 +190,9 @@ namespace Host
         /// <summary>Loads the scene of that name as the run's next stage: its Stage starts on the next frame.</summary>
         public static Stage LoadStage(string sceneName)
         {
-            if (Stage.instance) Object.Destroy(Stage.instance.gameObject);
-            SceneDef scene = ScriptableObject.CreateInstance<SceneDef>();
-            scene.cachedName = sceneName;
-            SceneCatalog.currentSceneDef = scene;
-            Stage stage = new GameObject("Stage").AddComponent<Stage>();
+            LoadScene(sceneName, true);
             Step(1);
-            return stage;
+            return Stage.instance;
         }
 
         /// <summary>The character select's preview of the survivor, wearing the skin of that index.</summary>

@@ -1,0 +1,232 @@
+using System.Linq;
+using HelldiversMod.Survivors.Helldiver.Components;
+using HelldiversMod.Survivors.Helldiver.SkillStates;
+using Host;
+using RoR2;
+using UnityEngine;
+using Xunit;
+
+namespace HelldiversMod.Tests
+{
+    // Emotes, voice, radio and music, the hellpod, the intro, sky and rescue ship, the ragdoll,
+    // the survivor's AI master and item displays.
+    public class WorldTests
+    {
+        private static bool Posted(string evt, GameObject on = null, int from = 0)
+            => AkSoundEngine.posted.Skip(from).Any(p => p.Key == evt && (on == null || p.Value == on));
+
+        private static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            GameHost.Step(1);
+            Input.SetKey(key, false);
+        }
+
+        [Fact]
+        public void Key5SalutesAndASalutingPlayerSpeedsTheHoldoutZone()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            EntityStateMachine machine = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
+            body.characterMotor.isGrounded = true;
+
+            var zone = new GameObject("Zone").AddComponent<HoldoutZoneController>();
+            GameHost.Step(10);
+            float plain = zone.charge;
+
+            Press(KeyCode.Alpha5);
+            GameHost.Step(1);
+            Assert.IsType<EmoteState>(machine.state);
+            zone.charge = 0f;
+            GameHost.Step(10);
+            Assert.Equal(plain * 1.2f, zone.charge, 4);
+
+            // Any movement ends it.
+            body.inputBank.moveVector = Vector3.forward;
+            GameHost.Step(2);
+            Assert.IsNotType<EmoteState>(machine.state);
+            body.inputBank.moveVector = Vector3.zero;
+            Object.Destroy(zone.gameObject);
+        }
+
+        [Fact]
+        public void CapsLockShoutsThroughTheSoundEngine()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            int from = AkSoundEngine.posted.Count;
+            Press(KeyCode.CapsLock);
+            Assert.True(Posted(HelldiverVoice.Exclamations, body.gameObject, from));
+        }
+    
+        [Fact]
+        public void WithTheEmotePluginTheRigIsImportedAndTheCapeKnowsWhenItEmotes()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            EmotesAPI.BoneMapper rig = body.GetComponentInChildren<EmotesAPI.BoneMapper>();
+            Assert.Equal("HelldiverEmoteRig", rig.name);
+            HelldiverCapeSim cape = body.modelLocator.modelTransform.GetComponent<HelldiverCapeSim>();
+
+            rig.PlayEmote("Dance");
+            Assert.True(cape.emoteActive);
+            rig.PlayEmote("none");
+            Assert.False(cape.emoteActive);
+        }
+    
+        [Fact]
+        public void EagleOneCallsTheRearmWhenAnEagleSlotRunsDry()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            GenericSkill eagle = body.GetComponent<StratagemSlots>().slots[1];
+            Assert.Equal("HelldiversEagleAirstrike", eagle.skillDef.skillName);
+            GameHost.Step(30);
+            int from = AkSoundEngine.posted.Count;
+
+            eagle.stock = 0;
+            GameHost.Step(250);
+            Assert.True(Posted("Play_VO_Eagle1_Rearm", body.gameObject, from));
+            eagle.stock = 2;
+        }
+
+        [Fact]
+        public void TheEscapeCallsTheShuttleAndPlaysTheExtractionMusicThenTheStingOnAWin()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            int from = AkSoundEngine.posted.Count;
+
+            var escape = new GameObject("EscapeSequence").AddComponent<EscapeSequenceController>();
+            escape.SetCountdownTime(120);
+            GameHost.Step(30);
+            Assert.True(Posted("Play_Extraction_Music", null, from));
+            Assert.True(Posted("Play_VO_MC_Shuttle", body.gameObject, from));
+
+            // Past the line gap, the countdown crossing one minute calls it.
+            GameHost.Step(200);
+            escape.SetCountdownTime(59);
+            GameHost.Step(1);
+            Assert.True(Posted("Play_VO_MC_Evac1Min", body.gameObject, from));
+
+            var win = ScriptableObject.CreateInstance<GameEndingDef>();
+            win.isWin = true;
+            Run.instance.BeginGameOver(win);
+            GameHost.Step(2);
+            Assert.True(Posted("Stop_Extraction_Music", null, from));
+            Assert.True(Posted("Play_Extraction_Sting", null, from));
+            Object.Destroy(escape.gameObject);
+        }
+    
+        [Fact]
+        public void SuperDestroyersHangOverAStageAndTheTitleScreen()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            body.transform.position = new Vector3(10f, 0f, 20f);
+
+            GameHost.LoadScene("golemplains", true);
+            GameHost.Step(1);
+            GameObject ship = StandInLoop.FindAll("SuperDestroyerSky_0").Last();
+            Assert.NotNull(ship);
+            Vector3 expected = body.footPosition + Quaternion.Euler(0f, SuperDestroyerSky.yaw, 0f) * Vector3.forward * SuperDestroyerSky.dist + Vector3.up * SuperDestroyerSky.height;
+            Assert.True((ship.transform.position - expected).magnitude < 0.01f);
+
+            GameHost.LoadScene("title", false);
+            Assert.Equal(SuperDestroyerSky.menuPos, StandInLoop.FindAll("SuperDestroyerMenu").Last().transform.position);
+        }
+    
+        private static GameObject Part(string name, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            if (parent) go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        [Fact]
+        public void TheIntroGetsTheSuperDestroyerHelldiversAndNewSubtitles()
+        {
+            Game.Start();
+            GameObject colonyShip = Part("Colony Ship");
+            MeshRenderer hull = Part("Hull", colonyShip.transform).AddComponent<MeshRenderer>();
+            GameObject crew = Part("Crew");
+            SkinnedMeshRenderer captain = Part("mdlCaptain", crew.transform).AddComponent<SkinnedMeshRenderer>();
+            Part("mdlCommandoDualies", crew.transform);
+            Part("mdlCommandoDualies (1)", crew.transform);
+            Part("mdlCommandoDualiesOLD", crew.transform);
+            GameObject subtitles = Part("Subtitles");
+            var typewriter = subtitles.AddComponent<RoR2.UI.TypewriteTextController>();
+            typewriter.delayBetweenKeys = 0.1f;
+            Part("Text", subtitles.transform).AddComponent<RoR2.UI.LanguageTextMeshController>().token = "CUTSCENE_INTRO_SUBTITLE_10";
+
+            GameHost.LoadScene("intro", false, colonyShip, crew, subtitles);
+
+            Assert.False(hull.enabled);
+            Assert.NotNull(colonyShip.transform.Find("SuperDestroyerIntro"));
+            Assert.False(captain.enabled);
+            Assert.NotNull(crew.transform.Find("mdlCaptain_Helldiver"));
+            Assert.NotNull(crew.transform.Find("mdlCommandoDualies_Helldiver"));
+            Assert.NotNull(crew.transform.Find("mdlCommandoDualies (1)_Helldiver"));
+            Assert.Null(crew.transform.Find("mdlCommandoDualiesOLD_Helldiver"));
+            Assert.Equal("Too late? Son, we're right on time.", Language.GetString("CUTSCENE_INTRO_SUBTITLE_10"));
+            Assert.True(typewriter.delayBetweenKeys < 0.1f);
+        }
+    
+        [Fact]
+        public void ThePelicanReplacesTheRescueShipOnTheMoon()
+        {
+            Game.Start();
+            GameObject zone = Part("Moon2DropshipZone");
+            Transform ship = Part("escapeship", Part("RescueshipMoon", zone.transform).transform).transform;
+            SkinnedMeshRenderer oldHull = Part("DropshipMesh", ship).AddComponent<SkinnedMeshRenderer>();
+            oldHull.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(4f, 3f, 30f)) };
+            Transform bone = Part("Base", Part("ROOT", Part("DropshipArmature", ship).transform).transform).transform;
+            BoxCollider collision = Part("Collision", ship).AddComponent<BoxCollider>();
+
+            GameHost.LoadScene("moon2", true, zone);
+
+            Assert.False(oldHull.enabled);
+            Assert.False(collision.enabled);
+            Transform pelican = bone.Find("PelicanRescue");
+            // The Pelican is 68% of the old ship's longest side (30 m); its own longest side is 20 m.
+            Assert.Equal(30f / 20f * RescueShipSwap.sizeMult, pelican.localScale.x, 4);
+        }
+    
+        [Fact]
+        public void TheSurvivorArrivesInTheHellpodSalutesAndIsReleasedToPodMusic()
+        {
+            Game.Start();
+            int from = AkSoundEngine.posted.Count;
+            CharacterBody body = GameHost.SpawnSurvivorInPod(new Vector3(0f, 50f, 0f), 55);
+            VehicleSeat seat = body.currentVehicle;
+            Assert.Equal("HelldiverPod(Clone)", seat.name);
+            EntityStateMachine pod = EntityStateMachine.FindByCustomName(seat.gameObject, "Main");
+            EntityStateMachine rider = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
+            GameHost.Step(1);
+            Assert.IsType<HellpodDescent>(pod.state);
+            Assert.IsType<HellpodSalute>(rider.state);
+
+            // The first stage's pod music, its track picked from the seed (55 -> track 3), in the closed-pod mix.
+            Transform model = seat.GetComponent<HelldiverPodMarker>().model;
+            Assert.True(Posted("Play_Pod_Music", model.gameObject, from));
+            Assert.True(AkSoundEngine.objectValues.TryGetValue(model.gameObject, out var values));
+            Assert.Equal("track_3", values["Pod_Track"]);
+            Assert.Equal(0f, values["Pod_Open"]);
+
+            GameHost.Step(120);
+            Assert.IsType<HellpodLanded>(pod.state);
+            body.inputBank.interact.down = true;
+            GameHost.Step(2);
+            body.inputBank.interact.down = false;
+            Assert.IsType<HellpodRelease>(pod.state);
+            Assert.Equal(100f, values["Pod_Open"]);
+            Assert.True(body.modelLocator.modelTransform.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Emote1"));
+            Assert.NotEmpty(StandInLoop.FindAll("HellpodHatch"));
+
+            GameHost.Step(160);
+            Assert.Null(body.currentVehicle);
+            Assert.IsType<EntityStates.SurvivorPod.ReleaseFinished>(pod.state);
+            Assert.IsType<EntityStates.GenericCharacterMain>(rider.state);
+        }
+    }
+}
