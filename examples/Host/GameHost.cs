@@ -106,10 +106,14 @@ namespace Host
             return panel;
         }
 
-        /// <summary>Loads the scene of that name as the run's next stage: its Stage starts on the next frame.</summary>
+        /// <summary>
+        /// Loads the scene of that name as the run's next stage: the objects spawned in the last one
+        /// go, and the new Stage starts on the next frame.
+        /// </summary>
         public static Stage LoadStage(string sceneName)
         {
             if (Stage.instance) Object.Destroy(Stage.instance.gameObject);
+            UnityEngine.Networking.NetworkServer.DestroySceneObjects();
             SceneDef scene = ScriptableObject.CreateInstance<SceneDef>();
             scene.cachedName = sceneName;
             SceneCatalog.currentSceneDef = scene;

@@ -198,6 +198,7 @@ namespace UnityEngine.Networking
             {
                 identity.EnsureId();
             }
+            spawnedInScene.Add(obj);
         }
 
         public static void Destroy(GameObject obj)

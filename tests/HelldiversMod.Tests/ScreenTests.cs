@@ -7,6 +7,7 @@ using RoR2.Skills;
 using RoR2.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using R2API.Networking.Interfaces;
 using Xunit;
 using Direction = HelldiversMod.Survivors.Helldiver.Components.StratagemHeroController.Direction;
 
@@ -254,6 +255,146 @@ namespace HelldiversMod.Tests
             Assert.Equal(before.idealLocalCameraPos.value, after.idealLocalCameraPos.value);
             Assert.Equal(1f, rig.fadeStartDistance);
             CloseHud(hud);
+        }
+
+        private static KeyCode KeyFor(Direction d) =>
+            d == Direction.Up ? KeyCode.W : d == Direction.Down ? KeyCode.S : d == Direction.Left ? KeyCode.A : KeyCode.D;
+
+        // The bazaar loaded, the player at the cabinet with coins in hand.
+        private static StratagemHeroInteractable EnterBazaar(CharacterBody body, uint coins)
+        {
+            GameHost.LoadStage("bazaar");
+            LocalUserManager.GetFirstLocalUser().currentNetworkUser.lunarCoins = coins;
+            return Object.FindObjectOfType<StratagemHeroInteractable>();
+        }
+
+        private static int ItemsOfTier(CharacterBody body, ItemTier tier) =>
+            ItemCatalog.itemDefs.Where(i => i.tier == tier).Sum(i => body.inventory.GetItemCountEffective(i));
+
+        [Fact]
+        public void StratagemHeroInTheBazaarPlayedThroughEveryRoundEarnsAnItem()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            HUD hud = GameHost.ShowHud();
+            GameHost.LoadStage("skymeadow");
+            Assert.Null(Object.FindObjectOfType<StratagemHeroInteractable>());
+            StratagemHeroInteractable cabinet = EnterBazaar(body, 1);
+            Assert.NotNull(cabinet);
+            var game = cabinet.GetComponent<StratagemHeroController>();
+
+            body.GetComponent<Interactor>().AttemptInteraction(cabinet.gameObject);
+            Assert.True(game.IsPlaying);
+            Assert.Equal(0u, LocalUserManager.GetFirstLocalUser().currentNetworkUser.lunarCoins);
+            Transform screen = hud.mainContainer.transform.Find("StratagemHeroScreen");
+            Assert.True(screen.Find("Game").gameObject.activeSelf);
+            Assert.Equal(12, game.TotalRounds);
+
+            // Every round is a code from the catalog, shown on the screen.
+            int rounds = 0;
+            while (game.IsPlaying)
+            {
+                if (game.InputIndex == 0)
+                {
+                    rounds++;
+                    Assert.Contains(StratagemCatalog.All, p => p.Dial.SequenceEqual(game.CurrentSequence));
+                    Assert.Equal(game.CurrentName.ToUpperInvariant(), screen.Find("Game/Contents/Name").GetComponent<HGTextMeshProUGUI>().text);
+                    Assert.Equal(game.CurrentSequence.Length, screen.Find("Game/Contents").GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Arrow") && i.enabled));
+                }
+                Tap(KeyFor(game.CurrentSequence[game.InputIndex]));
+            }
+            Assert.True(game.GameWon);
+            Assert.Equal(12, rounds);
+            Assert.True(game.Score >= 3000, game.Score.ToString());
+            Assert.Equal(1, ItemsOfTier(body, ItemTier.Tier1));
+            Assert.Contains(game.Score.ToString(), Chat.log.Last());
+            Assert.Contains(game.Score.ToString(), screen.Find("Result/Text").GetComponent<HGTextMeshProUGUI>().text);
+            CloseHud(hud);
+        }
+
+        [Fact]
+        public void StratagemHeroCostsALunarCoinAndPlaysOncePerStage()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            NetworkUser user = LocalUserManager.GetFirstLocalUser().currentNetworkUser;
+            Interactor player = body.GetComponent<Interactor>();
+
+            // No coin: refused, nothing taken.
+            StratagemHeroInteractable cabinet = EnterBazaar(body, 0);
+            Assert.Equal("Stratagem Hero: insert coin, 1 lunar coin", cabinet.GetContextString(player));
+            player.AttemptInteraction(cabinet.gameObject);
+            Assert.False(cabinet.GetComponent<StratagemHeroController>().IsPlaying);
+            Assert.Equal(Language.GetString("CALDAREX_HELLDIVER_HERO_DENIED_COINS"), Chat.log.Last());
+
+            // With a coin: one game, then refused for the rest of the stage, the coins kept.
+            user.lunarCoins = 3;
+            player.AttemptInteraction(cabinet.gameObject);
+            var game = cabinet.GetComponent<StratagemHeroController>();
+            Assert.True(game.IsPlaying);
+            Tap(KeyFor(game.CurrentSequence[0]) == KeyCode.W ? KeyCode.S : KeyCode.W);
+            Assert.False(game.IsPlaying);
+            Assert.Contains("No reward", Chat.log.Last());
+            player.AttemptInteraction(cabinet.gameObject);
+            Assert.False(game.IsPlaying);
+            Assert.Equal(2u, user.lunarCoins);
+            Assert.Equal(Language.GetString("CALDAREX_HELLDIVER_HERO_DENIED_PLAYED"), Chat.log.Last());
+            Assert.Equal(Language.GetString("CALDAREX_HELLDIVER_HERO_CONTEXT_PLAYED"), cabinet.GetContextString(player));
+
+            // The next visit plays again.
+            cabinet = EnterBazaar(body, 2);
+            player.AttemptInteraction(cabinet.gameObject);
+            Assert.True(cabinet.GetComponent<StratagemHeroController>().IsPlaying);
+            Assert.Equal(1u, user.lunarCoins);
+            GameHost.LoadStage("skymeadow");
+        }
+
+        [Fact]
+        public void StratagemHeroScoreEarnsAnItemOfEachTierItsScoreReaches()
+        {
+            Game.Start();
+            foreach ((int score, int tier1, int tier3) in new[] { (2999, 0, 0), (3000, 1, 0), (8199, 1, 0), (8200, 1, 1) })
+            {
+                CharacterBody body = GameHost.SpawnSurvivor();
+                uint netId = LocalUserManager.GetFirstLocalUser().currentNetworkUser.netId.Value;
+                StratagemHeroInteractable cabinet = EnterBazaar(body, 1);
+                body.GetComponent<Interactor>().AttemptInteraction(cabinet.gameObject);
+
+                // The client reports its score; a second report for the same game earns nothing.
+                new StratagemHeroNet.ScoreReport { userNetId = netId, score = score }.Send(R2API.Networking.NetworkDestination.Server);
+                new StratagemHeroNet.ScoreReport { userNetId = netId, score = 9999 }.Send(R2API.Networking.NetworkDestination.Server);
+                Assert.Equal(tier1, ItemsOfTier(body, ItemTier.Tier1));
+                Assert.Equal(tier3, ItemsOfTier(body, ItemTier.Tier3));
+                Assert.Contains(score.ToString(), Chat.log.Last());
+            }
+            GameHost.LoadStage("skymeadow");
+        }
+
+        [Fact]
+        public void LobbyDisplayWearsTheSelectedSkinAndIdlesWithItsWeaponHidden()
+        {
+            Game.Start();
+            GameObject display = GameHost.ShowLobbyDisplay(1);
+            SkinDef skin = display.GetComponent<ModelSkinController>().skins[1];
+            Assert.Equal("CALDAREX_HELLDIVER_SKIN_CLASSIC_NAME", skin.nameToken);
+            // A part the skin dresses in another material than the preview's own.
+            string PathOf(Transform part) => part.parent == skin.rootObject.transform ? part.name : PathOf(part.parent) + "/" + part.name;
+            CharacterModel.RendererInfo dressed = skin.skinDefParams.rendererInfos.First(r => r.defaultMaterial
+                && r.defaultMaterial != GameHost.Survivor.displayPrefab.transform.Find(PathOf(r.renderer.transform)).GetComponent<Renderer>().sharedMaterial);
+            Assert.Same(dressed.defaultMaterial, display.transform.Find(PathOf(dressed.renderer.transform)).GetComponent<Renderer>().sharedMaterial);
+
+            // The idle: after a full breath it may stretch, then it breathes again; the gun never shows.
+            var idle = display.GetComponent<LobbyDisplayController>();
+            Animator animator = display.GetComponent<Animator>();
+            idle.stretchChanceOverride = 1f;
+            animator.Play("Breath", 0, 1.1f);
+            GameHost.Step(1);
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Stretch"));
+            animator.Play("Stretch", 0, 0.95f);
+            GameHost.Step(1);
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Breath"));
+            Assert.Equal(Vector3.zero, WeaponModelSwapper.WeaponBone(display.transform).localScale);
+            Object.Destroy(display);
         }
     }
 }
