@@ -1,4 +1,4 @@
-// Stand-in for the game's RoR2 API behind its screens (skins applied to a model, a loadout's default variants, the run's item drop lists and the pickup catalog, interacting, UI layers): plain data and behaviour so the plug-in's code runs. Not the game's code.
+// Stand-in for the game's RoR2 API behind its screens (skins applied to a model, a loadout's default variants, the run's item drop lists and the pickup catalog, how to unlock an achievement's reward, interacting, a screen's event system, UI layers): plain data and behaviour so the plug-in's code runs. Not the game's code.
 using System.Collections.Generic;
 using RoR2.Skills;
 using UnityEngine;

@@ -91,7 +91,7 @@ namespace RoR2
 
             if (!networkUser)
             {
-                networkUser = new GameObject("NetworkUser").AddComponent<NetworkUser>();
+                networkUser = new GameObject("NetworkUser", typeof(NetworkIdentity)).AddComponent<NetworkUser>();
                 networkUser.localUser = localUser;
                 networkUser.userName = localUser.userProfile != null && localUser.userProfile.name != null ? localUser.userProfile.name : "";
                 localUser.currentNetworkUser = networkUser;

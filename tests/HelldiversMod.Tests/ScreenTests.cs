@@ -2,12 +2,12 @@ using System.Linq;
 using HelldiversMod.Survivors.Helldiver;
 using HelldiversMod.Survivors.Helldiver.Components;
 using Host;
+using R2API.Networking.Interfaces;
 using RoR2;
 using RoR2.Skills;
 using RoR2.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using R2API.Networking.Interfaces;
 using Xunit;
 using Direction = HelldiversMod.Survivors.Helldiver.Components.StratagemHeroController.Direction;
 
@@ -57,6 +57,7 @@ namespace HelldiversMod.Tests
         {
             Game.Start();
             CharacterBody body = GameHost.SpawnSurvivor();
+            // Rebuilt twice: the row is cleared before each rebuild, so there is one.
             LoadoutPanelController panel = GameHost.OpenLoadoutPanel();
             panel.Rebuild();
             GameHost.Step(1);
@@ -64,7 +65,7 @@ namespace HelldiversMod.Tests
             Transform row = StratagemRow(panel);
             Assert.NotNull(row);
             Assert.Equal("Stratagems", Language.GetString(row.Find("SlotLabel").GetComponent<LanguageTextMeshController>().token));
-            Assert.NotNull(row.Find("ButtonContainer/Edit"));
+            Assert.Equal("Set Stratagems", row.Find("ButtonContainer/Edit").GetComponent<TooltipProvider>().overrideTitleText);
             GenericSkill[] slots = GameHost.Survivor.bodyPrefab.GetComponent<StratagemSlots>().slots;
             HGButton[] buttons = SlotButtons(row);
             Assert.Equal(4, buttons.Length);
@@ -181,6 +182,17 @@ namespace HelldiversMod.Tests
             Assert.NotNull(hud.GetComponent<StratagemDialHud>());
             SkillIcon[] icons = hud.GetComponentsInChildren<SkillIcon>(true).Where(i => i.name.StartsWith("StratagemIcon")).ToArray();
             Assert.Equal(body.GetComponent<StratagemSlots>().slots, icons.Select(i => i.targetSkill));
+            Assert.Equal("1", icons[0].transform.parent.Find("Key").GetComponentInChildren<HGTextMeshProUGUI>().text);
+
+            // Closed, the codes show only when the settings say always: the panel is rebuilt to follow them.
+            Transform Drawer() => hud.GetComponentsInChildren<Transform>(true).Single(t => t.name == "Drawer");
+            Assert.False(Drawer().gameObject.activeSelf);
+            HelldiversConfig.dialShowCodesAlways.Value = true;
+            GameHost.Step(2);
+            Assert.True(Drawer().gameObject.activeSelf);
+            HelldiversConfig.dialShowCodesAlways.Value = false;
+            GameHost.Step(2);
+            Assert.False(Drawer().gameObject.activeSelf);
 
             // The uplink opens the dial: slot 1 (Orbital Precision, right right up) lights as it is typed.
             body.inputBank.skill4.down = true;
@@ -289,6 +301,7 @@ namespace HelldiversMod.Tests
             Transform screen = hud.mainContainer.transform.Find("StratagemHeroScreen");
             Assert.True(screen.Find("Game").gameObject.activeSelf);
             Assert.Equal(12, game.TotalRounds);
+            Assert.Equal("ROUND", screen.Find("Game/Contents/RoundLabel").GetComponent<HGTextMeshProUGUI>().text);
 
             // Every round is a code from the catalog, shown on the screen.
             int rounds = 0;
