@@ -366,7 +366,9 @@ namespace HelldiversMod.Tests
         public void StratagemHeroScoreEarnsAnItemOfEachTierItsScoreReaches()
         {
             Game.Start();
-            foreach ((int score, int tier1, int tier3) in new[] { (2999, 0, 0), (3000, 1, 0), (8199, 1, 0), (8200, 1, 1) })
+            // The game's drop lists hold no tier 2 item here: the 6500 reward shows in the chat's count only.
+            foreach ((int score, int tier1, int tier3, string chat) in new[] { (2999, 0, 0, "No reward"), (3000, 1, 0, "1 reward!"),
+                (6500, 1, 0, "2 rewards!"), (8199, 1, 0, "2 rewards!"), (8200, 1, 1, "3 rewards!") })
             {
                 CharacterBody body = GameHost.SpawnSurvivor();
                 uint netId = LocalUserManager.GetFirstLocalUser().currentNetworkUser.netId.Value;
@@ -378,7 +380,8 @@ namespace HelldiversMod.Tests
                 new StratagemHeroNet.ScoreReport { userNetId = netId, score = 9999 }.Send(R2API.Networking.NetworkDestination.Server);
                 Assert.Equal(tier1, ItemsOfTier(body, ItemTier.Tier1));
                 Assert.Equal(tier3, ItemsOfTier(body, ItemTier.Tier3));
-                Assert.Contains(score.ToString(), Chat.log.Last());
+                Assert.Contains(">" + score + "<", Chat.log.Last());
+                Assert.Contains(chat, Chat.log.Last());
             }
             GameHost.LoadStage("skymeadow");
         }
