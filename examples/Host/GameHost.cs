@@ -112,6 +112,7 @@ namespace Host
             {
                 if (old) Object.Destroy(old);
             }
+            UnityEngine.Networking.NetworkServer.DestroySceneObjects();
             var all = new List<GameObject>(roots);
             if (stage)
             {
@@ -187,7 +188,10 @@ namespace Host
             return panel;
         }
 
-        /// <summary>Loads the scene of that name as the run's next stage: its Stage starts on the next frame.</summary>
+        /// <summary>
+        /// Loads the scene of that name as the run's next stage: the objects spawned in the last one
+        /// go, and the new Stage starts on the next frame.
+        /// </summary>
         public static Stage LoadStage(string sceneName)
         {
             LoadScene(sceneName, true);

@@ -2,6 +2,7 @@ using System.Linq;
 using HelldiversMod.Survivors.Helldiver;
 using HelldiversMod.Survivors.Helldiver.Components;
 using Host;
+using R2API.Networking.Interfaces;
 using RoR2;
 using RoR2.Skills;
 using RoR2.UI;
@@ -56,6 +57,7 @@ namespace HelldiversMod.Tests
         {
             Game.Start();
             CharacterBody body = GameHost.SpawnSurvivor();
+            // Rebuilt twice: the row is cleared before each rebuild, so there is one.
             LoadoutPanelController panel = GameHost.OpenLoadoutPanel();
             panel.Rebuild();
             GameHost.Step(1);
@@ -63,7 +65,7 @@ namespace HelldiversMod.Tests
             Transform row = StratagemRow(panel);
             Assert.NotNull(row);
             Assert.Equal("Stratagems", Language.GetString(row.Find("SlotLabel").GetComponent<LanguageTextMeshController>().token));
-            Assert.NotNull(row.Find("ButtonContainer/Edit"));
+            Assert.Equal("Set Stratagems", row.Find("ButtonContainer/Edit").GetComponent<TooltipProvider>().overrideTitleText);
             GenericSkill[] slots = GameHost.Survivor.bodyPrefab.GetComponent<StratagemSlots>().slots;
             HGButton[] buttons = SlotButtons(row);
             Assert.Equal(4, buttons.Length);
@@ -180,6 +182,17 @@ namespace HelldiversMod.Tests
             Assert.NotNull(hud.GetComponent<StratagemDialHud>());
             SkillIcon[] icons = hud.GetComponentsInChildren<SkillIcon>(true).Where(i => i.name.StartsWith("StratagemIcon")).ToArray();
             Assert.Equal(body.GetComponent<StratagemSlots>().slots, icons.Select(i => i.targetSkill));
+            Assert.Equal("1", icons[0].transform.parent.Find("Key").GetComponentInChildren<HGTextMeshProUGUI>().text);
+
+            // Closed, the codes show only when the settings say always: the panel is rebuilt to follow them.
+            Transform Drawer() => hud.GetComponentsInChildren<Transform>(true).Single(t => t.name == "Drawer");
+            Assert.False(Drawer().gameObject.activeSelf);
+            HelldiversConfig.dialShowCodesAlways.Value = true;
+            GameHost.Step(2);
+            Assert.True(Drawer().gameObject.activeSelf);
+            HelldiversConfig.dialShowCodesAlways.Value = false;
+            GameHost.Step(2);
+            Assert.False(Drawer().gameObject.activeSelf);
 
             // The uplink opens the dial: slot 1 (Orbital Precision, right right up) lights as it is typed.
             body.inputBank.skill4.down = true;
@@ -254,6 +267,150 @@ namespace HelldiversMod.Tests
             Assert.Equal(before.idealLocalCameraPos.value, after.idealLocalCameraPos.value);
             Assert.Equal(1f, rig.fadeStartDistance);
             CloseHud(hud);
+        }
+
+        private static KeyCode KeyFor(Direction d) =>
+            d == Direction.Up ? KeyCode.W : d == Direction.Down ? KeyCode.S : d == Direction.Left ? KeyCode.A : KeyCode.D;
+
+        // The bazaar loaded, the player at the cabinet with coins in hand.
+        private static StratagemHeroInteractable EnterBazaar(CharacterBody body, uint coins)
+        {
+            GameHost.LoadStage("bazaar");
+            LocalUserManager.GetFirstLocalUser().currentNetworkUser.lunarCoins = coins;
+            return Object.FindObjectOfType<StratagemHeroInteractable>();
+        }
+
+        private static int ItemsOfTier(CharacterBody body, ItemTier tier) =>
+            ItemCatalog.itemDefs.Where(i => i.tier == tier).Sum(i => body.inventory.GetItemCountEffective(i));
+
+        [Fact]
+        public void StratagemHeroInTheBazaarPlayedThroughEveryRoundEarnsAnItem()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            HUD hud = GameHost.ShowHud();
+            GameHost.LoadStage("skymeadow");
+            Assert.Null(Object.FindObjectOfType<StratagemHeroInteractable>());
+            StratagemHeroInteractable cabinet = EnterBazaar(body, 1);
+            Assert.NotNull(cabinet);
+            var game = cabinet.GetComponent<StratagemHeroController>();
+
+            body.GetComponent<Interactor>().AttemptInteraction(cabinet.gameObject);
+            Assert.True(game.IsPlaying);
+            Assert.Equal(0u, LocalUserManager.GetFirstLocalUser().currentNetworkUser.lunarCoins);
+            Transform screen = hud.mainContainer.transform.Find("StratagemHeroScreen");
+            Assert.True(screen.Find("Game").gameObject.activeSelf);
+            Assert.Equal(12, game.TotalRounds);
+            Assert.Equal("ROUND", screen.Find("Game/Contents/RoundLabel").GetComponent<HGTextMeshProUGUI>().text);
+
+            // Every round is a code from the catalog, shown on the screen.
+            int rounds = 0;
+            while (game.IsPlaying)
+            {
+                if (game.InputIndex == 0)
+                {
+                    rounds++;
+                    Assert.Contains(StratagemCatalog.All, p => p.Dial.SequenceEqual(game.CurrentSequence));
+                    Assert.Equal(game.CurrentName.ToUpperInvariant(), screen.Find("Game/Contents/Name").GetComponent<HGTextMeshProUGUI>().text);
+                    Assert.Equal(game.CurrentSequence.Length, screen.Find("Game/Contents").GetComponentsInChildren<Image>().Count(i => i.name.StartsWith("Arrow") && i.enabled));
+                }
+                Tap(KeyFor(game.CurrentSequence[game.InputIndex]));
+            }
+            Assert.True(game.GameWon);
+            Assert.Equal(12, rounds);
+            Assert.True(game.Score >= 3000, game.Score.ToString());
+            Assert.Equal(1, ItemsOfTier(body, ItemTier.Tier1));
+            Assert.Contains(game.Score.ToString(), Chat.log.Last());
+            Assert.Contains(game.Score.ToString(), screen.Find("Result/Text").GetComponent<HGTextMeshProUGUI>().text);
+            CloseHud(hud);
+        }
+
+        [Fact]
+        public void StratagemHeroCostsALunarCoinAndPlaysOncePerStage()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            NetworkUser user = LocalUserManager.GetFirstLocalUser().currentNetworkUser;
+            Interactor player = body.GetComponent<Interactor>();
+
+            // No coin: refused, nothing taken.
+            StratagemHeroInteractable cabinet = EnterBazaar(body, 0);
+            Assert.Equal("Stratagem Hero: insert coin, 1 lunar coin", cabinet.GetContextString(player));
+            player.AttemptInteraction(cabinet.gameObject);
+            Assert.False(cabinet.GetComponent<StratagemHeroController>().IsPlaying);
+            Assert.Equal(Language.GetString("CALDAREX_HELLDIVER_HERO_DENIED_COINS"), Chat.log.Last());
+
+            // With a coin: one game, then refused for the rest of the stage, the coins kept.
+            user.lunarCoins = 3;
+            player.AttemptInteraction(cabinet.gameObject);
+            var game = cabinet.GetComponent<StratagemHeroController>();
+            Assert.True(game.IsPlaying);
+            Tap(KeyFor(game.CurrentSequence[0]) == KeyCode.W ? KeyCode.S : KeyCode.W);
+            Assert.False(game.IsPlaying);
+            Assert.Contains("No reward", Chat.log.Last());
+            player.AttemptInteraction(cabinet.gameObject);
+            Assert.False(game.IsPlaying);
+            Assert.Equal(2u, user.lunarCoins);
+            Assert.Equal(Language.GetString("CALDAREX_HELLDIVER_HERO_DENIED_PLAYED"), Chat.log.Last());
+            Assert.Equal(Language.GetString("CALDAREX_HELLDIVER_HERO_CONTEXT_PLAYED"), cabinet.GetContextString(player));
+
+            // The next visit plays again.
+            cabinet = EnterBazaar(body, 2);
+            player.AttemptInteraction(cabinet.gameObject);
+            Assert.True(cabinet.GetComponent<StratagemHeroController>().IsPlaying);
+            Assert.Equal(1u, user.lunarCoins);
+            GameHost.LoadStage("skymeadow");
+        }
+
+        [Fact]
+        public void StratagemHeroScoreEarnsAnItemOfEachTierItsScoreReaches()
+        {
+            Game.Start();
+            // The game's drop lists hold no tier 2 item here: the 6500 reward shows in the chat's count only.
+            foreach ((int score, int tier1, int tier3, string chat) in new[] { (2999, 0, 0, "No reward"), (3000, 1, 0, "1 reward!"),
+                (6500, 1, 0, "2 rewards!"), (8199, 1, 0, "2 rewards!"), (8200, 1, 1, "3 rewards!") })
+            {
+                CharacterBody body = GameHost.SpawnSurvivor();
+                uint netId = LocalUserManager.GetFirstLocalUser().currentNetworkUser.netId.Value;
+                StratagemHeroInteractable cabinet = EnterBazaar(body, 1);
+                body.GetComponent<Interactor>().AttemptInteraction(cabinet.gameObject);
+
+                // The client reports its score; a second report for the same game earns nothing.
+                new StratagemHeroNet.ScoreReport { userNetId = netId, score = score }.Send(R2API.Networking.NetworkDestination.Server);
+                new StratagemHeroNet.ScoreReport { userNetId = netId, score = 9999 }.Send(R2API.Networking.NetworkDestination.Server);
+                Assert.Equal(tier1, ItemsOfTier(body, ItemTier.Tier1));
+                Assert.Equal(tier3, ItemsOfTier(body, ItemTier.Tier3));
+                Assert.Contains(">" + score + "<", Chat.log.Last());
+                Assert.Contains(chat, Chat.log.Last());
+            }
+            GameHost.LoadStage("skymeadow");
+        }
+
+        [Fact]
+        public void LobbyDisplayWearsTheSelectedSkinAndIdlesWithItsWeaponHidden()
+        {
+            Game.Start();
+            GameObject display = GameHost.ShowLobbyDisplay(1);
+            SkinDef skin = display.GetComponent<ModelSkinController>().skins[1];
+            Assert.Equal("CALDAREX_HELLDIVER_SKIN_CLASSIC_NAME", skin.nameToken);
+            // A part the skin dresses in another material than the preview's own.
+            string PathOf(Transform part) => part.parent == skin.rootObject.transform ? part.name : PathOf(part.parent) + "/" + part.name;
+            CharacterModel.RendererInfo dressed = skin.skinDefParams.rendererInfos.First(r => r.defaultMaterial
+                && r.defaultMaterial != GameHost.Survivor.displayPrefab.transform.Find(PathOf(r.renderer.transform)).GetComponent<Renderer>().sharedMaterial);
+            Assert.Same(dressed.defaultMaterial, display.transform.Find(PathOf(dressed.renderer.transform)).GetComponent<Renderer>().sharedMaterial);
+
+            // The idle: after a full breath it may stretch, then it breathes again; the gun never shows.
+            var idle = display.GetComponent<LobbyDisplayController>();
+            Animator animator = display.GetComponent<Animator>();
+            idle.stretchChanceOverride = 1f;
+            animator.Play("Breath", 0, 1.1f);
+            GameHost.Step(1);
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Stretch"));
+            animator.Play("Stretch", 0, 0.95f);
+            GameHost.Step(1);
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Breath"));
+            Assert.Equal(Vector3.zero, WeaponModelSwapper.WeaponBone(display.transform).localScale);
+            Object.Destroy(display);
         }
     }
 }
