@@ -428,7 +428,8 @@ namespace RoR2
             }
             set
             {
-                if (_cachedBody != value)
+                // By reference: a body already destroyed, then cleared, is still a change.
+                if (!ReferenceEquals(_cachedBody, value))
                 {
                     _cachedBody = value;
                     onBodyChanged?.Invoke();

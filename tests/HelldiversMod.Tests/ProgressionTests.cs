@@ -233,5 +233,136 @@ namespace HelldiversMod.Tests
             Object.Destroy(hudObject);
             GameHost.Step(1);
         }
+
+        [Fact]
+        public void DeedValuesAreRunTotalsAndAFeatNeedsOneReportAtItsMark()
+        {
+            Game.Start();
+            UserProfile profile = GameHost.NewProfile();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            UnlockableDef stim = Variant(body, "Utility", "HelldiversStim").unlockableDef;
+            HealthComponent health = body.healthComponent;
+            var healed = new List<float>();
+            System.Action<CharacterMaster, Deed, float> listen = (m, d, v) => { if (d == Deed.Healed) healed.Add(v); };
+            ServiceRecord.onDeed += listen;
+            for (int i = 0; i < 4; i++)
+            {
+                health.health = health.fullHealth * 0.1f;
+                health.Heal(health.fullHealth * 0.9f, default(ProcChainMask));
+                if (i == 2) Assert.False(profile.HasUnlockable(stim));
+            }
+            ServiceRecord.onDeed -= listen;
+            Assert.Equal(new[] { 0.9f, 1.8f, 2.7f, 3.6f }, healed.Select(v => (float)System.Math.Round(v, 2)));
+            Assert.True(profile.HasUnlockable(stim));
+
+            // Fall damage is the faller's deed; an AI master on the same body is nobody's.
+            ulong falls = profile.statSheet.GetStatValueULong(HelldiversStats.For(Deed.Fall));
+            health.TakeDamage(new DamageInfo { damage = 1f, damageType = DamageType.FallDamage, position = body.corePosition });
+            Assert.Equal(falls + 1, profile.statSheet.GetStatValueULong(HelldiversStats.For(Deed.Fall)));
+            body.master.playerCharacterMasterController = null;
+            health.TakeDamage(new DamageInfo { damage = 1f, damageType = DamageType.FallDamage, position = body.corePosition });
+            Assert.Equal(falls + 1, profile.statSheet.GetStatValueULong(HelldiversStats.For(Deed.Fall)));
+            GameHost.SpawnSurvivor();
+        }
+
+        [Fact]
+        public void ClearAchievementsCheckTheWinTheDifficultyAndTheBody()
+        {
+            Game.Start();
+            UserProfile profile = GameHost.NewProfile();
+            void End(DifficultyIndex difficulty, bool won, bool spawn = true)
+            {
+                if (spawn) GameHost.SpawnSurvivor(); else Run.StartRun(GameHost.Survivor);
+                Run.instance.ruleBook.difficulty = difficulty;
+                GameHost.EndRun(won);
+            }
+            End(DifficultyIndex.Hard, true, spawn: false);
+            End(DifficultyIndex.Normal, true);
+            End(DifficultyIndex.Hard, false);
+            Assert.Empty(profile.achievementsList);
+            End(DifficultyIndex.Eclipse3, true);
+            Assert.True(profile.HasAchievement(HelldiversUnlockables.DecoratedVeteran));
+
+            // With Typhoon loaded, Hero of Super Earth needs its 3.5 scaling.
+            profile = GameHost.NewProfile();
+            DifficultyCatalog.difficultyDefs.Add(new DifficultyDef(3.5f, "TYPHOON_NAME", true));
+            var typhoon = new RuleChoiceDef { difficultyIndex = (DifficultyIndex)(DifficultyCatalog.difficultyDefs.Count - 1) };
+            RuleCatalog.allChoicesDefs.Add(typhoon);
+            try
+            {
+                End(DifficultyIndex.Hard, true);
+                Assert.Equal(new[] { HelldiversUnlockables.DecoratedVeteran }, profile.achievementsList);
+                End(typhoon.difficultyIndex, true);
+                Assert.True(profile.HasAchievement(HelldiversUnlockables.HeroOfSuperEarth));
+            }
+            finally
+            {
+                RuleCatalog.allChoicesDefs.Remove(typhoon);
+                DifficultyCatalog.difficultyDefs.RemoveAt(DifficultyCatalog.difficultyDefs.Count - 1);
+                GameHost.SpawnSurvivor();
+            }
+        }
+
+        [Fact]
+        public void LockedChoicesWaitForTheirUnlockUnlessUnlockEverythingIsSet()
+        {
+            Game.Start();
+            UserProfile profile = GameHost.NewProfile();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            Assert.Null(Variant(body, "Primary", "HelldiversLiberator").unlockableDef);
+            Assert.Null(Variant(body, "StratagemSlot1", "HelldiversOrbitalPrecision").unlockableDef);
+            UnlockableDef punisher = Variant(body, "Primary", "HelldiversPunisher").unlockableDef;
+            Assert.Same(Unlock(HelldiversUnlockables.Punisher), punisher);
+            Assert.False(profile.HasUnlockable(punisher));
+            // Each achievement's reward opens a skin, a skill or a stratagem.
+            var opened = body.GetComponentInChildren<ModelSkinController>(true).skins.Select(s => s.unlockableDef)
+                .Concat(body.GetComponents<GenericSkill>().Where(g => g.skillFamily != null).SelectMany(g => g.skillFamily.variants).Select(v => v.unlockableDef))
+                .Where(u => u).Distinct().OrderBy(u => u.cachedName);
+            Assert.Equal(AchievementManager.achievementDefs.Select(a => Unlock(a.unlockableRewardIdentifier)).OrderBy(u => u.cachedName), opened);
+
+            string path = Path.Combine(Game.ConfigFolder, "unlock-everything.cfg");
+            File.WriteAllText(path, "[Gameplay]\nUnlock Everything = true\n");
+            HelldiversConfig.Init(new ConfigFile(path, true));
+            try
+            {
+                Assert.True(HelldiversUnlockables.unlockEverything);
+                Assert.Null(HelldiversUnlockables.For(HelldiversUnlockables.Punisher, "", null));
+                Assert.Same(punisher, Unlock(HelldiversUnlockables.Punisher));
+            }
+            finally { HelldiversUnlockables.unlockEverything = false; }
+        }
+
+        [Fact]
+        public void AllySplashFollowsTheArtifactAndTheFriendlyFireSetting()
+        {
+            Game.Start();
+            GameHost.SpawnSurvivor();
+            CharacterBody ally = GameHost.PlaceEnemy(new Vector3(50f, 0f, 0f), 1000f);
+            ally.teamComponent.teamIndex = TeamIndex.Player;
+            HealthComponent health = ally.healthComponent;
+            float Lost(System.Action hit) { health.health = 1000f; hit(); return 1000f - health.health; }
+            float AllyBlast(float distance) => Lost(() => TrueDemocracy.AllyBlast(null, TeamIndex.Player, ally.corePosition + Vector3.right * distance, 10f, 100f,
+                BlastAttack.FalloffModel.SweetSpot, 0f, Vector3.zero, DamageTypeCombo.GenericSpecial, DamageColorIndex.Default));
+            float Blast() => Lost(() => new BlastAttack { teamIndex = TeamIndex.Player, position = ally.corePosition, radius = 5f, baseDamage = 100f, falloffModel = BlastAttack.FalloffModel.None }.Fire());
+
+            Assert.Equal((50f, 12.5f, 0f), (AllyBlast(2f), AllyBlast(8f), Blast()));
+            HelldiversConfig.friendlyFireDisabled.Value = true;
+            try
+            {
+                Assert.Equal((0f, 0f), (AllyBlast(2f), Blast()));
+                RunArtifactManager.instance.SetArtifactEnabled(TrueDemocracy.artifactDef, true);
+                Assert.Equal((0f, 100f), (AllyBlast(2f), Blast()));
+                Assert.True(FriendlyFireManager.ShouldDirectHitProceed(health, TeamIndex.Player));
+                ally.teamComponent.teamIndex = TeamIndex.Monster;
+                Assert.False(FriendlyFireManager.ShouldSplashHitProceed(health, TeamIndex.Monster));
+            }
+            finally
+            {
+                HelldiversConfig.friendlyFireDisabled.Value = false;
+                RunArtifactManager.instance.SetArtifactEnabled(TrueDemocracy.artifactDef, false);
+                Object.Destroy(ally.gameObject);
+                GameHost.Step(1);
+            }
+        }
     }
 }
