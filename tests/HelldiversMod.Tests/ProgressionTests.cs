@@ -7,6 +7,7 @@ using HelldiversMod.Survivors.Helldiver.Components;
 using Host;
 using RoR2;
 using RoR2.Skills;
+using RoR2.Stats;
 using RoR2.UI;
 using UnityEngine;
 using Xunit;
@@ -363,6 +364,31 @@ namespace HelldiversMod.Tests
                 Object.Destroy(ally.gameObject);
                 GameHost.Step(1);
             }
+        }
+
+        [Fact]
+        public void StunsCountOnlyWhenFreshAndSentryDeploymentsCountPerRun()
+        {
+            Game.Start();
+            UserProfile profile = GameHost.NewProfile();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            CharacterBody enemy = GameHost.PlaceEnemy(body.corePosition + Vector3.forward * 20f);
+            var hurt = enemy.gameObject.AddComponent<SetStateOnHurt>();
+            hurt.targetStateMachine = enemy.gameObject.AddComponent<EntityStateMachine>();
+            StatDef stuns = HelldiversStats.For(Deed.Stunned);
+            void Stun() => enemy.healthComponent.TakeDamage(new DamageInfo { attacker = body.gameObject, damage = 1f, damageType = DamageType.Stun1s, position = enemy.corePosition });
+            Stun();
+            Stun();
+            Assert.Equal(1UL, profile.statSheet.GetStatValueULong(stuns));
+
+            // Catch: 20 sentries in one run.
+            UnlockableDef mortar = Variant(body, "StratagemSlot1", "HelldiversMortarTurret").unlockableDef;
+            for (int i = 1; i < Requirement.sentries; i++) ServiceRecord.SentryDeployed(body.gameObject);
+            body = GameHost.SpawnSurvivor();
+            for (int i = 1; i < Requirement.sentries; i++) ServiceRecord.SentryDeployed(body.gameObject);
+            Assert.False(profile.HasUnlockable(mortar));
+            ServiceRecord.SentryDeployed(body.gameObject);
+            Assert.True(profile.HasUnlockable(mortar));
         }
     }
 }
