@@ -379,6 +379,7 @@ namespace HelldiversMod.Tests
             void Stun() => enemy.healthComponent.TakeDamage(new DamageInfo { attacker = body.gameObject, damage = 1f, damageType = DamageType.Stun1s, position = enemy.corePosition });
             Stun();
             Stun();
+            Object.Destroy(enemy.gameObject);
             Assert.Equal(1UL, profile.statSheet.GetStatValueULong(stuns));
 
             // Catch: 20 sentries in one run.
