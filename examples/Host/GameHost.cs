@@ -1,7 +1,7 @@
 // The host's part, which BepInEx and the game play in a real install: start the plug-in as the
 // chainloader does, let the game collect the content packs and fill its catalogs, start a run
-// with the survivor, spawn its body, step frames and place enemies. The example program and the
-// tests both play the game through it.
+// with the survivor, spawn its body, step frames, place enemies, sign in a profile and end a run.
+// The example program and the tests both play the game through it.
 using System.IO;
 using BepInEx;
 using HelldiversMod;
