@@ -346,6 +346,11 @@ namespace RoR2
             GlobalEventManager.ServerHitEnemy(damageInfo, gameObject);
             if (!alive)
             {
+                CharacterDeathBehavior death = GetComponent<CharacterDeathBehavior>();
+                if (death)
+                {
+                    death.OnDeath();
+                }
                 GlobalEventManager.RaiseCharacterDeathServer(report);
             }
         }
@@ -1114,7 +1119,21 @@ namespace RoR2
 
         public void BeginRagdoll(Vector3 force)
         {
-            global::On.RoR2.RagdollController.Run_BeginRagdoll((s, f) => { }, this, force);
+            global::On.RoR2.RagdollController.Run_BeginRagdoll((s, f) =>
+            {
+                // The bones go limp: the animator and the listed components stop.
+                if (s.animator)
+                {
+                    s.animator.enabled = false;
+                }
+                foreach (MonoBehaviour c in s.componentsToDisableOnRagdoll)
+                {
+                    if (c)
+                    {
+                        c.enabled = false;
+                    }
+                }
+            }, this, force);
         }
     }
 

@@ -228,5 +228,24 @@ namespace HelldiversMod.Tests
             Assert.IsType<EntityStates.SurvivorPod.ReleaseFinished>(pod.state);
             Assert.IsType<EntityStates.GenericCharacterMain>(rider.state);
         }
+    
+        [Fact]
+        public void OnDeathTheRagdollCarriesTheFeetOnTheCalves()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            Transform armature = body.modelLocator.modelTransform.Find("HelldiverArmature");
+            Transform calf = armature.Find("Root/hip/Pelvis/Pelvis.L/Thigh.L/Calf.L");
+            Transform foot = armature.Find("Root/Core/ToeControl.L/ToePivot.L/IKLeg.L/Foot.L");
+            Transform toes = armature.Find("Root/Core/ToeControl.L");
+
+            body.healthComponent.TakeDamage(new DamageInfo { damage = 1e6f });
+            GameHost.Step(1);
+
+            Assert.IsType<EntityStates.GenericCharacterDeath>(EntityStateMachine.FindByCustomName(body.gameObject, "Body").state);
+            Assert.Same(calf, foot.parent);
+            Assert.Same(foot, toes.parent);
+            Assert.True(body.modelLocator.modelTransform.GetComponentInChildren<SkinnedMeshRenderer>().updateWhenOffscreen);
+        }
     }
 }
