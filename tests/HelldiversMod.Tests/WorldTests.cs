@@ -247,5 +247,36 @@ namespace HelldiversMod.Tests
             Assert.Same(foot, toes.parent);
             Assert.True(body.modelLocator.modelTransform.GetComponentInChildren<SkinnedMeshRenderer>().updateWhenOffscreen);
         }
+    
+        [Fact]
+        public void AnAIHelldiverThrowsShootsDivesAndChasesByItsDrivers()
+        {
+            Game.Start();
+            GameHost.SpawnSurvivor();
+            GameObject prefab = MasterCatalog.GetMasterPrefab(MasterCatalog.FindMasterIndex("HelldiversMonsterMaster"));
+            Vector3 at = new Vector3(500f, 0f, 0f);
+            CharacterMaster master = new MasterSummon { masterPrefab = prefab, position = at, preSpawnSetupCallback = m => m.teamIndex = TeamIndex.Player }.Perform();
+            CharacterBody ai = master.GetBody();
+            SkillLocator skills = ai.skillLocator;
+            CharacterBody enemy = GameHost.PlaceEnemy(at + new Vector3(0f, 0f, 20f));
+            GameHost.Step(5);
+            Assert.True(skills.secondary.stock < skills.secondary.maxStock);
+
+            enemy.transform.position = at + new Vector3(0f, 0f, 45f);
+            GameHost.Step(50);
+            Assert.True(skills.primary.stock < skills.primary.maxStock);
+
+            enemy.transform.position = at + new Vector3(0f, 0f, 5f);
+            GameHost.Step(50);
+            Assert.True(skills.utility.stock < skills.utility.maxStock);
+
+            enemy.transform.position = at + new Vector3(0f, 0f, 200f);
+            GameHost.Step(2);
+            Assert.Equal(Vector3.forward, ai.inputBank.moveVector);
+            Assert.True(ai.inputBank.sprint.down);
+            Object.Destroy(master.gameObject);
+            Object.Destroy(ai.gameObject);
+            Object.Destroy(enemy.gameObject);
+        }
     }
 }
