@@ -41,6 +41,11 @@ namespace RoR2
         // object of the type for a path not listed there). The same path gives the same object back.
         public static T Load<T>(string path) where T : UnityEngine.Object
         {
+            UnityEngine.Object own = GameContentDef(path, typeof(T));
+            if (own)
+            {
+                return (T)own;
+            }
             return (T)PlaceholderAssets.Game.Load(path, typeof(T));
         }
     }

@@ -1,4 +1,5 @@
 using System.Linq;
+using HelldiversMod.Modules;
 using HelldiversMod.Survivors.Helldiver.Components;
 using HelldiversMod.Survivors.Helldiver.SkillStates;
 using Host;
@@ -277,6 +278,24 @@ namespace HelldiversMod.Tests
             Object.Destroy(master.gameObject);
             Object.Destroy(ai.gameObject);
             Object.Destroy(enemy.gameObject);
+        }
+    
+        [Fact]
+        public void AHeldItemShowsItsDisplayOnTheModelByTheSurvivorsRules()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            CharacterModel model = body.modelLocator.modelTransform.GetComponent<CharacterModel>();
+            Assert.Equal(ItemDisplays.KeyAssets.Count, model.itemDisplayRuleSet.keyAssetRuleGroups.Length);
+            Transform chest = model.GetComponent<ChildLocator>().FindChild("Chest");
+            int before = chest.childCount;
+
+            body.inventory.GiveItemPermanent(RoR2Content.Items.AlienHead, 1);
+            GameHost.Step(1);
+            Assert.Equal(before + 1, chest.childCount);
+            Transform display = chest.GetChild(before);
+            Assert.Equal("da42c73aefb9b8c4696df6bed0f914ef(Clone)", display.name);
+            Assert.Equal(new Vector3(-0.2032755f, 0.4167157f, -0.1571796f), display.localPosition);
         }
     }
 }
