@@ -54,13 +54,13 @@ namespace Host
             return body;
         }
 
-        /// <summary>A new run whose player arrives as on a run's first stage: in the body's pod, at the point.</summary>
+        /// <summary>A new run whose player arrives as on entering a stage: in the body's pod, at the point.
+        /// The pod starts falling on the next step.</summary>
         public static CharacterBody SpawnSurvivorInPod(Vector3 position, ulong seed = 0)
         {
             Run.StartRun(Survivor, seed);
             CharacterBody body = LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(position, Quaternion.identity);
             Run.instance.HandlePlayerFirstEntryAnimation(body, position, Quaternion.identity);
-            Step(1);
             return body;
         }
 

@@ -1145,7 +1145,7 @@ namespace RoR2
         public bool hidePassenger = true;
         public EntityStates.SerializableEntityStateType passengerState;
         public CharacterBody currentPassengerBody;
-        public readonly CallbackCheck<bool, GameObject> handleVehicleExitRequestServer = new CallbackCheck<bool, GameObject>();
+        public CallbackCheck<bool, GameObject> handleVehicleExitRequestServer = new CallbackCheck<bool, GameObject>();
 
         public void EjectPassenger(GameObject bodyObject)
         {

@@ -5,6 +5,12 @@ namespace RoR2
 {
     public partial class VehicleSeat
     {
+        // Each seat has its own exit callbacks (a copy must not share the prefab's).
+        protected virtual void Awake()
+        {
+            handleVehicleExitRequestServer = new CallbackCheck<bool, GameObject>();
+        }
+
         /// <summary>Seats the body: it rides at the seat in the seat's passenger state.</summary>
         public void AssignPassenger(GameObject bodyObject)
         {
@@ -58,7 +64,7 @@ namespace RoR2
     public partial class SurvivorPodController
     {
         // The pod keeps its rider in until it allows the exit.
-        protected virtual void Awake()
+        protected virtual void Start()
         {
             VehicleSeat seat = GetComponent<VehicleSeat>();
             if (seat)

@@ -1,5 +1,6 @@
 using System.Linq;
 using HelldiversMod.Modules;
+using HelldiversMod.Survivors.Helldiver;
 using HelldiversMod.Survivors.Helldiver.Components;
 using HelldiversMod.Survivors.Helldiver.SkillStates;
 using Host;
@@ -203,7 +204,7 @@ namespace HelldiversMod.Tests
             Assert.Equal("HelldiverPod(Clone)", seat.name);
             EntityStateMachine pod = EntityStateMachine.FindByCustomName(seat.gameObject, "Main");
             EntityStateMachine rider = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
-            GameHost.Step(1);
+            GameHost.Step(2);
             Assert.IsType<HellpodDescent>(pod.state);
             Assert.IsType<HellpodSalute>(rider.state);
 
@@ -296,6 +297,186 @@ namespace HelldiversMod.Tests
             Transform display = chest.GetChild(before);
             Assert.Equal("da42c73aefb9b8c4696df6bed0f914ef(Clone)", display.name);
             Assert.Equal(new Vector3(-0.2032755f, 0.4167157f, -0.1571796f), display.localPosition);
+        }
+    
+        // ---- the rules the jobs rest on ----
+
+        [Fact]
+        public void VoiceLinesKeepTheirGapsAndCooldownsAndTheVolumesMuteByAmount()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            HealthComponent health = body.healthComponent;
+            int from = AkSoundEngine.posted.Count;
+            int Pains() => AkSoundEngine.posted.Skip(from).Count(p => p.Key == HelldiverVoice.Pain && p.Value == body.gameObject);
+
+            // Pain only at or below 30% health, then not again within its cooldown; death always speaks.
+            health.TakeDamage(new DamageInfo { damage = health.fullCombinedHealth * 0.5f });
+            Assert.Equal(0, Pains());
+            health.TakeDamage(new DamageInfo { damage = health.fullCombinedHealth * 0.25f });
+            Assert.Equal(1, Pains());
+            GameHost.Step(100);
+            health.TakeDamage(new DamageInfo { damage = health.fullCombinedHealth * 0.1f });
+            Assert.Equal(1, Pains());
+            health.TakeDamage(new DamageInfo { damage = health.fullCombinedHealth });
+            Assert.Equal(2, Pains());
+
+            // A volume of 80 sends 20 to the mute RTPC, and 0 (off) sends 100.
+            float voice = HelldiversConfig.voiceVolume.Value, pod = HelldiversConfig.podMusicVolume.Value;
+            HelldiversConfig.voiceVolume.Value = 80f;
+            HelldiversConfig.podMusicVolume.Value = 0f;
+            Assert.Equal(20f, AkSoundEngine.rtpcValues["VO_Mute"]);
+            Assert.Equal(100f, AkSoundEngine.rtpcValues["PodMusic_Mute"]);
+            HelldiversConfig.voiceVolume.Value = voice;
+            HelldiversConfig.podMusicVolume.Value = pod;
+        }
+
+        [Fact]
+        public void TheSaluteWaitsForTheGroundAndTheChatAndCountsOnlyInsideTheZone()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            EntityStateMachine machine = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
+            var far = new GameObject("Zone").AddComponent<HoldoutZoneController>();
+            far.transform.position = new Vector3(0f, 0f, 50f);
+
+            body.characterMotor.isGrounded = false;
+            Press(KeyCode.Alpha5);
+            GameHost.Step(1);
+            Assert.IsNotType<EmoteState>(machine.state);
+
+            body.characterMotor.isGrounded = true;
+            var events = new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            events.SetSelectedObject(new GameObject("Chat").AddComponent<TMPro.TMP_InputField>().gameObject);
+            Press(KeyCode.Alpha5);
+            GameHost.Step(1);
+            Assert.IsNotType<EmoteState>(machine.state);
+            Object.Destroy(events.gameObject);
+            GameHost.Step(1);
+
+            Press(KeyCode.Alpha5);
+            GameHost.Step(1);
+            Assert.IsType<EmoteState>(machine.state);
+            far.charge = 0f;
+            GameHost.Step(10);
+            Assert.Equal(10 * 0.02f / far.baseChargeDuration, far.charge, 5);
+
+            // Leaving the ground ends it.
+            body.characterMotor.isGrounded = false;
+            GameHost.Step(2);
+            Assert.IsNotType<EmoteState>(machine.state);
+            Object.Destroy(far.gameObject);
+        }
+
+        [Fact]
+        public void TheRadioSpeaksOnlyForEaglesAndALostRunOrANewStageStopsTheMusic()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            GenericSkill orbital = body.GetComponent<StratagemSlots>().slots[0];
+            GameHost.Step(30);
+            int from = AkSoundEngine.posted.Count;
+            orbital.stock = 0;
+            GameHost.Step(300);
+            Assert.False(Posted("Play_VO_Eagle1_Rearm", null, from));
+            orbital.stock = 1;
+
+            var escape = new GameObject("EscapeSequence").AddComponent<EscapeSequenceController>();
+            escape.SetCountdownTime(120);
+            GameHost.Step(200);
+            // The countdown going back up is a new escape: the shuttle is called again.
+            escape.SetCountdownTime(12);
+            GameHost.Step(200);
+            escape.SetCountdownTime(120);
+            GameHost.Step(30);
+            Assert.Equal(2, AkSoundEngine.posted.Skip(from).Count(p => p.Key == "Play_VO_MC_Shuttle"));
+
+            Run.instance.BeginGameOver(ScriptableObject.CreateInstance<GameEndingDef>());
+            GameHost.Step(2);
+            Assert.True(Posted("Stop_Extraction_Music", null, from));
+            Assert.False(Posted("Play_Extraction_Sting", null, from));
+
+            GameHost.SpawnSurvivor();
+            GameHost.LoadScene("golemplains", true);
+            GameHost.Step(2);
+            from = AkSoundEngine.posted.Count;
+            escape.SetCountdownTime(100);
+            GameHost.Step(2);
+            Assert.True(Posted("Play_Extraction_Music", null, from));
+            GameHost.LoadScene("golemplains", true);
+            GameHost.Step(2);
+            Assert.True(Posted("Stop_Extraction_Music", null, from));
+            Object.Destroy(escape.gameObject);
+        }
+
+        [Fact]
+        public void PodMusicPlaysOnlyOnTheFirstStageWithItsVolumeOnAndThePodHoldsItsRiderUntilLanded()
+        {
+            Game.Start();
+            int from = AkSoundEngine.posted.Count;
+            CharacterBody body = GameHost.SpawnSurvivorInPod(Vector3.zero);
+            Run.instance.stageClearCount = 1;
+            GameHost.Step(2);
+            Assert.False(Posted("Play_Pod_Music", null, from));
+
+            // Asking out during the fall does nothing.
+            body.inputBank.interact.down = true;
+            GameHost.Step(2);
+            body.inputBank.interact.down = false;
+            Assert.NotNull(body.currentVehicle);
+
+            float volume = HelldiversConfig.podMusicVolume.Value;
+            HelldiversConfig.podMusicVolume.Value = 0f;
+            GameHost.SpawnSurvivorInPod(Vector3.zero);
+            GameHost.Step(2);
+            Assert.False(Posted("Play_Pod_Music", null, from));
+            HelldiversConfig.podMusicVolume.Value = volume;
+            GameHost.SpawnSurvivor();
+        }
+
+        [Fact]
+        public void NoShipsOverSkylessScenesAndTheFleetWaitsForTheBody()
+        {
+            Game.Start();
+            GameHost.SpawnSurvivor();
+            int ships = StandInLoop.FindAll("SuperDestroyerSky_0").Length;
+            GameHost.LoadScene("bazaar", true);
+            GameHost.Step(1);
+            Assert.Equal(ships, StandInLoop.FindAll("SuperDestroyerSky_0").Length);
+
+            Run.StartRun(GameHost.Survivor);
+            GameHost.LoadScene("golemplains", true);
+            GameHost.Step(1);
+            Assert.Equal(ships, StandInLoop.FindAll("SuperDestroyerSky_0").Length);
+            LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(Vector3.zero, Quaternion.identity);
+            Assert.Equal(ships + 1, StandInLoop.FindAll("SuperDestroyerSky_0").Length);
+            GameHost.SpawnSurvivor();
+        }
+
+        [Fact]
+        public void TheIntroStaysVanillaWhenTurnedOffAndTheOutroPelicanFliesInSpace()
+        {
+            Game.Start();
+            HelldiversStaticValues.customIntroEnabled = false;
+            GameObject colonyShip = Part("Colony Ship");
+            GameHost.LoadScene("intro", false, colonyShip);
+            HelldiversStaticValues.customIntroEnabled = true;
+            Assert.Null(colonyShip.transform.Find("SuperDestroyerIntro"));
+
+            GameObject set = Part("Set 2 - Space");
+            Transform ship = Part("Dropship, Space", set.transform).transform;
+            SkinnedMeshRenderer oldHull = Part("DropshipMesh", ship).AddComponent<SkinnedMeshRenderer>();
+            oldHull.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(4f, 3f, 30f)) };
+            Transform bone = Part("Base", Part("ROOT", Part("DropshipArmature", ship).transform).transform).transform;
+            // A ship without its rig is left alone.
+            GameObject moonSet = Part("Set 1 - Moon Surface");
+            SkinnedMeshRenderer bare = Part("DropshipMesh", Part("Dropship", moonSet.transform).transform).AddComponent<SkinnedMeshRenderer>();
+
+            GameHost.LoadScene("outro", false, set, moonSet);
+            Transform pelican = bone.Find("PelicanRescue");
+            Assert.Equal(Quaternion.Euler(RescueShipSwap.euler) * Quaternion.Euler(0f, 0f, 180f), pelican.localRotation);
+            Assert.True(bare.enabled);
+            Assert.Null(pelican.GetComponentInChildren<MeshCollider>());
         }
     }
 }
