@@ -346,6 +346,11 @@ namespace RoR2
             GlobalEventManager.ServerHitEnemy(damageInfo, gameObject);
             if (!alive)
             {
+                CharacterDeathBehavior death = GetComponent<CharacterDeathBehavior>();
+                if (death)
+                {
+                    death.OnDeath();
+                }
                 GlobalEventManager.RaiseCharacterDeathServer(report);
             }
         }
@@ -1121,7 +1126,21 @@ namespace RoR2
 
         public void BeginRagdoll(Vector3 force)
         {
-            global::On.RoR2.RagdollController.Run_BeginRagdoll((s, f) => { }, this, force);
+            global::On.RoR2.RagdollController.Run_BeginRagdoll((s, f) =>
+            {
+                // The bones go limp: the animator and the listed components stop.
+                if (s.animator)
+                {
+                    s.animator.enabled = false;
+                }
+                foreach (MonoBehaviour c in s.componentsToDisableOnRagdoll)
+                {
+                    if (c)
+                    {
+                        c.enabled = false;
+                    }
+                }
+            }, this, force);
         }
     }
 
@@ -1133,7 +1152,7 @@ namespace RoR2
         public bool hidePassenger = true;
         public EntityStates.SerializableEntityStateType passengerState;
         public CharacterBody currentPassengerBody;
-        public readonly CallbackCheck<bool, GameObject> handleVehicleExitRequestServer = new CallbackCheck<bool, GameObject>();
+        public CallbackCheck<bool, GameObject> handleVehicleExitRequestServer = new CallbackCheck<bool, GameObject>();
 
         public void EjectPassenger(GameObject bodyObject)
         {
