@@ -69,5 +69,24 @@ namespace Host
             projectile.transform.position = point;
             projectile.GetComponent<RoR2.Projectile.ProjectileController>().ReportImpact(new RoR2.Projectile.ProjectileImpactInfo { collider = hit, estimatedPointOfImpact = point });
         }
+
+        private static BoxCollider ground;
+
+        /// <summary>The stage's floor at height 0: a world-layer collider that things land on.</summary>
+        public static Collider Ground
+        {
+            get
+            {
+                if (!ground)
+                {
+                    var go = new GameObject("Ground");
+                    go.layer = LayerIndex.world.intVal;
+                    go.transform.position = new Vector3(0f, -0.5f, 0f);
+                    ground = go.AddComponent<BoxCollider>();
+                    ground.size = new Vector3(2000f, 1f, 2000f);
+                }
+                return ground;
+            }
+        }
     }
 }

@@ -404,7 +404,8 @@ namespace RoR2
         public static partial class Buffs
         {
             public static BuffDef Bleeding = MakeBuff("bdBleeding", true, true);
-            public static BuffDef Cloak = MakeBuff("bdCloak", false, false);
+            // The same asset as the game's Addressables path for it.
+            public static BuffDef Cloak = LoadBuff("RoR2/Base/Common/bdCloak.asset", false, false);
             public static BuffDef HiddenInvincibility = MakeBuff("bdHiddenInvincibility", false, false);
             public static BuffDef NoCooldowns = MakeBuff("bdNoCooldowns", false, false);
             public static BuffDef OnFire = MakeBuff("bdOnFire", true, true);
@@ -423,6 +424,15 @@ namespace RoR2
         {
             BuffDef def = ScriptableObject.CreateInstance<BuffDef>();
             def.name = name;
+            def.canStack = canStack;
+            def.isDebuff = isDebuff;
+            return def;
+        }
+
+        // The game's buff asset at that Addressables path, with its flags.
+        internal static BuffDef LoadBuff(string path, bool canStack, bool isDebuff)
+        {
+            BuffDef def = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<BuffDef>(path).WaitForCompletion();
             def.canStack = canStack;
             def.isDebuff = isDebuff;
             return def;

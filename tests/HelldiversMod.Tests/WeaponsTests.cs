@@ -41,6 +41,18 @@ namespace HelldiversMod.Tests
             button.down = false;
         }
 
+        /// <summary>Steps until the thrown projectile that carries T is in the scene.</summary>
+        private static T Thrown<T>() where T : Component
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                T found = Object.FindObjectOfType<T>();
+                if (found) return found;
+                GameHost.Step(1);
+            }
+            return null;
+        }
+
         private static float Damage(CharacterBody enemy) => enemy.healthComponent.fullHealth - enemy.healthComponent.health;
 
         private static EntityState State(CharacterBody body, string machine) => EntityStateMachine.FindByCustomName(body.gameObject, machine).state;
@@ -109,8 +121,7 @@ namespace HelldiversMod.Tests
             CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 30f), 100000f);
             Collider hull = enemy.gameObject.AddComponent<CapsuleCollider>();
             Press(ref body.inputBank.skill1);
-            ProjectileController bolt = Object.FindObjectOfType<ProjectileController>();
-            Assert.Equal("HelldiversDominatorBolt(Clone)", bolt.name);
+            ProjectileController bolt = Object.FindObjectOfType<DominatorProjectile>().GetComponent<ProjectileController>();
             GameHost.Step(5);
             Assert.True(bolt.transform.position.z > 10f);
 
@@ -228,6 +239,107 @@ namespace HelldiversMod.Tests
             body.skillLocator.primary.stock = 3;
             body.skillLocator.primary.ApplyAmmoPack();
             Assert.Equal(4, body.skillLocator.primary.stock);
+        }
+            [Fact]
+        public void FragGrenadeLandsAndBlowsUpWhenItsFuseRunsOut()
+        {
+            CharacterBody body = Spawn();
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 12f));
+            Press(ref body.inputBank.skill2, 10);
+            Assert.Equal(1, body.skillLocator.secondary.stock);
+            ProjectileStickOnImpact grenade = Thrown<ProjectileStickOnImpact>();
+            Assert.Equal("HelldiversFragGrenadeProjectile(Clone)", grenade.name);
+
+            GameHost.ReportImpact(grenade.gameObject, new Vector3(0f, 0f, 10f), GameHost.Ground);
+            GameHost.Step(10);
+            Assert.Equal(new Vector3(0f, 0f, 10f), grenade.transform.position);
+            GameHost.Step(150);
+
+            Assert.False(grenade);
+            Assert.Equal(body.damage * 20f, Damage(enemy), 2);
+            Object.Destroy(enemy.gameObject);
+        }
+
+        [Fact]
+        public void CookingShortensTheFuseByTheTimeHeld()
+        {
+            // Held for 1 s: the fuse is 2 s.
+            Spawn();
+            Assert.InRange(FuseAfterCooking(50), 1.96f, 2.04f);
+            // A tap leaves it at nearly 3 s; holding past 2.5 s throws it anyway with 0.5 s left.
+            Assert.InRange(FuseAfterCooking(1), 2.9f, 3f);
+            Assert.InRange(FuseAfterCooking(200), 0.46f, 0.54f);
+        }
+
+        /// <summary>Cooks a frag for that many frames and gives the seconds from its throw to its blast.</summary>
+        private static float FuseAfterCooking(int frames)
+        {
+            CharacterBody body = GameHost.SpawnSurvivor();
+            body.inputBank.skill2.down = true;
+            float thrown = -1f;
+            for (int i = 0; i < 400; i++)
+            {
+                if (i == frames) body.inputBank.skill2.down = false;
+                GameHost.Step(1);
+                bool flying = Object.FindObjectOfType<ProjectileStickOnImpact>();
+                if (flying && thrown < 0f) thrown = Time.fixedTime;
+                if (!flying && thrown >= 0f) return Time.fixedTime - thrown;
+            }
+            return -1f;
+        }
+
+        [Fact]
+        public void SmokeCloaksTheDiverOnceItLandsAndShootingBreaksTheCloak()
+        {
+            CharacterBody body = Spawn("HelldiversSmokeGrenade");
+            Press(ref body.inputBank.skill2);
+            SmokeZone smoke = Thrown<SmokeZone>();
+            GameHost.Step(10);
+            Assert.False(body.hasCloakBuff);
+
+            GameHost.ReportImpact(smoke.gameObject, new Vector3(0f, 0f, 4f), GameHost.Ground);
+            GameHost.Step(3);
+            Assert.True(body.hasCloakBuff);
+
+            // The throw is over; the first shot breaks the cloak.
+            GameHost.Step(20);
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f));
+            Press(ref body.inputBank.skill1);
+            GameHost.Step(1);
+            Assert.True(Damage(enemy) > 0f);
+            Assert.False(body.HasBuff(RoR2Content.Buffs.Cloak));
+            Object.Destroy(smoke.gameObject);
+            Object.Destroy(enemy.gameObject);
+        }
+
+        [Fact]
+        public void StunGrenadeStunsAndSlowsTheEnemiesAroundWhereItLands()
+        {
+            CharacterBody body = Spawn("HelldiversStunGrenade");
+            CharacterBody near = GameHost.PlaceEnemy(new Vector3(0f, 0f, 15f));
+            CharacterBody far = GameHost.PlaceEnemy(new Vector3(0f, 0f, 40f));
+            foreach (CharacterBody enemy in new[] { near, far })
+            {
+                EntityStateMachine machine = enemy.gameObject.AddComponent<EntityStateMachine>();
+                machine.customName = "Body";
+                machine.mainStateType = new SerializableEntityStateType(typeof(GenericCharacterMain));
+                enemy.gameObject.AddComponent<SetStateOnHurt>().targetStateMachine = machine;
+            }
+            Press(ref body.inputBank.skill2);
+            StunZone stun = Thrown<StunZone>();
+
+            GameHost.ReportImpact(stun.gameObject, new Vector3(0f, 0f, 10f), GameHost.Ground);
+            GameHost.Step(2);
+            BuffDef slow = stun.GetComponent<BuffWard>().buffDef;
+            Assert.Equal("bdSlow80", slow.name);
+            Assert.IsType<StunState>(State(near, "Body"));
+            Assert.IsType<GenericCharacterMain>(State(far, "Body"));
+            Assert.True(near.HasBuff(slow));
+            Assert.False(far.HasBuff(slow));
+            Assert.False(body.HasBuff(slow));
+            Object.Destroy(stun.gameObject);
+            Object.Destroy(near.gameObject);
+            Object.Destroy(far.gameObject);
         }
     }
 }
