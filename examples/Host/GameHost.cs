@@ -88,5 +88,12 @@ namespace Host
                 return ground;
             }
         }
+
+        /// <summary>The engine's grounding: the body's motor touches down.</summary>
+        public static void Land(CharacterBody body)
+        {
+            var hit = new CharacterMotor.HitGroundInfo { position = body.footPosition, velocity = body.characterMotor.velocity };
+            body.characterMotor.RaiseHitGround(ref hit);
+        }
     }
 }

@@ -49,6 +49,7 @@ namespace RoR2
         public float moveSpeed;
         public float damage;
         public float attackSpeed = 1f;
+        public float armor;
         public bool isSprinting;
         public bool isPlayerControlled;
         public bool isBoss;
@@ -157,6 +158,7 @@ namespace RoR2
             maxHealth = baseMaxHealth;
             damage = baseDamage;
             attackSpeed = baseAttackSpeed * (1f + args.attackSpeedMultAdd);
+            armor = baseArmor + args.armorAdd;
             moveSpeed = args.moveSpeedRootCount > 0 ? 0f : baseMoveSpeed * (1f + args.moveSpeedMultAdd);
             if (isSprinting)
             {

@@ -341,5 +341,98 @@ namespace HelldiversMod.Tests
             Object.Destroy(near.gameObject);
             Object.Destroy(far.gameObject);
         }
+            [Fact]
+        public void CombatDiveLaunchesWithArmourAndInvincibilityThenSlows()
+        {
+            CharacterBody body = Spawn();
+            body.inputBank.moveVector = Vector3.right;
+            Press(ref body.inputBank.skill3);
+            GameHost.Step(2);
+            Assert.IsType<Roll>(State(body, "Body"));
+            Assert.Equal(1, body.skillLocator.utility.stock);
+            Assert.True(body.characterMotor.velocity.x > body.moveSpeed * 4f);
+            Assert.True(body.characterMotor.rootMotion.y > 0f);
+            Assert.Equal(300f, body.armor);
+            Assert.True(body.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
+
+            GameHost.Step(34);
+            Assert.IsType<GenericCharacterMain>(State(body, "Body"));
+            Assert.True(body.HasBuff(RoR2Content.Buffs.Slow50));
+            Assert.False(body.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
+            GameHost.Step(70);
+            Assert.Equal(0f, body.armor);
+            body.inputBank.moveVector = Vector3.zero;
+        }
+
+        [Fact]
+        public void UnderTrueDemocracyTheDiveIsARollWithOneAirDivePerJump()
+        {
+            Spawn();
+            RunArtifactManager.instance.SetArtifactEnabled(TrueDemocracy.artifactDef, true);
+            CharacterBody body = LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(Vector3.zero, Quaternion.identity);
+            GameHost.Step(5);
+            GenericSkill dive = body.skillLocator.utility;
+            Assert.Equal(1, dive.maxStock);
+
+            // In the air: one dive, then none until he lands, even once the charge is back.
+            Press(ref body.inputBank.skill3);
+            GameHost.Step(1);
+            Assert.IsType<DiveRoll>(State(body, "Body"));
+            Assert.True(body.HasBuff(JunkContent.Buffs.IgnoreFallDamage));
+            GameHost.Step(400);
+            Assert.Equal(1, dive.stock);
+            Press(ref body.inputBank.skill3);
+            GameHost.Step(1);
+            Assert.IsType<GenericCharacterMain>(State(body, "Body"));
+
+            GameHost.Land(body);
+            Press(ref body.inputBank.skill3);
+            GameHost.Step(1);
+            Assert.IsType<DiveRoll>(State(body, "Body"));
+
+            // The artifact off: the two-charge dive again.
+            RunArtifactManager.instance.SetArtifactEnabled(TrueDemocracy.artifactDef, false);
+            Assert.Equal(typeof(Roll), dive.skillDef.activationState.stateType);
+            Assert.Equal(2, dive.skillDef.baseMaxStock);
+        }
+
+        [Fact]
+        public void StimHealsAThirdAndQuickensTheDiver()
+        {
+            CharacterBody body = Spawn("HelldiversStim");
+            float move = body.moveSpeed, attack = body.attackSpeed;
+            body.healthComponent.TakeDamage(new DamageInfo { damage = 60f });
+            Press(ref body.inputBank.skill3);
+            GameHost.Step(2);
+
+            Assert.Equal(body.maxHealth - 60f + 0.3f * body.maxHealth, body.healthComponent.health, 3);
+            Assert.True(body.HasBuff(HelldiversBuffs.stimBuff));
+            Assert.Equal(move * 1.3f, body.moveSpeed, 3);
+            Assert.Equal(attack * 1.3f, body.attackSpeed, 3);
+            Assert.Equal(0, body.skillLocator.utility.stock);
+        }
+
+        [Fact]
+        public void JumpPackLiftsFallsAndEndsOnLandingWithoutFallDamage()
+        {
+            CharacterBody body = Spawn("HelldiversJumpPack");
+            Press(ref body.inputBank.skill3);
+            GameHost.Step(1);
+            Assert.IsType<JumpPack>(State(body, "JumpPack"));
+            Assert.True(body.HasBuff(JunkContent.Buffs.IgnoreFallDamage));
+
+            // Up for about 1.5 s, then down.
+            float climb = body.characterMotor.rootMotion.y;
+            GameHost.Step(60);
+            Assert.True(body.characterMotor.rootMotion.y > climb + 10f);
+            float top = body.characterMotor.rootMotion.y;
+            GameHost.Step(60);
+            Assert.True(body.characterMotor.rootMotion.y < top);
+
+            GameHost.Land(body);
+            GameHost.Step(2);
+            Assert.IsNotType<JumpPack>(State(body, "JumpPack"));
+            Assert.Equal(0f, body.characterMotor.rootMotion.y);
+        }
     }
 }
