@@ -207,5 +207,31 @@ namespace Host
             Step(1);
             return display;
         }
+
+        private static BoxCollider ground;
+
+        /// <summary>The stage's floor at height 0: a world-layer collider that things land on.</summary>
+        public static Collider Ground
+        {
+            get
+            {
+                if (!ground)
+                {
+                    var go = new GameObject("Ground");
+                    go.layer = LayerIndex.world.intVal;
+                    go.transform.position = new Vector3(0f, -0.5f, 0f);
+                    ground = go.AddComponent<BoxCollider>();
+                    ground.size = new Vector3(2000f, 1f, 2000f);
+                }
+                return ground;
+            }
+        }
+
+        /// <summary>The engine's grounding: the body's motor touches down.</summary>
+        public static void Land(CharacterBody body)
+        {
+            var hit = new CharacterMotor.HitGroundInfo { position = body.footPosition, velocity = body.characterMotor.velocity };
+            body.characterMotor.RaiseHitGround(ref hit);
+        }
     }
 }
