@@ -156,5 +156,38 @@ namespace HelldiversMod.Tests
             Assert.False(player.GetComponent<HelldiversPowerWeaponSync>().IsPowerWeaponActive);
             Object.Destroy(second.gameObject);
         }
+
+        [Fact]
+        public void SupplyDropLandsAZoneThatBuffsAndHealsAllies()
+        {
+            Game.Start();
+            CharacterBody player = GameHost.SpawnSurvivor();
+            player.healthComponent.health = player.healthComponent.fullHealth * 0.5f;
+            CallIn(player, StratagemType.SupplyDrop, new Vector3(5f, 0f, 0f));
+            GameHost.Step(150);
+            Assert.False(player.HasBuff(HelldiversBuffs.supplyDropBuff));
+
+            GameHost.Step(100);
+            Assert.True(player.HasBuff(HelldiversBuffs.supplyDropBuff));
+            Assert.True(player.healthComponent.health > player.healthComponent.fullHealth * 0.55f);
+            Wait(60f);
+            Assert.Empty(Object.FindObjectsOfType<BuffWard>());
+        }
+
+        [Fact]
+        public void ShieldRelayLandsAndEndsAfterThirtySeconds()
+        {
+            Game.Start();
+            CharacterBody player = GameHost.SpawnSurvivor();
+            CallIn(player, StratagemType.ShieldRelay, new Vector3(5f, 0f, 0f));
+            GameHost.Step(250);
+            ShieldRelayController relay = Object.FindObjectsOfType<ShieldRelayController>().Single();
+            Assert.Equal(new Vector3(5f, 0f, 0f), relay.transform.position);
+            Assert.IsType<ShieldRelayDeployed>(relay.GetComponent<EntityStateMachine>().state);
+            Assert.True(relay.GetComponent<ChildLocator>().FindChild("Bubble").gameObject.activeSelf);
+
+            Wait(30f);
+            Assert.False(relay);
+        }
     }
 }
