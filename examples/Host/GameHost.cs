@@ -7,6 +7,7 @@ using BepInEx;
 using HelldiversMod;
 using RoR2;
 using RoR2.ContentManagement;
+using RoR2.Projectile;
 using UnityEngine;
 
 namespace Host
@@ -47,7 +48,21 @@ namespace Host
             for (int i = 0; i < frames; i++) StandInLoop.Step(deltaTime);
         }
 
-        /// <summary>A monster body with that much health at the point, in the scene from the next frame.</summary>
+        /// <summary>The engine's collision: the projectile has flown to the point and hit the collider there
+        /// (null: the ground), as its physics would report it.</summary>
+        public static void ReportImpact(GameObject projectile, Vector3 point, Collider collider = null)
+        {
+            projectile.transform.position = point;
+            projectile.GetComponent<ProjectileController>().ReportImpact(new ProjectileImpactInfo { collider = collider, estimatedPointOfImpact = point });
+        }
+
+        /// <summary>The game's ammo pickup touched by the body: each of its skills gets an ammo pack.</summary>
+        public static void PickUpAmmoPack(CharacterBody body)
+        {
+            foreach (GenericSkill skill in body.GetComponents<GenericSkill>()) skill.ApplyAmmoPack();
+        }
+
+        /// <summary>A monster body with that much health and a hurt box at the point, in the scene from the next frame.</summary>
         public static CharacterBody PlaceEnemy(Vector3 position, float health = 1000f)
         {
             var go = new GameObject("EnemyBody");
@@ -56,6 +71,16 @@ namespace Host
             go.AddComponent<HealthComponent>();
             CharacterBody body = go.AddComponent<CharacterBody>();
             body.baseMaxHealth = health;
+            // Its model's one hurt box, on the entity layer, as attacks and searches find it.
+            var model = new GameObject("EnemyModel");
+            model.transform.SetParent(go.transform, false);
+            model.layer = LayerIndex.entityPrecise.intVal;
+            HurtBox box = model.AddComponent<HurtBox>();
+            box.healthComponent = go.GetComponent<HealthComponent>();
+            box.collider = model.AddComponent<CapsuleCollider>();
+            body.hurtBoxGroup = box.hurtBoxGroup = model.AddComponent<HurtBoxGroup>();
+            body.hurtBoxGroup.hurtBoxes = new[] { box };
+            body.mainHurtBox = body.hurtBoxGroup.mainHurtBox = box;
             Step(1);
             return body;
         }

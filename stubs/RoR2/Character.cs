@@ -166,9 +166,17 @@ namespace RoR2
             {
                 skillLocator.primary.bonusStockAdd = args.primarySkill.bonusStockAdd;
             }
+            // Cooldown items: each Alien Head takes 25% off every skill's cooldown, a Hardlight
+            // Afterburner a third off the utility's.
+            int alienHeads = inventory ? inventory.GetItemCountEffective(RoR2Content.Items.AlienHead) : 0;
             foreach (GenericSkill skill in GetComponents<GenericSkill>())
             {
                 skill.RecalculateMaxStock();
+                skill.cooldownScale = Mathf.Pow(0.75f, alienHeads);
+            }
+            if (skillLocator && skillLocator.utility && inventory && inventory.GetItemCountEffective(RoR2Content.Items.UtilitySkillMagazine) > 0)
+            {
+                skillLocator.utility.cooldownScale *= 2f / 3f;
             }
             hasCloakBuff = HasBuff(RoR2Content.Buffs.Cloak);
             if (healthComponent)

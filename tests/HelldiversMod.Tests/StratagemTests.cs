@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using BepInEx.Configuration;
+using HelldiversMod.Survivors.Helldiver;
+using HelldiversMod.Survivors.Helldiver.Components;
+using HelldiversMod.Survivors.Helldiver.SkillStates;
+using Host;
+using RoR2;
+using R2API.Networking.Interfaces;
+using RoR2.Projectile;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace HelldiversMod.Tests
+{
+    public class StratagemTests : IDisposable
+    {
+        private readonly List<CharacterBody> enemies = new List<CharacterBody>();
+
+        // Enemies, beacons and lasers of a test leave the scene with it, so no later test meets them.
+        public void Dispose()
+        {
+            foreach (CharacterBody enemy in enemies) if (enemy) Object.DestroyImmediate(enemy.gameObject);
+            for (StratagemOnImpact old; (old = Object.FindObjectOfType<StratagemOnImpact>()) != null;) Object.DestroyImmediate(old.gameObject);
+            for (OrbitalLaserController old; (old = Object.FindObjectOfType<OrbitalLaserController>()) != null;) Object.DestroyImmediate(old.gameObject);
+        }
+
+        private CharacterBody Enemy(Vector3 at)
+        {
+            CharacterBody enemy = GameHost.PlaceEnemy(at, 100000f);
+            enemies.Add(enemy);
+            return enemy;
+        }
+
+        // The player's loadout: these stratagems in slots 1.., then a new run with the body spawned.
+        private static CharacterBody Spawn(params string[] stratagems)
+        {
+            Game.Start();
+            if (LocalUserManager.GetFirstLocalUser() == null) GameHost.SpawnSurvivor();
+            GameObject prefab = GameHost.Survivor.bodyPrefab;
+            GenericSkill[] skills = prefab.GetComponents<GenericSkill>();
+            var loadout = new Loadout();
+            for (int i = 0; i < stratagems.Length; i++)
+            {
+                int slot = Array.FindIndex(skills, s => s.skillName == "StratagemSlot" + (i + 1));
+                int variant = Array.FindIndex(skills[slot].skillFamily.variants, v => v.skillDef.skillName == "Helldivers" + stratagems[i]);
+                loadout.bodyLoadoutManager.SetSkillVariant(BodyCatalog.FindBodyIndex(prefab), slot, (uint)variant);
+            }
+            LocalUserManager.GetFirstLocalUser().userProfile.SetLoadout(loadout);
+            return GameHost.SpawnSurvivor();
+        }
+
+        private static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            GameHost.Step(1);
+            Input.SetKey(key, false);
+            GameHost.Step(4);
+        }
+
+        private static void Press(Action<bool> button)
+        {
+            button(true);
+            GameHost.Step(2);
+            button(false);
+            GameHost.Step(2);
+        }
+
+        private static void Special(CharacterBody body) => Press(d => body.inputBank.skill4.down = d);
+        private static void Primary(CharacterBody body) => Press(d => body.inputBank.skill1.down = d);
+
+        private static void Dial(string code)
+        {
+            foreach (char c in code)
+                Press(c == 'U' ? KeyCode.UpArrow : c == 'D' ? KeyCode.DownArrow : c == 'L' ? KeyCode.LeftArrow : KeyCode.RightArrow);
+        }
+
+        // Uplink, code, throw: the beacon in flight.
+        private static StratagemOnImpact Throw(CharacterBody body, string code)
+        {
+            Special(body);
+            Dial(code);
+            Primary(body);
+            GameHost.Step(15);
+            return Object.FindObjectOfType<StratagemOnImpact>();
+        }
+
+        // ... and the host reports its landing at the point.
+        private static StratagemOnImpact Call(CharacterBody body, string code, Vector3 at)
+        {
+            StratagemOnImpact beacon = Throw(body, code);
+            GameHost.ReportImpact(beacon.gameObject, at);
+            return beacon;
+        }
+
+        private static float Lost(CharacterBody enemy) => enemy.healthComponent.fullHealth - enemy.healthComponent.health;
+
+        private static float Seconds(float s) { GameHost.Step(Mathf.RoundToInt(s / 0.02f)); return s; }
+
+        private static T Private<T>(object o, string field) =>
+            (T)o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+
+        [Fact]
+        public void SpecialOpensTheUplinkACodeArmsTheBeaconAndPrimaryThrowsIt()
+        {
+            CharacterBody body = Spawn("OrbitalPrecision");
+            var dialer = body.GetComponent<StratagemDialer>();
+            GenericSkill slot = dialer.Slot(0);
+            EntityStateMachine uplink = EntityStateMachine.FindByCustomName(body.gameObject, "Uplink");
+
+            Special(body);
+            Assert.IsType<StratagemUplinkState>(uplink.state);
+            Assert.True(dialer.IsOpen);
+            Assert.True(body.HasBuff(HelldiversBuffs.stratagemUplinkBuff));
+            // The dial keys don't fire the guns.
+            Assert.False(body.skillLocator.primary.CanExecute());
+            Assert.False(body.skillLocator.secondary.CanExecute());
+
+            Dial("RRU");
+            Assert.IsType<StratagemArmedState>(uplink.state);
+            Assert.False(dialer.IsOpen);
+            Assert.False(body.HasBuff(HelldiversBuffs.stratagemUplinkBuff));
+            Assert.Same(StratagemCatalog.Get(StratagemType.OrbitalPrecision).ThrowSkillDef, body.skillLocator.primary.skillDef);
+            Assert.NotNull(body.GetComponent<HelldiversAnimatorDriver>().HandR.Find("HeldBeacon"));
+            Assert.False(body.skillLocator.special.CanExecute());
+
+            Primary(body);
+            GameHost.Step(25);
+            Assert.Equal(0, slot.stock);
+            Assert.Equal("HelldiversLiberator", body.skillLocator.primary.skillDef.skillName);
+            Assert.IsNotType<StratagemArmedState>(uplink.state);
+            Assert.Null(body.GetComponent<HelldiversAnimatorDriver>().HandR.Find("HeldBeacon"));
+            StratagemOnImpact beacon = Object.FindObjectOfType<StratagemOnImpact>();
+            Assert.Equal(StratagemType.OrbitalPrecision, beacon.stratagemType);
+            Assert.Same(body.gameObject, beacon.GetComponent<ProjectileController>().owner);
+            Assert.True(beacon.transform.position.z > 5f);
+        }
+
+        [Fact]
+        public void TheBeaconLandsShowsItsBeamAndOrbitalPrecisionStrikesAfterTheDelay()
+        {
+            CharacterBody body = Spawn("OrbitalPrecision");
+            CharacterBody enemy = Enemy(new Vector3(0f, 0f, 32f));
+            StratagemOnImpact beacon = Call(body, "RRU", new Vector3(0f, 0f, 30f));
+
+            Assert.False(beacon.GetComponent<ProjectileSimple>().enabled);
+            Assert.Equal(new Vector3(0f, 0f, 30f), beacon.LandPosition);
+            GameObject beam = Private<GameObject>(beacon, "verticalBeam");
+            Assert.Equal(new Vector3(0f, 0f, 30f), beam.transform.position);
+            Seconds(3.8f);
+            Assert.Equal(0f, Lost(enemy));
+            Assert.True(beam);
+            Seconds(0.4f);
+            Assert.Equal(60f * body.damage, Lost(enemy));
+            Assert.False(beam);
+        }
+
+        [Fact]
+        public void AClientsBeaconLandsWhereTheServerAnnouncesIt()
+        {
+            CharacterBody body = Spawn("OrbitalPrecision");
+            StratagemOnImpact beacon = Throw(body, "RRU");
+            Vector3 rest = new Vector3(3f, 1f, 12f);
+            NetworkServer.active = false;
+            try
+            {
+                new ProjectileLandedNet.Landed { netId = beacon.GetComponent<NetworkIdentity>().netId.Value, position = rest, rotation = Quaternion.identity }
+                    .Send(R2API.Networking.NetworkDestination.Clients);
+            }
+            finally
+            {
+                NetworkServer.active = true;
+            }
+            Assert.Equal(rest, beacon.LandPosition);
+            Assert.False(beacon.GetComponent<ProjectileSimple>().enabled);
+        }
+
+        [Theory]
+        [InlineData("Orbital120mm", "RRDLRD", 5f, 2.5f)]
+        [InlineData("OrbitalGatling", "RDLUU", 4f, 6f)]
+        public void OrbitalBarragesShellTheBeaconsArea(string stratagem, string code, float delay, float barrage)
+        {
+            CharacterBody body = Spawn(stratagem);
+            CharacterBody enemy = Enemy(new Vector3(0f, 0f, 30f));
+            Call(body, code, new Vector3(0f, 0f, 30f));
+            Seconds(delay);
+            Assert.Equal(0f, Lost(enemy));
+            Seconds(barrage);
+            Assert.True(Lost(enemy) > 0f);
+        }
+
+        [Fact]
+        public void OrbitalEMSRootsEnemiesWithoutDamage()
+        {
+            CharacterBody body = Spawn("OrbitalEMS");
+            CharacterBody enemy = Enemy(new Vector3(5f, 0f, 30f));
+            Call(body, "RRLD", new Vector3(0f, 0f, 30f));
+            Seconds(3.9f);
+            Assert.False(enemy.HasBuff(HelldiversBuffs.emsRootBuff));
+            Seconds(0.5f);
+            Assert.True(enemy.HasBuff(HelldiversBuffs.emsRootBuff));
+            Assert.False(body.HasBuff(HelldiversBuffs.emsRootBuff));
+            Assert.Equal(0f, Lost(enemy));
+        }
+
+        [Fact]
+        public void OrbitalLaserWalksToTheNearestEnemyAndBurnsIt()
+        {
+            CharacterBody body = Spawn("OrbitalLaser");
+            CharacterBody enemy = Enemy(new Vector3(12f, 0f, 30f));
+            Call(body, "RDURD", new Vector3(0f, 0f, 30f));
+            Seconds(3.1f);
+            OrbitalLaserController laser = Object.FindObjectOfType<OrbitalLaserController>();
+            Assert.Equal(0f, Lost(enemy));
+            Seconds(1.5f);
+            Assert.True(laser.transform.position.x > 8f);
+            Assert.True(Lost(enemy) >= 4f * body.damage);
+        }
+
+        [Theory]
+        [InlineData("EagleAirstrike", "URDR", 3f, 1f)]
+        [InlineData("Eagle500kg", "URDDD", 5.5f, 2.2f)]
+        [InlineData("EagleStrafing", "URR", 2.5f, 1f)]
+        public void EaglesFlyInAndHitTheBeaconsArea(string stratagem, string code, float delay, float after)
+        {
+            CharacterBody body = Spawn(stratagem);
+            CharacterBody enemy = Enemy(new Vector3(0f, 0f, 30f));
+            Call(body, code, new Vector3(0f, 0f, 30f));
+            Seconds(delay - 0.6f);
+            Assert.NotNull(Object.FindObjectOfType<EagleFlight>());
+            Assert.Equal(0f, Lost(enemy));
+            Seconds(0.6f + after);
+            Assert.True(Lost(enemy) > 0f);
+        }
+    }
+}
