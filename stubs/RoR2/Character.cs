@@ -612,7 +612,9 @@ namespace RoR2
         public ButtonState activateEquipment;
         public ButtonState ping;
 
-        protected virtual void FixedUpdate()
+        // Latched once the frame has run, so every state's FixedUpdate and Update of the frame
+        // sees the press as justPressed, as when the player's controller pushes the inputs.
+        protected virtual void LateUpdate()
         {
             Latch(ref skill1);
             Latch(ref skill2);

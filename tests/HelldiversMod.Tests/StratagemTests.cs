@@ -60,8 +60,10 @@ namespace HelldiversMod.Tests
             GameHost.Step(4);
         }
 
+        // A skill button, pressed a moment (0.16 s) after whatever came before.
         private static void Press(Action<bool> button)
         {
+            GameHost.Step(8);
             button(true);
             GameHost.Step(2);
             button(false);
@@ -70,6 +72,13 @@ namespace HelldiversMod.Tests
 
         private static void Special(CharacterBody body) => Press(d => body.inputBank.skill4.down = d);
         private static void Primary(CharacterBody body) => Press(d => body.inputBank.skill1.down = d);
+
+        // Special again puts the armed beacon away; the uplink is ready again half a second later.
+        private static void PutAway(CharacterBody body)
+        {
+            Special(body);
+            GameHost.Step(25);
+        }
 
         private static void Dial(string code)
         {
@@ -233,6 +242,161 @@ namespace HelldiversMod.Tests
             Assert.Equal(0f, Lost(enemy));
             Seconds(0.6f + after);
             Assert.True(Lost(enemy) > 0f);
+        }
+
+        private static void DialMode(DialInput mode)
+        {
+            HelldiversConfig.dialInput.Value = mode;
+            Assert.Equal(mode, HelldiversStaticValues.dialInput);
+        }
+
+        [Fact]
+        public void CodesPickTheFirstMatchingSlotWithStockAndAWrongKeyIsAnError()
+        {
+            CharacterBody body = Spawn("OrbitalPrecision", "EagleStrafing", "EagleAirstrike", "OrbitalPrecision");
+            var dialer = body.GetComponent<StratagemDialer>();
+            EntityStateMachine uplink = EntityStateMachine.FindByCustomName(body.gameObject, "Uplink");
+
+            Special(body);
+            Dial("U");
+            Assert.Equal(new[] { false, true, true, false }, dialer.Candidate);
+            Dial("L");
+            Assert.True(dialer.ErrorFlashUntil > Time.time);
+            Assert.Empty(dialer.Typed);
+            Assert.IsType<StratagemUplinkState>(uplink.state);
+            Dial("URR");
+            Assert.Equal(1, dialer.ArmedSlot);
+            PutAway(body);
+            Assert.False(dialer.IsArmed);
+            Assert.Equal("HelldiversLiberator", body.skillLocator.primary.skillDef.skillName);
+
+            // The same code in slots 1 and 4: slot 1 first, slot 4 once slot 1 has no stock.
+            Throw(body, "RRU");
+            Assert.Equal(0, dialer.Slot(0).stock);
+            Special(body);
+            Dial("RRU");
+            Assert.Equal(3, dialer.ArmedSlot);
+            PutAway(body);
+
+            // Jump puts the uplink away.
+            Special(body);
+            Press(d => body.inputBank.jump.down = d);
+            Assert.False(dialer.IsOpen);
+            Assert.False(body.HasBuff(HelldiversBuffs.stratagemUplinkBuff));
+        }
+
+        [Fact]
+        public void QuickKeysPickASlotOnlyInQuickKeysModeAndMoveKeysDialWithTheMoveAxes()
+        {
+            CharacterBody body = Spawn("OrbitalPrecision", "EagleStrafing");
+            var dialer = body.GetComponent<StratagemDialer>();
+            try
+            {
+                Special(body);
+                Press(KeyCode.Alpha2);
+                Assert.Equal(1, dialer.ArmedSlot);
+                PutAway(body);
+
+                DialMode(DialInput.ArrowKeys);
+                Special(body);
+                Press(KeyCode.Alpha2);
+                Assert.False(dialer.IsArmed);
+                Assert.True(dialer.IsOpen);
+                Press(d => body.inputBank.jump.down = d);
+                GameHost.Step(25);
+
+                DialMode(DialInput.MoveKeys);
+                Rewired.Player player = LocalUserManager.GetFirstLocalUser().inputPlayer;
+                Special(body);
+                body.inputBank.moveVector = Vector3.forward;
+                GameHost.Step(1);
+                Assert.Equal(Vector3.zero, body.inputBank.moveVector);
+                foreach (var (axis, value) in new[] { ("MoveVertical", 1f), ("MoveHorizontal", 1f), ("MoveHorizontal", 1f) })
+                {
+                    player.SetAxis(axis, value);
+                    GameHost.Step(4);
+                    player.SetAxis(axis, 0f);
+                    GameHost.Step(4);
+                }
+                Assert.Equal(1, dialer.ArmedSlot);
+                body.inputBank.moveVector = Vector3.forward;
+                GameHost.Step(1);
+                Assert.Equal(Vector3.forward, body.inputBank.moveVector);
+                PutAway(body);
+
+                // A quick key on a slot with no stock is an error.
+                DialMode(DialInput.QuickKeys);
+                Throw(body, "RRU");
+                GameHost.Step(25);
+                Special(body);
+                Press(KeyCode.Alpha1);
+                Assert.False(dialer.IsArmed);
+                Assert.True(dialer.ErrorFlashUntil > Time.time);
+            }
+            finally
+            {
+                DialMode(DialInput.QuickKeys);
+            }
+        }
+
+        [Fact]
+        public void TrueDemocracySetsItsOwnCooldownsAndCharges()
+        {
+            CharacterBody body = Spawn("OrbitalPrecision", "EagleStrafing", "Eagle500kg");
+            var dialer = body.GetComponent<StratagemDialer>();
+            Assert.Equal(35f, dialer.Slot(0).finalRechargeInterval);
+            Assert.Equal(3, dialer.Slot(1).maxStock);
+            Assert.Equal(210f, dialer.Slot(2).finalRechargeInterval);
+            try
+            {
+                RunArtifactManager.instance.SetArtifactEnabled(TrueDemocracy.artifactDef, true);
+                body.RecalculateStats();
+                Assert.Equal(80f, dialer.Slot(0).finalRechargeInterval);
+                Assert.Equal(4, dialer.Slot(1).maxStock);
+                Assert.Equal(4, dialer.Slot(1).stock);
+                Assert.Equal(150f, dialer.Slot(2).finalRechargeInterval);
+                // SEAF has no value of its own: its usual cooldown stays.
+                Assert.Equal(300f, StratagemCatalog.Get(StratagemType.SEAFReinforcements).SkillDef.baseRechargeInterval);
+            }
+            finally
+            {
+                RunArtifactManager.instance.SetArtifactEnabled(TrueDemocracy.artifactDef, false);
+            }
+            body.RecalculateStats();
+            Assert.Equal(35f, dialer.Slot(0).finalRechargeInterval);
+            Assert.Equal(3, dialer.Slot(1).maxStock);
+        }
+
+        [Fact]
+        public void CooldownItemsScaleTheSlotsAndAmmoPacksAdvanceTheirRecharge()
+        {
+            CharacterBody body = Spawn("OrbitalPrecision", "EagleStrafing");
+            var dialer = body.GetComponent<StratagemDialer>();
+            body.inventory.GiveItemPermanent(RoR2Content.Items.AlienHead, 2);
+            GameHost.Step(1);
+            Assert.Equal(35f * 0.5625f, dialer.Slot(0).finalRechargeInterval, 3);
+            // The Afterburner's cut is the utility's own, not the stratagems'.
+            body.inventory.GiveItemPermanent(RoR2Content.Items.UtilitySkillMagazine, 1);
+            GameHost.Step(1);
+            Assert.Equal(35f * 0.5625f, dialer.Slot(0).finalRechargeInterval, 3);
+            body.inventory.GiveItemPermanent(DLC1Content.Items.EquipmentMagazineVoid, 2);
+            GameHost.Step(1);
+            Assert.Equal(35f * 0.5625f * 0.81f, dialer.Slot(0).finalRechargeInterval, 3);
+
+            Throw(body, "RRU");
+            GenericSkill slot = dialer.Slot(0);
+            float before = slot.rechargeStopwatch;
+            GameHost.PickUpAmmoPack(body);
+            Assert.Equal(before + slot.finalRechargeInterval * 0.05f, slot.rechargeStopwatch, 4);
+            Assert.Equal(0, slot.stock);
+            Assert.Equal(0f, dialer.Slot(1).rechargeStopwatch);
+
+            // The frenzy's no-cooldown buff runs the slots' recharge three times as fast.
+            before = slot.rechargeStopwatch;
+            body.AddBuff(RoR2Content.Buffs.NoCooldowns);
+            GameHost.Step(10);
+            body.RemoveBuff(RoR2Content.Buffs.NoCooldowns);
+            Assert.Equal(before + 10 * 0.02f * 3f, slot.rechargeStopwatch, 3);
         }
     }
 }
