@@ -133,6 +133,9 @@ namespace HelldiversMod.Tests
             Assert.False(body.HasBuff(HelldiversBuffs.stratagemUplinkBuff));
             Assert.Same(StratagemCatalog.Get(StratagemType.OrbitalPrecision).ThrowSkillDef, body.skillLocator.primary.skillDef);
             Assert.NotNull(body.GetComponent<HelldiversAnimatorDriver>().HandR.Find("HeldBeacon"));
+            // Armed, the uplink stays shut even once its stock is back.
+            GameHost.Step(30);
+            Assert.Equal(1, body.skillLocator.special.stock);
             Assert.False(body.skillLocator.special.CanExecute());
 
             Primary(body);
@@ -229,19 +232,20 @@ namespace HelldiversMod.Tests
         }
 
         [Theory]
-        [InlineData("EagleAirstrike", "URDR", 3f, 1f)]
-        [InlineData("Eagle500kg", "URDDD", 5.5f, 2.2f)]
-        [InlineData("EagleStrafing", "URR", 2.5f, 1f)]
-        public void EaglesFlyInAndHitTheBeaconsArea(string stratagem, string code, float delay, float after)
+        [InlineData("EagleAirstrike", "URDR", 3f, 1f, 0f)]
+        [InlineData("Eagle500kg", "URDDD", 5.5f, 2.2f, 0.4f)]
+        [InlineData("EagleStrafing", "URR", 2.5f, 1f, 0f)]
+        public void EaglesFlyInAndHitTheBeaconsArea(string stratagem, string code, float delay, float after, float bossShear)
         {
             CharacterBody body = Spawn(stratagem);
-            CharacterBody enemy = Enemy(new Vector3(0f, 0f, 30f));
+            CharacterBody boss = Enemy(new Vector3(0f, 0f, 36f));
+            boss.isChampion = true;
             Call(body, code, new Vector3(0f, 0f, 30f));
             Seconds(delay - 0.6f);
             Assert.NotNull(Object.FindObjectOfType<EagleFlight>());
-            Assert.Equal(0f, Lost(enemy));
+            Assert.Equal(0f, Lost(boss));
             Seconds(0.6f + after);
-            Assert.True(Lost(enemy) > 0f);
+            Assert.True(Lost(boss) > bossShear * boss.healthComponent.fullCombinedHealth);
         }
 
         private static void DialMode(DialInput mode)
