@@ -130,7 +130,13 @@ namespace Host
             return scene;
         }
 
-        /// <summary>A monster body with that much health at the point, in the scene from the next frame.</summary>
+        /// <summary>The game's ammo pickup touched by the body: each of its skills gets an ammo pack.</summary>
+        public static void PickUpAmmoPack(CharacterBody body)
+        {
+            foreach (GenericSkill skill in body.GetComponents<GenericSkill>()) skill.ApplyAmmoPack();
+        }
+
+        /// <summary>A monster body with that much health and a hurt box at the point, in the scene from the next frame.</summary>
         public static CharacterBody PlaceEnemy(Vector3 position, float health = 1000f)
         {
             var go = new GameObject("EnemyBody");
@@ -139,6 +145,16 @@ namespace Host
             go.AddComponent<HealthComponent>();
             CharacterBody body = go.AddComponent<CharacterBody>();
             body.baseMaxHealth = health;
+            // Its model's one hurt box, on the entity layer, as attacks and searches find it.
+            var model = new GameObject("EnemyModel");
+            model.transform.SetParent(go.transform, false);
+            model.layer = LayerIndex.entityPrecise.intVal;
+            HurtBox box = model.AddComponent<HurtBox>();
+            box.healthComponent = go.GetComponent<HealthComponent>();
+            box.collider = model.AddComponent<CapsuleCollider>();
+            body.hurtBoxGroup = box.hurtBoxGroup = model.AddComponent<HurtBoxGroup>();
+            body.hurtBoxGroup.hurtBoxes = new[] { box };
+            body.mainHurtBox = body.hurtBoxGroup.mainHurtBox = box;
             Step(1);
             return body;
         }

@@ -15,8 +15,9 @@ namespace RoR2.CharacterAI
 
         public CharacterBody body => master ? master.GetBody() : null;
 
-        // The AI runs on the master's "AI" state machine (added if the master has none).
-        protected virtual void Start()
+        // The AI runs on the master's "AI" state machine (added if the master has none). It is made
+        // as the master wakes, before its body, so the AI's inputs of a step come before the body reads them.
+        private void AddStateMachine()
         {
             stateMachine = EntityStateMachine.FindByCustomName(gameObject, "AI");
             if (!stateMachine)
@@ -127,11 +128,13 @@ namespace EntityStates.AI.Walker
             Vector3 move = Vector3.zero;
             if (chosen)
             {
-                if (moveTarget != null && moveTarget.gameObject && chosen.movementType == AISkillDriver.MovementType.ChaseMoveTarget)
+                if (moveTarget != null && moveTarget.gameObject && chosen.movementType != AISkillDriver.MovementType.Stop)
                 {
                     move = moveTarget.gameObject.transform.position - body.transform.position;
                     move.y = 0f;
                     move = move.normalized * chosen.moveInputScale;
+                    // Strafing circles the target: sideways to the line towards it.
+                    if (chosen.movementType == AISkillDriver.MovementType.StrafeMovetarget) move = Vector3.Cross(Vector3.up, move);
                 }
                 if (chosen.aimType == AISkillDriver.AimType.AtCurrentEnemy) AimAt(ref inputs, baseAI.currentEnemy);
                 else if (chosen.aimType == AISkillDriver.AimType.AtMoveTarget) AimAt(ref inputs, moveTarget);
@@ -146,10 +149,14 @@ namespace EntityStates.AI.Walker
                 Vector3 to = AimPoint(moveTarget) - bank.aimOrigin;
                 press = to == Vector3.zero || Vector3.Dot(to.normalized, bank.aimDirection) > 0.95f;
             }
-            bank.skill1.down = press && chosen.skillSlot == SkillSlot.Primary;
-            bank.skill2.down = press && chosen.skillSlot == SkillSlot.Secondary;
-            bank.skill3.down = press && chosen.skillSlot == SkillSlot.Utility;
-            bank.skill4.down = press && chosen.skillSlot == SkillSlot.Special;
+            // A skill that needs a fresh press (or a tapping driver) gets its button pressed and let go in turn.
+            GenericSkill pressed = chosen ? SkillIn(body, chosen.skillSlot) : null;
+            bool tap = chosen && (chosen.buttonPressType == AISkillDriver.ButtonPressType.TapContinuous || (pressed && pressed.skillDef && pressed.skillDef.mustKeyPress));
+            bank.skill1.down = press && chosen.skillSlot == SkillSlot.Primary && !(tap && bank.skill1.down);
+            bank.skill2.down = press && chosen.skillSlot == SkillSlot.Secondary && !(tap && bank.skill2.down);
+            bank.skill3.down = press && chosen.skillSlot == SkillSlot.Utility && !(tap && bank.skill3.down);
+            bank.skill4.down = press && chosen.skillSlot == SkillSlot.Special && !(tap && bank.skill4.down);
+            bank.sprint.down = chosen && chosen.shouldSprint;
         }
 
         private static BaseAI.Target TargetOf(BaseAI baseAI, AISkillDriver driver, CharacterBody body)
@@ -173,7 +180,7 @@ namespace EntityStates.AI.Walker
         {
             GenericSkill skill = SkillIn(body, driver.skillSlot);
             if (driver.skillSlot != SkillSlot.None && !skill) return false;
-            if (driver.requireSkillReady && (!skill || !skill.CanExecute())) return false;
+            if (driver.requireSkillReady && (!skill || !skill.skillDef || !skill.skillDef.IsReady(skill))) return false;
             float fraction = body.healthComponent.combinedHealthFraction;
             if (fraction < driver.minUserHealthFraction || fraction > driver.maxUserHealthFraction) return false;
             if (driver.moveTargetType == AISkillDriver.TargetType.NearestFriendlyInSkillRange) return true;
