@@ -434,5 +434,70 @@ namespace HelldiversMod.Tests
             Assert.IsNotType<JumpPack>(State(body, "JumpPack"));
             Assert.Equal(0f, body.characterMotor.rootMotion.y);
         }
+            [Fact]
+        public void TheBodysPerFrameComponentsRunWithoutErrorAndShowTheEquippedGun()
+        {
+            System.IO.TextWriter console = System.Console.Out;
+            var log = new System.IO.StringWriter();
+            System.Console.SetOut(log);
+            CharacterBody body;
+            try
+            {
+                body = Spawn("HelldiversCoyote");
+                body.inputBank.moveVector = Vector3.forward;
+                body.inputBank.sprint.down = true;
+                GameHost.Step(30);
+                body.inputBank.sprint.down = false;
+                body.inputBank.skill1.down = true;
+                GameHost.Step(30);
+                body.inputBank.skill1.down = false;
+                Press(ref body.inputBank.skill3);
+                GameHost.Step(150);
+                body.inputBank.moveVector = Vector3.zero;
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+
+            Assert.DoesNotContain("Exception", log.ToString());
+            Transform model = body.modelLocator.modelTransform;
+            foreach (Behaviour part in new Behaviour[]
+            {
+                body.GetComponent<HelldiversWeaponComponent>(), body.GetComponent<HelldiverRecoil>(), body.GetComponent<WeaponModelSwapper>(),
+                body.GetComponent<HelldiversAnimatorDriver>(), body.GetComponent<ShoulderCamera>(), body.GetComponent<CapeOverrideDriver>(),
+                body.GetComponent<DiveRollTracker>(), model.GetComponent<WeaponHide>(), model.GetComponent<SprintArmsOverlay>(),
+                model.GetComponent<LocoRateDriver>(), model.GetComponent<GestureFade>(), model.GetComponent<LexingtonSpinDriver>(),
+                model.GetComponentInChildren<HelldiverCapeSim>(),
+            })
+            {
+                Assert.True(part && part.isActiveAndEnabled);
+            }
+            // The Coyote is the gun in his hands.
+            ChildLocator guns = model.GetComponent<ChildLocator>();
+            Assert.True(guns.FindChild("GunModel_Coyote").gameObject.activeSelf);
+            Assert.False(guns.FindChild("GunModel_Liberator").gameObject.activeSelf);
+            Assert.Equal(2, model.GetComponent<Animator>().GetInteger("weaponIndex"));
+        }
+            [Fact]
+        public void TheDiversBuffsChangeHisStats()
+        {
+            CharacterBody body = Spawn();
+            float move = body.moveSpeed, attack = body.attackSpeed;
+            body.AddBuff(HelldiversBuffs.armorBuff);
+            body.AddBuff(HelldiversBuffs.stratagemUplinkBuff);
+            body.AddBuff(HelldiversBuffs.supplyDropBuff);
+            body.AddBuff(HelldiversBuffs.stimBuff);
+            GameHost.Step(1);
+            Assert.Equal(300f + 100f + 30f, body.armor);
+            Assert.Equal(attack * 1.6f, body.attackSpeed, 3);
+            Assert.Equal(move * 1.3f, body.moveSpeed, 3);
+
+            // The EMS root holds him still whatever the stim adds.
+            body.AddBuff(HelldiversBuffs.emsRootBuff);
+            GameHost.Step(1);
+            Assert.Equal(0f, body.moveSpeed);
+            Assert.True(HelldiversBuffs.emsRootBuff.isDebuff);
+        }
     }
 }
