@@ -499,5 +499,36 @@ namespace HelldiversMod.Tests
             Assert.Equal(0f, body.moveSpeed);
             Assert.True(HelldiversBuffs.emsRootBuff.isDebuff);
         }
+            [Fact]
+        public void SupportWeaponsFireInPlaceOfThePrimaryUntilTheyRunDry()
+        {
+            CharacterBody body = Spawn();
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f), 100000f);
+            HelldiversPowerWeaponSync sync = body.GetComponent<HelldiversPowerWeaponSync>();
+            ChildLocator guns = body.modelLocator.modelTransform.GetComponent<ChildLocator>();
+
+            // The Lexington: 3.3x rounds from its own 300-round belt.
+            sync.Activate(PowerWeaponType.Lexington);
+            Press(ref body.inputBank.skill1);
+            GameHost.Step(1);
+            Assert.IsType<ShootLexington>(State(body, "Weapon"));
+            Assert.Equal(299, body.skillLocator.primary.stock);
+            Assert.Equal(body.damage * 3.3f, Damage(enemy), 2);
+            Assert.True(guns.FindChild("GunModel_Lexington").gameObject.activeSelf);
+            GameHost.Step(10);
+
+            // The Recoilless, handed over with two rockets: its rocket, then the Liberator again when dry.
+            sync.Activate(PowerWeaponType.Recoilless, 2);
+            Press(ref body.inputBank.skill1);
+            Assert.IsType<ShootRecoilless>(State(body, "Weapon"));
+            Assert.Equal(1, body.skillLocator.primary.stock);
+            GameHost.Step(80);
+            Press(ref body.inputBank.skill1);
+            Assert.IsType<ShootRecoilless>(State(body, "Weapon"));
+            Assert.False(sync.IsPowerWeaponActive);
+            Assert.Equal("HelldiversLiberator", body.skillLocator.primary.skillDef.skillName);
+            Assert.True(guns.FindChild("GunModel_Liberator").gameObject.activeSelf);
+            Object.Destroy(enemy.gameObject);
+        }
     }
 }
