@@ -23,13 +23,13 @@ namespace HelldiversMod.Tests
             BodyIndex bodyIndex = BodyCatalog.FindBodyIndex(prefab);
             Loadout.BodyLoadoutManager loadout = LocalUserManager.GetFirstLocalUser().userProfile.loadout.bodyLoadoutManager;
             GenericSkill[] slots = prefab.GetComponents<GenericSkill>();
-            foreach (string name in skillNames)
+            int[] picked = skillNames.Select(name => System.Array.FindIndex(slots, s => s.skillFamily && s.skillFamily.variants.Any(v => v.skillDef.skillName == name))).ToArray();
+            for (int i = 0; i < picked.Length; i++)
             {
-                int slot = System.Array.FindIndex(slots, s => s.skillFamily && s.skillFamily.variants.Any(v => v.skillDef.skillName == name));
-                loadout.SetSkillVariant(bodyIndex, slot, (uint)System.Array.FindIndex(slots[slot].skillFamily.variants, v => v.skillDef.skillName == name));
+                loadout.SetSkillVariant(bodyIndex, picked[i], (uint)System.Array.FindIndex(slots[picked[i]].skillFamily.variants, v => v.skillDef.skillName == skillNames[i]));
             }
             CharacterBody body = GameHost.SpawnSurvivor();
-            for (int i = 0; i < slots.Length; i++) loadout.SetSkillVariant(bodyIndex, i, 0);
+            foreach (int slot in picked) loadout.SetSkillVariant(bodyIndex, slot, slots[slot].skillFamily.defaultVariantIndex);
             return body;
         }
 
@@ -212,6 +212,16 @@ namespace HelldiversMod.Tests
             // A full magazine grows with its size.
             Assert.Equal(75, gun.maxStock);
             Assert.Equal(75, gun.stock);
+
+            // A magazine that is not full keeps its rounds when it grows.
+            body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, 1);
+            gun.stock = 50;
+            GameHost.Step(1);
+            Assert.Equal(90, gun.maxStock);
+            Assert.Equal(50, gun.stock);
+            body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, -1);
+            GameHost.Step(1);
+            Assert.Equal(50, gun.stock);
 
             // Taking them away cuts a fuller magazine down.
             body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, -2);
