@@ -159,7 +159,9 @@ namespace RoR2
             damage = baseDamage;
             attackSpeed = baseAttackSpeed * (1f + args.attackSpeedMultAdd);
             armor = baseArmor + args.armorAdd;
-            moveSpeed = args.moveSpeedRootCount > 0 ? 0f : baseMoveSpeed * (1f + args.moveSpeedMultAdd);
+            // Slows divide the speed: Slow50 by 1.5, Slow80 by 1.8.
+            float slow = (HasBuff(RoR2Content.Buffs.Slow50) ? 0.5f : 0f) + (HasBuff(RoR2Content.Buffs.Slow80) ? 0.8f : 0f);
+            moveSpeed = args.moveSpeedRootCount > 0 ? 0f : baseMoveSpeed * (1f + args.moveSpeedMultAdd) / (1f + slow);
             if (isSprinting)
             {
                 moveSpeed *= sprintingSpeedMultiplier;

@@ -410,6 +410,7 @@ namespace RoR2
             public static BuffDef NoCooldowns = MakeBuff("bdNoCooldowns", false, false);
             public static BuffDef OnFire = MakeBuff("bdOnFire", true, true);
             public static BuffDef Slow50 = MakeBuff("bdSlow50", false, true);
+            public static BuffDef Slow80 = LoadBuff("RoR2/Base/Common/bdSlow80.asset", false, true);
             public static BuffDef SuperBleed = MakeBuff("bdSuperBleed", true, true);
         }
 

@@ -340,8 +340,7 @@ namespace HelldiversMod.Tests
 
             GameHost.ReportImpact(stun.gameObject, new Vector3(0f, 0f, 10f), GameHost.Ground);
             GameHost.Step(2);
-            BuffDef slow = stun.GetComponent<BuffWard>().buffDef;
-            Assert.Equal("bdSlow80", slow.name);
+            BuffDef slow = RoR2Content.Buffs.Slow80;
             Assert.IsType<StunState>(State(near, "Body"));
             Assert.IsType<GenericCharacterMain>(State(far, "Body"));
             Assert.True(near.HasBuff(slow));
@@ -355,6 +354,7 @@ namespace HelldiversMod.Tests
         public void CombatDiveLaunchesWithArmourAndInvincibilityThenSlows()
         {
             CharacterBody body = Spawn();
+            float speed = body.moveSpeed;
             body.inputBank.moveVector = Vector3.right;
             Press(ref body.inputBank.skill3);
             GameHost.Step(2);
@@ -368,9 +368,12 @@ namespace HelldiversMod.Tests
             GameHost.Step(34);
             Assert.IsType<GenericCharacterMain>(State(body, "Body"));
             Assert.True(body.HasBuff(RoR2Content.Buffs.Slow50));
+            GameHost.Step(1);
+            Assert.Equal(speed / 1.5f, body.moveSpeed, 3);
             Assert.False(body.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
             GameHost.Step(70);
             Assert.Equal(0f, body.armor);
+            Assert.Equal(speed, body.moveSpeed);
             body.inputBank.moveVector = Vector3.zero;
         }
 
