@@ -33,7 +33,7 @@ namespace HelldiversMod.Tests
             return body;
         }
 
-        /// <summary>Holds the button for that many frames, then lets go and steps on.</summary>
+        /// <summary>Holds the button for that many frames, then lets go.</summary>
         private static void Press(ref InputBankTest.ButtonState button, int held = 1)
         {
             button.down = true;
