@@ -14,6 +14,9 @@ namespace HelldiversMod.Tests
     /// <summary>The survivor's own skills, played through the started plug-in: J1.5, J1.9, J2.1-J2.9, J3.1-J3.3, J4.1-J4.3.</summary>
     public class WeaponsTests
     {
+        /// <summary>Where the diver aims and the enemies stand: a way of its own, clear of other tests' leftovers.</summary>
+        private static readonly Vector3 Aim = -Vector3.right;
+
         /// <summary>A new run with the named variants picked in the loadout for their slots; the loadout is put back to the defaults.</summary>
         private static CharacterBody Spawn(params string[] skillNames)
         {
@@ -29,6 +32,7 @@ namespace HelldiversMod.Tests
                 loadout.SetSkillVariant(bodyIndex, picked[i], (uint)System.Array.FindIndex(slots[picked[i]].skillFamily.variants, v => v.skillDef.skillName == skillNames[i]));
             }
             CharacterBody body = GameHost.SpawnSurvivor();
+            body.inputBank.aimDirection = Aim;
             foreach (int slot in picked) loadout.SetSkillVariant(bodyIndex, slot, slots[slot].skillFamily.defaultVariantIndex);
             return body;
         }
@@ -61,7 +65,7 @@ namespace HelldiversMod.Tests
         public void LiberatorShotHitsForItsCoefficientCountsAndKicks()
         {
             CharacterBody body = Spawn();
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 20f);
             Press(ref body.inputBank.skill1);
             Assert.IsType<Shoot>(State(body, "Weapon"));
             GameHost.Step(2);
@@ -77,7 +81,7 @@ namespace HelldiversMod.Tests
         public void CoyoteShotsHitAndSomeIgnite()
         {
             CharacterBody body = Spawn("HelldiversCoyote");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f), 100000f);
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 20f, 100000f);
             body.inputBank.skill1.down = true;
             GameHost.Step(60);
             body.inputBank.skill1.down = false;
@@ -93,7 +97,7 @@ namespace HelldiversMod.Tests
         public void PunisherFiresNinePelletsOnAPress()
         {
             CharacterBody body = Spawn("HelldiversPunisher");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 10f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 10f);
             Press(ref body.inputBank.skill1, 40);
 
             Assert.Equal(15, body.skillLocator.primary.stock);
@@ -105,7 +109,7 @@ namespace HelldiversMod.Tests
         public void BreakerFiresElevenPellets()
         {
             CharacterBody body = Spawn("HelldiversBreaker");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 5f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 5f);
             Press(ref body.inputBank.skill1);
             GameHost.Step(2);
 
@@ -118,12 +122,12 @@ namespace HelldiversMod.Tests
         public void DominatorBoltFliesAndBurstsOnTheEnemy()
         {
             CharacterBody body = Spawn("HelldiversDominator");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 30f), 100000f);
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 30f, 100000f);
             Collider hull = enemy.gameObject.AddComponent<CapsuleCollider>();
             Press(ref body.inputBank.skill1);
             ProjectileController bolt = Object.FindObjectOfType<DominatorProjectile>().GetComponent<ProjectileController>();
             GameHost.Step(5);
-            Assert.True(bolt.transform.position.z > 10f);
+            Assert.True(Vector3.Dot(bolt.transform.position, Aim) > 10f);
 
             GameHost.ReportImpact(bolt.gameObject, enemy.corePosition, hull);
             GameHost.Step(1);
@@ -137,7 +141,7 @@ namespace HelldiversMod.Tests
         public void DiligenceReachesPastTheLiberatorsRange()
         {
             CharacterBody body = Spawn("HelldiversDiligenceCS");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 500f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 500f);
             Press(ref body.inputBank.skill1);
             GameHost.Step(2);
 
@@ -254,15 +258,15 @@ namespace HelldiversMod.Tests
         public void FragGrenadeLandsAndBlowsUpWhenItsFuseRunsOut()
         {
             CharacterBody body = Spawn();
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 12f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 12f);
             Press(ref body.inputBank.skill2, 10);
             Assert.Equal(1, body.skillLocator.secondary.stock);
             ProjectileStickOnImpact grenade = Thrown<ProjectileStickOnImpact>();
             Assert.Equal("HelldiversFragGrenadeProjectile(Clone)", grenade.name);
 
-            GameHost.ReportImpact(grenade.gameObject, new Vector3(0f, 0f, 10f), GameHost.Ground);
+            GameHost.ReportImpact(grenade.gameObject, Aim * 10f, GameHost.Ground);
             GameHost.Step(10);
-            Assert.Equal(new Vector3(0f, 0f, 10f), grenade.transform.position);
+            Assert.Equal(Aim * 10f, grenade.transform.position);
             GameHost.Step(150);
 
             Assert.False(grenade);
@@ -307,13 +311,13 @@ namespace HelldiversMod.Tests
             GameHost.Step(10);
             Assert.False(body.hasCloakBuff);
 
-            GameHost.ReportImpact(smoke.gameObject, new Vector3(0f, 0f, 4f), GameHost.Ground);
+            GameHost.ReportImpact(smoke.gameObject, Aim * 4f, GameHost.Ground);
             GameHost.Step(3);
             Assert.True(body.hasCloakBuff);
 
             // The throw is over; the first shot breaks the cloak.
             GameHost.Step(20);
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 20f);
             Press(ref body.inputBank.skill1);
             GameHost.Step(1);
             Assert.True(Damage(enemy) > 0f);
@@ -326,8 +330,8 @@ namespace HelldiversMod.Tests
         public void StunGrenadeStunsAndSlowsTheEnemiesAroundWhereItLands()
         {
             CharacterBody body = Spawn("HelldiversStunGrenade");
-            CharacterBody near = GameHost.PlaceEnemy(new Vector3(0f, 0f, 15f));
-            CharacterBody far = GameHost.PlaceEnemy(new Vector3(0f, 0f, 40f));
+            CharacterBody near = GameHost.PlaceEnemy(Aim * 15f);
+            CharacterBody far = GameHost.PlaceEnemy(Aim * 40f);
             foreach (CharacterBody enemy in new[] { near, far })
             {
                 EntityStateMachine machine = enemy.gameObject.AddComponent<EntityStateMachine>();
@@ -338,7 +342,7 @@ namespace HelldiversMod.Tests
             Press(ref body.inputBank.skill2);
             StunZone stun = Thrown<StunZone>();
 
-            GameHost.ReportImpact(stun.gameObject, new Vector3(0f, 0f, 10f), GameHost.Ground);
+            GameHost.ReportImpact(stun.gameObject, Aim * 10f, GameHost.Ground);
             GameHost.Step(2);
             BuffDef slow = RoR2Content.Buffs.Slow80;
             Assert.IsType<StunState>(State(near, "Body"));
@@ -516,7 +520,7 @@ namespace HelldiversMod.Tests
         public void SupportWeaponsFireInPlaceOfThePrimaryUntilTheyRunDry()
         {
             CharacterBody body = Spawn();
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f), 100000f);
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 20f, 100000f);
             HelldiversPowerWeaponSync sync = body.GetComponent<HelldiversPowerWeaponSync>();
             ChildLocator guns = body.modelLocator.modelTransform.GetComponent<ChildLocator>();
 
