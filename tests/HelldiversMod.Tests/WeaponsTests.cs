@@ -14,6 +14,9 @@ namespace HelldiversMod.Tests
     /// <summary>The survivor's own skills, played through the started plug-in: J1.5, J1.9, J2.1-J2.9, J3.1-J3.3, J4.1-J4.3.</summary>
     public class WeaponsTests
     {
+        /// <summary>Where the diver aims and the enemies stand: a way of its own, clear of other tests' leftovers.</summary>
+        private static readonly Vector3 Aim = -Vector3.right;
+
         /// <summary>A new run with the named variants picked in the loadout for their slots; the loadout is put back to the defaults.</summary>
         private static CharacterBody Spawn(params string[] skillNames)
         {
@@ -23,17 +26,18 @@ namespace HelldiversMod.Tests
             BodyIndex bodyIndex = BodyCatalog.FindBodyIndex(prefab);
             Loadout.BodyLoadoutManager loadout = LocalUserManager.GetFirstLocalUser().userProfile.loadout.bodyLoadoutManager;
             GenericSkill[] slots = prefab.GetComponents<GenericSkill>();
-            foreach (string name in skillNames)
+            int[] picked = skillNames.Select(name => System.Array.FindIndex(slots, s => s.skillFamily && s.skillFamily.variants.Any(v => v.skillDef.skillName == name))).ToArray();
+            for (int i = 0; i < picked.Length; i++)
             {
-                int slot = System.Array.FindIndex(slots, s => s.skillFamily && s.skillFamily.variants.Any(v => v.skillDef.skillName == name));
-                loadout.SetSkillVariant(bodyIndex, slot, (uint)System.Array.FindIndex(slots[slot].skillFamily.variants, v => v.skillDef.skillName == name));
+                loadout.SetSkillVariant(bodyIndex, picked[i], (uint)System.Array.FindIndex(slots[picked[i]].skillFamily.variants, v => v.skillDef.skillName == skillNames[i]));
             }
             CharacterBody body = GameHost.SpawnSurvivor();
-            for (int i = 0; i < slots.Length; i++) loadout.SetSkillVariant(bodyIndex, i, 0);
+            body.inputBank.aimDirection = Aim;
+            foreach (int slot in picked) loadout.SetSkillVariant(bodyIndex, slot, slots[slot].skillFamily.defaultVariantIndex);
             return body;
         }
 
-        /// <summary>Holds the button for that many frames, then lets go and steps on.</summary>
+        /// <summary>Holds the button for that many frames, then lets go.</summary>
         private static void Press(ref InputBankTest.ButtonState button, int held = 1)
         {
             button.down = true;
@@ -61,7 +65,7 @@ namespace HelldiversMod.Tests
         public void LiberatorShotHitsForItsCoefficientCountsAndKicks()
         {
             CharacterBody body = Spawn();
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 20f);
             Press(ref body.inputBank.skill1);
             Assert.IsType<Shoot>(State(body, "Weapon"));
             GameHost.Step(2);
@@ -77,7 +81,7 @@ namespace HelldiversMod.Tests
         public void CoyoteShotsHitAndSomeIgnite()
         {
             CharacterBody body = Spawn("HelldiversCoyote");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f), 100000f);
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 20f, 100000f);
             body.inputBank.skill1.down = true;
             GameHost.Step(60);
             body.inputBank.skill1.down = false;
@@ -93,7 +97,7 @@ namespace HelldiversMod.Tests
         public void PunisherFiresNinePelletsOnAPress()
         {
             CharacterBody body = Spawn("HelldiversPunisher");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 10f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 10f);
             Press(ref body.inputBank.skill1, 40);
 
             Assert.Equal(15, body.skillLocator.primary.stock);
@@ -105,7 +109,7 @@ namespace HelldiversMod.Tests
         public void BreakerFiresElevenPellets()
         {
             CharacterBody body = Spawn("HelldiversBreaker");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 5f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 5f);
             Press(ref body.inputBank.skill1);
             GameHost.Step(2);
 
@@ -118,12 +122,12 @@ namespace HelldiversMod.Tests
         public void DominatorBoltFliesAndBurstsOnTheEnemy()
         {
             CharacterBody body = Spawn("HelldiversDominator");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 30f), 100000f);
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 30f, 100000f);
             Collider hull = enemy.gameObject.AddComponent<CapsuleCollider>();
             Press(ref body.inputBank.skill1);
             ProjectileController bolt = Object.FindObjectOfType<DominatorProjectile>().GetComponent<ProjectileController>();
             GameHost.Step(5);
-            Assert.True(bolt.transform.position.z > 10f);
+            Assert.True(Vector3.Dot(bolt.transform.position, Aim) > 10f);
 
             GameHost.ReportImpact(bolt.gameObject, enemy.corePosition, hull);
             GameHost.Step(1);
@@ -137,7 +141,7 @@ namespace HelldiversMod.Tests
         public void DiligenceReachesPastTheLiberatorsRange()
         {
             CharacterBody body = Spawn("HelldiversDiligenceCS");
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 500f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 500f);
             Press(ref body.inputBank.skill1);
             GameHost.Step(2);
 
@@ -213,6 +217,16 @@ namespace HelldiversMod.Tests
             Assert.Equal(75, gun.maxStock);
             Assert.Equal(75, gun.stock);
 
+            // A magazine that is not full keeps its rounds when it grows.
+            body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, 1);
+            gun.stock = 50;
+            GameHost.Step(1);
+            Assert.Equal(90, gun.maxStock);
+            Assert.Equal(50, gun.stock);
+            body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, -1);
+            GameHost.Step(1);
+            Assert.Equal(50, gun.stock);
+
             // Taking them away cuts a fuller magazine down.
             body.inventory.GiveItemPermanent(RoR2Content.Items.SecondarySkillMagazine, -2);
             GameHost.Step(1);
@@ -244,15 +258,15 @@ namespace HelldiversMod.Tests
         public void FragGrenadeLandsAndBlowsUpWhenItsFuseRunsOut()
         {
             CharacterBody body = Spawn();
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 12f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 12f);
             Press(ref body.inputBank.skill2, 10);
             Assert.Equal(1, body.skillLocator.secondary.stock);
             ProjectileStickOnImpact grenade = Thrown<ProjectileStickOnImpact>();
             Assert.Equal("HelldiversFragGrenadeProjectile(Clone)", grenade.name);
 
-            GameHost.ReportImpact(grenade.gameObject, new Vector3(0f, 0f, 10f), GameHost.Ground);
+            GameHost.ReportImpact(grenade.gameObject, Aim * 10f, GameHost.Ground);
             GameHost.Step(10);
-            Assert.Equal(new Vector3(0f, 0f, 10f), grenade.transform.position);
+            Assert.Equal(Aim * 10f, grenade.transform.position);
             GameHost.Step(150);
 
             Assert.False(grenade);
@@ -297,13 +311,13 @@ namespace HelldiversMod.Tests
             GameHost.Step(10);
             Assert.False(body.hasCloakBuff);
 
-            GameHost.ReportImpact(smoke.gameObject, new Vector3(0f, 0f, 4f), GameHost.Ground);
+            GameHost.ReportImpact(smoke.gameObject, Aim * 4f, GameHost.Ground);
             GameHost.Step(3);
             Assert.True(body.hasCloakBuff);
 
             // The throw is over; the first shot breaks the cloak.
             GameHost.Step(20);
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 20f));
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 20f);
             Press(ref body.inputBank.skill1);
             GameHost.Step(1);
             Assert.True(Damage(enemy) > 0f);
@@ -316,8 +330,8 @@ namespace HelldiversMod.Tests
         public void StunGrenadeStunsAndSlowsTheEnemiesAroundWhereItLands()
         {
             CharacterBody body = Spawn("HelldiversStunGrenade");
-            CharacterBody near = GameHost.PlaceEnemy(new Vector3(0f, 0f, 15f));
-            CharacterBody far = GameHost.PlaceEnemy(new Vector3(0f, 0f, 40f));
+            CharacterBody near = GameHost.PlaceEnemy(Aim * 15f);
+            CharacterBody far = GameHost.PlaceEnemy(Aim * 40f);
             foreach (CharacterBody enemy in new[] { near, far })
             {
                 EntityStateMachine machine = enemy.gameObject.AddComponent<EntityStateMachine>();
@@ -328,10 +342,9 @@ namespace HelldiversMod.Tests
             Press(ref body.inputBank.skill2);
             StunZone stun = Thrown<StunZone>();
 
-            GameHost.ReportImpact(stun.gameObject, new Vector3(0f, 0f, 10f), GameHost.Ground);
+            GameHost.ReportImpact(stun.gameObject, Aim * 10f, GameHost.Ground);
             GameHost.Step(2);
-            BuffDef slow = stun.GetComponent<BuffWard>().buffDef;
-            Assert.Equal("bdSlow80", slow.name);
+            BuffDef slow = RoR2Content.Buffs.Slow80;
             Assert.IsType<StunState>(State(near, "Body"));
             Assert.IsType<GenericCharacterMain>(State(far, "Body"));
             Assert.True(near.HasBuff(slow));
@@ -345,6 +358,7 @@ namespace HelldiversMod.Tests
         public void CombatDiveLaunchesWithArmourAndInvincibilityThenSlows()
         {
             CharacterBody body = Spawn();
+            float speed = body.moveSpeed;
             body.inputBank.moveVector = Vector3.right;
             Press(ref body.inputBank.skill3);
             GameHost.Step(2);
@@ -358,9 +372,12 @@ namespace HelldiversMod.Tests
             GameHost.Step(34);
             Assert.IsType<GenericCharacterMain>(State(body, "Body"));
             Assert.True(body.HasBuff(RoR2Content.Buffs.Slow50));
+            GameHost.Step(1);
+            Assert.Equal(speed / 1.5f, body.moveSpeed, 3);
             Assert.False(body.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
             GameHost.Step(70);
             Assert.Equal(0f, body.armor);
+            Assert.Equal(speed, body.moveSpeed);
             body.inputBank.moveVector = Vector3.zero;
         }
 
@@ -433,6 +450,102 @@ namespace HelldiversMod.Tests
             GameHost.Step(2);
             Assert.IsNotType<JumpPack>(State(body, "JumpPack"));
             Assert.Equal(0f, body.characterMotor.rootMotion.y);
+        }
+            [Fact]
+        public void TheBodysPerFrameComponentsRunWithoutErrorAndShowTheEquippedGun()
+        {
+            System.IO.TextWriter console = System.Console.Out;
+            var log = new System.IO.StringWriter();
+            System.Console.SetOut(log);
+            CharacterBody body;
+            try
+            {
+                body = Spawn("HelldiversCoyote");
+                body.inputBank.moveVector = Vector3.forward;
+                body.inputBank.sprint.down = true;
+                GameHost.Step(30);
+                body.inputBank.sprint.down = false;
+                body.inputBank.skill1.down = true;
+                GameHost.Step(30);
+                body.inputBank.skill1.down = false;
+                Press(ref body.inputBank.skill3);
+                GameHost.Step(150);
+                body.inputBank.moveVector = Vector3.zero;
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+
+            Assert.DoesNotContain("Exception", log.ToString());
+            Transform model = body.modelLocator.modelTransform;
+            foreach (Behaviour part in new Behaviour[]
+            {
+                body.GetComponent<HelldiversWeaponComponent>(), body.GetComponent<HelldiverRecoil>(), body.GetComponent<WeaponModelSwapper>(),
+                body.GetComponent<HelldiversAnimatorDriver>(), body.GetComponent<ShoulderCamera>(), body.GetComponent<CapeOverrideDriver>(),
+                body.GetComponent<DiveRollTracker>(), model.GetComponent<WeaponHide>(), model.GetComponent<SprintArmsOverlay>(),
+                model.GetComponent<LocoRateDriver>(), model.GetComponent<GestureFade>(), model.GetComponent<LexingtonSpinDriver>(),
+                model.GetComponentInChildren<HelldiverCapeSim>(),
+            })
+            {
+                Assert.True(part && part.isActiveAndEnabled);
+            }
+            // The Coyote is the gun in his hands.
+            ChildLocator guns = model.GetComponent<ChildLocator>();
+            Assert.True(guns.FindChild("GunModel_Coyote").gameObject.activeSelf);
+            Assert.False(guns.FindChild("GunModel_Liberator").gameObject.activeSelf);
+            Assert.Equal(2, model.GetComponent<Animator>().GetInteger("weaponIndex"));
+        }
+            [Fact]
+        public void TheDiversBuffsChangeHisStats()
+        {
+            CharacterBody body = Spawn();
+            float move = body.moveSpeed, attack = body.attackSpeed;
+            body.AddBuff(HelldiversBuffs.armorBuff);
+            body.AddBuff(HelldiversBuffs.stratagemUplinkBuff);
+            body.AddBuff(HelldiversBuffs.supplyDropBuff);
+            body.AddBuff(HelldiversBuffs.stimBuff);
+            GameHost.Step(1);
+            Assert.Equal(300f + 100f + 30f, body.armor);
+            Assert.Equal(attack * 1.6f, body.attackSpeed, 3);
+            Assert.Equal(move * 1.3f, body.moveSpeed, 3);
+
+            // The EMS root holds him still whatever the stim adds.
+            body.AddBuff(HelldiversBuffs.emsRootBuff);
+            GameHost.Step(1);
+            Assert.Equal(0f, body.moveSpeed);
+            Assert.True(HelldiversBuffs.emsRootBuff.isDebuff);
+        }
+            [Fact]
+        public void SupportWeaponsFireInPlaceOfThePrimaryUntilTheyRunDry()
+        {
+            CharacterBody body = Spawn();
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 20f, 100000f);
+            HelldiversPowerWeaponSync sync = body.GetComponent<HelldiversPowerWeaponSync>();
+            ChildLocator guns = body.modelLocator.modelTransform.GetComponent<ChildLocator>();
+
+            // The Lexington: 3.3x rounds from its own 300-round belt.
+            sync.Activate(PowerWeaponType.Lexington);
+            Press(ref body.inputBank.skill1);
+            GameHost.Step(1);
+            Assert.IsType<ShootLexington>(State(body, "Weapon"));
+            Assert.Equal(299, body.skillLocator.primary.stock);
+            Assert.Equal(body.damage * 3.3f, Damage(enemy), 2);
+            Assert.True(guns.FindChild("GunModel_Lexington").gameObject.activeSelf);
+            GameHost.Step(10);
+
+            // The Recoilless, handed over with two rockets: its rocket, then the Liberator again when dry.
+            sync.Activate(PowerWeaponType.Recoilless, 2);
+            Press(ref body.inputBank.skill1);
+            Assert.IsType<ShootRecoilless>(State(body, "Weapon"));
+            Assert.Equal(1, body.skillLocator.primary.stock);
+            GameHost.Step(80);
+            Press(ref body.inputBank.skill1);
+            Assert.IsType<ShootRecoilless>(State(body, "Weapon"));
+            Assert.False(sync.IsPowerWeaponActive);
+            Assert.Equal("HelldiversLiberator", body.skillLocator.primary.skillDef.skillName);
+            Assert.True(guns.FindChild("GunModel_Liberator").gameObject.activeSelf);
+            Object.Destroy(enemy.gameObject);
         }
     }
 }
