@@ -49,6 +49,8 @@ namespace HelldiversMod.Tests
                 loadout.bodyLoadoutManager.SetSkillVariant(BodyCatalog.FindBodyIndex(prefab), slot, (uint)variant);
             }
             LocalUserManager.GetFirstLocalUser().userProfile.SetLoadout(loadout);
+            // Scatter and drift repeat from run to run.
+            UnityEngine.Random.InitState(5);
             return GameHost.SpawnSurvivor();
         }
 
