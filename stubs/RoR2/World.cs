@@ -53,7 +53,7 @@ namespace RoR2
         /// (with a RunArtifactManager) is Run.instance at once; its onRunStartGlobal comes on the
         /// next StandInLoop.Step. The player: the first local user (made if there is none, with a
         /// UserProfile and a Rewired player), its NetworkUser (bodyIndexPreference = the
-        /// survivor's body), and a player master (CharacterMaster, Inventory,
+        /// survivor's body), and a player master (CharacterMaster, Inventory, PingerController,
         /// PlayerCharacterMasterController, PlayerStatsComponent; team Player) whose bodyPrefab is
         /// the survivor's body. Spawn the body with
         /// LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(position, rotation).
@@ -102,6 +102,7 @@ namespace RoR2
             masterObject.SetActive(false);
             CharacterMaster master = masterObject.AddComponent<CharacterMaster>();
             masterObject.AddComponent<Inventory>();
+            masterObject.AddComponent<PingerController>();
             PlayerCharacterMasterController controller = masterObject.AddComponent<PlayerCharacterMasterController>();
             masterObject.AddComponent<RoR2.Stats.PlayerStatsComponent>();
             master.teamIndex = TeamIndex.Player;

@@ -299,6 +299,38 @@ namespace HelldiversMod.Tests
             Assert.Equal(new Vector3(-0.2032755f, 0.4167157f, -0.1571796f), display.localPosition);
         }
     
+        [Fact]
+        public void TheVoiceCallsOutPingedEnemiesTheTeleporterAndTheRunStart()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            int from = AkSoundEngine.posted.Count;
+
+            PingerController pinger = body.master.GetComponent<PingerController>();
+            CharacterBody ally = GameHost.PlaceEnemy(new Vector3(0f, 0f, 10f));
+            ally.teamComponent.teamIndex = TeamIndex.Player;
+            pinger.SetCurrentPing(new PingerController.PingInfo { active = true, targetGameObject = ally.gameObject });
+            Assert.False(Posted(HelldiverVoice.EnemyCallout, null, from));
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 10f));
+            pinger.SetCurrentPing(new PingerController.PingInfo { active = true, targetGameObject = enemy.gameObject });
+            Assert.True(Posted(HelldiverVoice.EnemyCallout, body.gameObject, from));
+
+            // Only an idle teleporter draws the line.
+            var teleporter = new GameObject("Teleporter").AddComponent<TeleporterInteraction>();
+            GlobalEventManager.RaiseInteraction(body.GetComponent<Interactor>(), teleporter, teleporter.gameObject);
+            Assert.True(Posted(HelldiverVoice.Teleporter, body.gameObject, from));
+            teleporter.OnInteractionBegin(body.GetComponent<Interactor>());
+            int lines = AkSoundEngine.posted.Count(p => p.Key == HelldiverVoice.Teleporter);
+            GlobalEventManager.RaiseInteraction(body.GetComponent<Interactor>(), teleporter, teleporter.gameObject);
+            Assert.Equal(lines, AkSoundEngine.posted.Count(p => p.Key == HelldiverVoice.Teleporter));
+
+            new GameObject("CharacterSelect").AddComponent<RoR2.UI.CharacterSelectController>().ClientSetReady();
+            Assert.True(Posted(HelldiverVoice.RunStart, null, from));
+            Object.Destroy(teleporter.gameObject);
+            Object.Destroy(ally.gameObject);
+            Object.Destroy(enemy.gameObject);
+        }
+
         // ---- the rules the jobs rest on ----
 
         [Fact]
