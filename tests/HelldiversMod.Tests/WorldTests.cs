@@ -442,7 +442,7 @@ namespace HelldiversMod.Tests
         }
 
         [Fact]
-        public void PodMusicPlaysOnlyOnTheFirstStageWithItsVolumeOnAndThePodHoldsItsRiderUntilLanded()
+        public void PodMusicPlaysOnlyOnTheFirstStageWithItsVolumeOnTheRiderWaitsForTheLandingAndTheImpactLevelsThePod()
         {
             Game.Start();
             int from = AkSoundEngine.posted.Count;
@@ -456,6 +456,16 @@ namespace HelldiversMod.Tests
             GameHost.Step(2);
             body.inputBank.interact.down = false;
             Assert.NotNull(body.currentVehicle);
+
+            // The ground impact levels a tilted pod's model, keeping its heading.
+            Transform pod = body.currentVehicle.transform;
+            Transform model = pod.GetComponent<HelldiverPodMarker>().model;
+            pod.rotation = Quaternion.Euler(20f, 30f, 10f);
+            var impact = new AnimationEvent { functionName = "CreatePrefab", objectReferenceParameter = new GameObject("PodGroundImpact") };
+            pod.Find("Base/mdlEscapePod").GetComponent<Animator>().FireEvent(impact);
+            GameHost.Step(1);
+            Assert.True(Vector3.Angle(Vector3.up, model.up) < 0.01f);
+            Assert.True(Vector3.Angle(Vector3.ProjectOnPlane(Quaternion.Euler(20f, 30f, 10f) * Vector3.forward, Vector3.up), model.forward) < 0.01f);
 
             float volume = HelldiversConfig.podMusicVolume.Value;
             HelldiversConfig.podMusicVolume.Value = 0f;
