@@ -146,7 +146,7 @@ namespace HelldiversMod.Tests
         }
 
         [Fact]
-        public void TheIntroGetsTheSuperDestroyerHelldiversAndNewSubtitles()
+        public void TheIntroGetsTheSuperDestroyerHelldiversNewSubtitlesAndASlowerTail()
         {
             Game.Start();
             GameObject colonyShip = Part("Colony Ship");
@@ -160,6 +160,9 @@ namespace HelldiversMod.Tests
             var typewriter = subtitles.AddComponent<RoR2.UI.TypewriteTextController>();
             typewriter.delayBetweenKeys = 0.1f;
             Part("Text", subtitles.transform).AddComponent<RoR2.UI.LanguageTextMeshController>().token = "CUTSCENE_INTRO_SUBTITLE_10";
+            var timeline = colonyShip.AddComponent<UnityEngine.Playables.PlayableDirector>();
+            timeline.duration = 20.0;
+            Animator crewAnimator = crew.AddComponent<Animator>();
 
             GameHost.LoadScene("intro", false, colonyShip, crew, subtitles);
 
@@ -172,6 +175,13 @@ namespace HelldiversMod.Tests
             Assert.Null(crew.transform.Find("mdlCommandoDualiesOLD_Helldiver"));
             Assert.Equal("Too late? Son, we're right on time.", Language.GetString("CUTSCENE_INTRO_SUBTITLE_10"));
             Assert.True(typewriter.delayBetweenKeys < 0.1f);
+
+            // The last four seconds play at two thirds speed.
+            GameHost.Step(1);
+            Assert.Equal(1f, crewAnimator.speed);
+            timeline.time = 17.0;
+            GameHost.Step(1);
+            Assert.Equal(2f / 3f, crewAnimator.speed, 4);
         }
     
         [Fact]
