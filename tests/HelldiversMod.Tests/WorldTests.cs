@@ -146,7 +146,7 @@ namespace HelldiversMod.Tests
         }
 
         [Fact]
-        public void TheIntroGetsTheSuperDestroyerHelldiversAndNewSubtitles()
+        public void TheIntroGetsTheSuperDestroyerHelldiversNewSubtitlesAndASlowerTail()
         {
             Game.Start();
             GameObject colonyShip = Part("Colony Ship");
@@ -160,6 +160,9 @@ namespace HelldiversMod.Tests
             var typewriter = subtitles.AddComponent<RoR2.UI.TypewriteTextController>();
             typewriter.delayBetweenKeys = 0.1f;
             Part("Text", subtitles.transform).AddComponent<RoR2.UI.LanguageTextMeshController>().token = "CUTSCENE_INTRO_SUBTITLE_10";
+            var timeline = colonyShip.AddComponent<UnityEngine.Playables.PlayableDirector>();
+            timeline.duration = 20.0;
+            Animator crewAnimator = crew.AddComponent<Animator>();
 
             GameHost.LoadScene("intro", false, colonyShip, crew, subtitles);
 
@@ -172,6 +175,13 @@ namespace HelldiversMod.Tests
             Assert.Null(crew.transform.Find("mdlCommandoDualiesOLD_Helldiver"));
             Assert.Equal("Too late? Son, we're right on time.", Language.GetString("CUTSCENE_INTRO_SUBTITLE_10"));
             Assert.True(typewriter.delayBetweenKeys < 0.1f);
+
+            // The last four seconds play at two thirds speed.
+            GameHost.Step(1);
+            Assert.Equal(1f, crewAnimator.speed);
+            timeline.time = 17.0;
+            GameHost.Step(1);
+            Assert.Equal(2f / 3f, crewAnimator.speed, 4);
         }
     
         [Fact]
@@ -299,6 +309,38 @@ namespace HelldiversMod.Tests
             Assert.Equal(new Vector3(-0.2032755f, 0.4167157f, -0.1571796f), display.localPosition);
         }
     
+        [Fact]
+        public void TheVoiceCallsOutPingedEnemiesTheTeleporterAndTheRunStart()
+        {
+            Game.Start();
+            CharacterBody body = GameHost.SpawnSurvivor();
+            int from = AkSoundEngine.posted.Count;
+
+            PingerController pinger = body.master.GetComponent<PingerController>();
+            CharacterBody ally = GameHost.PlaceEnemy(new Vector3(0f, 0f, 10f));
+            ally.teamComponent.teamIndex = TeamIndex.Player;
+            pinger.SetCurrentPing(new PingerController.PingInfo { active = true, targetGameObject = ally.gameObject });
+            Assert.False(Posted(HelldiverVoice.EnemyCallout, null, from));
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(0f, 0f, 10f));
+            pinger.SetCurrentPing(new PingerController.PingInfo { active = true, targetGameObject = enemy.gameObject });
+            Assert.True(Posted(HelldiverVoice.EnemyCallout, body.gameObject, from));
+
+            // Only an idle teleporter draws the line.
+            var teleporter = new GameObject("Teleporter").AddComponent<TeleporterInteraction>();
+            GlobalEventManager.RaiseInteraction(body.GetComponent<Interactor>(), teleporter, teleporter.gameObject);
+            Assert.True(Posted(HelldiverVoice.Teleporter, body.gameObject, from));
+            teleporter.OnInteractionBegin(body.GetComponent<Interactor>());
+            int lines = AkSoundEngine.posted.Count(p => p.Key == HelldiverVoice.Teleporter);
+            GlobalEventManager.RaiseInteraction(body.GetComponent<Interactor>(), teleporter, teleporter.gameObject);
+            Assert.Equal(lines, AkSoundEngine.posted.Count(p => p.Key == HelldiverVoice.Teleporter));
+
+            new GameObject("CharacterSelect").AddComponent<RoR2.UI.CharacterSelectController>().ClientSetReady();
+            Assert.True(Posted(HelldiverVoice.RunStart, null, from));
+            Object.Destroy(teleporter.gameObject);
+            Object.Destroy(ally.gameObject);
+            Object.Destroy(enemy.gameObject);
+        }
+
         // ---- the rules the jobs rest on ----
 
         [Fact]
@@ -410,7 +452,7 @@ namespace HelldiversMod.Tests
         }
 
         [Fact]
-        public void PodMusicPlaysOnlyOnTheFirstStageWithItsVolumeOnAndThePodHoldsItsRiderUntilLanded()
+        public void PodMusicPlaysOnlyOnTheFirstStageWithItsVolumeOnTheRiderWaitsForTheLandingAndTheImpactLevelsThePod()
         {
             Game.Start();
             int from = AkSoundEngine.posted.Count;
@@ -424,6 +466,16 @@ namespace HelldiversMod.Tests
             GameHost.Step(2);
             body.inputBank.interact.down = false;
             Assert.NotNull(body.currentVehicle);
+
+            // The ground impact levels a tilted pod's model, keeping its heading.
+            Transform pod = body.currentVehicle.transform;
+            Transform model = pod.GetComponent<HelldiverPodMarker>().model;
+            pod.rotation = Quaternion.Euler(20f, 30f, 10f);
+            var impact = new AnimationEvent { functionName = "CreatePrefab", objectReferenceParameter = new GameObject("PodGroundImpact") };
+            pod.Find("Base/mdlEscapePod").GetComponent<Animator>().FireEvent(impact);
+            GameHost.Step(1);
+            Assert.True(Vector3.Angle(Vector3.up, model.up) < 0.01f);
+            Assert.True(Vector3.Angle(Vector3.ProjectOnPlane(Quaternion.Euler(20f, 30f, 10f) * Vector3.forward, Vector3.up), model.forward) < 0.01f);
 
             float volume = HelldiversConfig.podMusicVolume.Value;
             HelldiversConfig.podMusicVolume.Value = 0f;
