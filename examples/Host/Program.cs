@@ -39,7 +39,7 @@ namespace Host
             CharacterBody body = GameHost.SpawnSurvivor();
             GameHost.Step(30);
             Console.WriteLine("spawned body: " + body.name + ", health " + body.healthComponent.health + "/" + body.healthComponent.fullHealth
-                + ", damage " + body.damage + ", move speed " + body.moveSpeed);
+                + ", damage " + body.damage + ", armor " + body.armor + ", move speed " + body.moveSpeed);
             foreach (GenericSkill skill in body.GetComponents<GenericSkill>().Where(s => s.skillDef != null))
             {
                 Console.WriteLine("  " + skill.skillName + ": " + skill.skillDef.skillName + " (stock " + skill.stock + "/" + skill.maxStock + ")");
