@@ -47,10 +47,11 @@ namespace Host
 
         public static SurvivorDef Survivor => SurvivorCatalog.FindSurvivorDefFromBody(BodyCatalog.GetBodyPrefab(BodyCatalog.FindBodyIndex("HelldiversBody")));
 
-        /// <summary>A new run with the survivor, and the player's body spawned and settled into its main state.</summary>
+        /// <summary>A new run with the survivor, and the player's body spawned on the stage's floor and settled into its main state.</summary>
         public static CharacterBody SpawnSurvivor()
         {
             Run.StartRun(Survivor);
+            _ = Ground;
             CharacterBody body = LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(Vector3.zero, Quaternion.identity);
             Step(5);
             return body;
@@ -75,6 +76,7 @@ namespace Host
         public static CharacterBody SpawnSurvivorInPod(Vector3 position, ulong seed = 0)
         {
             Run.StartRun(Survivor, seed);
+            _ = Ground;
             CharacterBody body = LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(position, Quaternion.identity);
             Run.instance.HandlePlayerFirstEntryAnimation(body, position, Quaternion.identity);
             return body;
@@ -243,10 +245,15 @@ namespace Host
             }
         }
 
-        /// <summary>The engine's grounding: the body's motor touches down.</summary>
+        /// <summary>The engine's grounding: the body drops onto the floor under it (if there is one) and its motor touches down.</summary>
         public static void Land(CharacterBody body)
         {
+            if (Physics.Raycast(body.footPosition + Vector3.up * 0.5f, Vector3.down, out RaycastHit floor, Mathf.Infinity, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            {
+                body.transform.position = floor.point;
+            }
             var hit = new CharacterMotor.HitGroundInfo { position = body.footPosition, velocity = body.characterMotor.velocity };
+            body.characterMotor.velocity.y = 0f;
             body.characterMotor.RaiseHitGround(ref hit);
         }
     }

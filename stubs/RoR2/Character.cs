@@ -235,11 +235,25 @@ namespace RoR2
             timedBuffs.Add(new KeyValuePair<BuffDef, float>(buffDef, duration));
         }
 
+        // At the cap a new stack is not added: the timed stack nearest to running out is renewed instead.
         public void AddTimedBuff(BuffDef buffDef, float duration, int maxStacks)
         {
             if (buffDef && GetBuffCount(buffDef) < maxStacks)
             {
                 AddTimedBuff(buffDef, duration);
+                return;
+            }
+            int soonest = -1;
+            for (int i = 0; i < timedBuffs.Count; i++)
+            {
+                if (timedBuffs[i].Key == buffDef && (soonest < 0 || timedBuffs[i].Value < timedBuffs[soonest].Value))
+                {
+                    soonest = i;
+                }
+            }
+            if (soonest >= 0 && timedBuffs[soonest].Value < duration)
+            {
+                timedBuffs[soonest] = new KeyValuePair<BuffDef, float>(buffDef, duration);
             }
         }
 
@@ -525,6 +539,8 @@ namespace RoR2
         public CharacterMaster ownerMaster;
     }
 
+    // Runs after the states of the step, so the velocity and rootMotion they set move the body that step.
+    [DefaultExecutionOrder(100)]
     public partial class CharacterMotor : MonoBehaviour
     {
         public partial struct HitGroundInfo
@@ -563,6 +579,62 @@ namespace RoR2
         {
             isGrounded = true;
             onHitGroundAuthority?.Invoke(ref info);
+        }
+
+        // How far above the feet the ground probe starts, so a body standing on the floor finds it.
+        private const float probeHeight = 0.5f;
+
+        // Each fixed step: the horizontal velocity goes toward moveDirection at the body's move speed
+        // (in the air by airControl, not at all while air control waits for a collision), gravity
+        // pulls while airborne, then velocity and rootMotion (used up) move the body. A body on the
+        // ground follows the floor under it and leaves it when it goes up, is ungrounded, or the
+        // floor ends; a falling body that reaches a world collider lands on it (the hit-ground
+        // event), unless it is forced off the ground. A seated body rides its seat instead.
+        protected virtual void FixedUpdate()
+        {
+            CharacterBody body = GetComponent<CharacterBody>();
+            if (body && body.currentVehicle)
+            {
+                rootMotion = Vector3.zero;
+                return;
+            }
+            float dt = Time.fixedDeltaTime;
+            // While forced off the ground the body neither stays on nor lands on the floor.
+            bool ungrounded = Motor && Motor.ungroundTimeLeft > 0f;
+            if (ungrounded)
+            {
+                Motor.ungroundTimeLeft -= dt;
+                isGrounded = false;
+            }
+
+            float control = isGrounded ? 1f : disableAirControlUntilCollision ? 0f : airControl;
+            Vector3 flat = new Vector3(velocity.x, 0f, velocity.z);
+            Vector3 want = new Vector3(moveDirection.x, 0f, moveDirection.z) * (body ? body.moveSpeed : 0f);
+            flat = Vector3.MoveTowards(flat, want, acceleration * control * dt);
+            velocity = new Vector3(flat.x, isGrounded ? Mathf.Max(velocity.y, 0f) : velocity.y + Physics.gravity.y * dt, flat.z);
+
+            Vector3 move = velocity * dt + rootMotion;
+            rootMotion = Vector3.zero;
+            if (isGrounded && move.y > 0f)
+            {
+                isGrounded = false;
+            }
+            Vector3 position = transform.position + new Vector3(move.x, 0f, move.z);
+            // Down through the step's fall (or a little, to keep to the floor while grounded).
+            float down = isGrounded ? 0.3f : Mathf.Max(-move.y, 0f);
+            if (!ungrounded && (isGrounded || move.y <= 0f) && Physics.Raycast(position + Vector3.up * probeHeight, Vector3.down, out RaycastHit hit, probeHeight + down, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            {
+                transform.position = hit.point;
+                if (!isGrounded)
+                {
+                    var info = new HitGroundInfo { velocity = velocity, position = hit.point };
+                    velocity.y = 0f;
+                    RaiseHitGround(ref info);
+                }
+                return;
+            }
+            isGrounded = false;
+            transform.position = position + new Vector3(0f, move.y, 0f);
         }
     }
 

@@ -365,7 +365,7 @@ namespace HelldiversMod.Tests
             Assert.IsType<Roll>(State(body, "Body"));
             Assert.Equal(1, body.skillLocator.utility.stock);
             Assert.True(body.characterMotor.velocity.x > body.moveSpeed * 4f);
-            Assert.True(body.characterMotor.rootMotion.y > 0f);
+            Assert.True(body.transform.position.y > 0f);
             Assert.Equal(300f, body.armor);
             Assert.True(body.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
 
@@ -386,7 +386,8 @@ namespace HelldiversMod.Tests
         {
             Spawn();
             RunArtifactManager.instance.SetArtifactEnabled(TrueDemocracy.artifactDef, true);
-            CharacterBody body = LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(Vector3.zero, Quaternion.identity);
+            // High up, so he is still falling when the charge is back.
+            CharacterBody body = LocalUserManager.GetFirstLocalUser().cachedMaster.SpawnBody(new Vector3(0f, 500f, 0f), Quaternion.identity);
             GameHost.Step(5);
             GenericSkill dive = body.skillLocator.utility;
             Assert.Equal(1, dive.maxStock);
@@ -430,26 +431,33 @@ namespace HelldiversMod.Tests
         }
 
         [Fact]
-        public void JumpPackLiftsFallsAndEndsOnLandingWithoutFallDamage()
+        public void JumpPackLiftsFallsBrakesNearTheGroundAndLandsWithoutFallDamage()
         {
             CharacterBody body = Spawn("HelldiversJumpPack");
             Press(ref body.inputBank.skill3);
             GameHost.Step(1);
             Assert.IsType<JumpPack>(State(body, "JumpPack"));
-            Assert.True(body.HasBuff(JunkContent.Buffs.IgnoreFallDamage));
 
-            // Up for about 1.5 s, then down.
-            float climb = body.characterMotor.rootMotion.y;
-            GameHost.Step(60);
-            Assert.True(body.characterMotor.rootMotion.y > climb + 10f);
-            float top = body.characterMotor.rootMotion.y;
-            GameHost.Step(60);
-            Assert.True(body.characterMotor.rootMotion.y < top);
+            // Up, then down fast, then slowed by the brake for the touchdown.
+            float top = 0f, fastest = 0f, last = 0f, y = body.transform.position.y;
+            for (int i = 0; i < 400 && State(body, "JumpPack") is JumpPack; i++)
+            {
+                GameHost.Step(1);
+                float speed = (y - body.transform.position.y) / 0.02f;
+                y = body.transform.position.y;
+                top = Mathf.Max(top, y);
+                fastest = Mathf.Max(fastest, speed);
+                if (y > 0f) last = speed;
+            }
+            Assert.True(top > 15f);
+            Assert.True(fastest > 12f);
+            Assert.InRange(last, JumpPack.landSpeed, JumpPack.landSpeed + 2f);
 
-            GameHost.Land(body);
-            GameHost.Step(2);
+            // On the floor, the state over, still covered against fall damage at the touchdown.
             Assert.IsNotType<JumpPack>(State(body, "JumpPack"));
-            Assert.Equal(0f, body.characterMotor.rootMotion.y);
+            Assert.True(body.characterMotor.isGrounded);
+            Assert.Equal(0f, body.transform.position.y);
+            Assert.True(body.HasBuff(JunkContent.Buffs.IgnoreFallDamage));
         }
             [Fact]
         public void TheBodysPerFrameComponentsRunWithoutErrorAndShowTheEquippedGun()

@@ -282,9 +282,9 @@ namespace HelldiversMod.Tests
             GameHost.Step(50);
             Assert.True(skills.utility.stock < skills.utility.maxStock);
 
-            enemy.transform.position = at + new Vector3(0f, 0f, 200f);
+            enemy.transform.position = ai.transform.position + new Vector3(0f, 0f, 200f);
             GameHost.Step(2);
-            Assert.Equal(Vector3.forward, ai.inputBank.moveVector);
+            Assert.True(Vector3.Angle(Vector3.forward, ai.inputBank.moveVector) < 1f);
             Assert.True(ai.inputBank.sprint.down);
             Object.Destroy(master.gameObject);
             Object.Destroy(ai.gameObject);
@@ -382,12 +382,13 @@ namespace HelldiversMod.Tests
             var far = new GameObject("Zone").AddComponent<HoldoutZoneController>();
             far.transform.position = new Vector3(0f, 0f, 50f);
 
-            body.characterMotor.isGrounded = false;
+            // In the air (a jump), then back on the ground.
+            body.characterMotor.velocity = Vector3.up * 5f;
             Press(KeyCode.Alpha5);
             GameHost.Step(1);
             Assert.IsNotType<EmoteState>(machine.state);
+            GameHost.Step(60);
 
-            body.characterMotor.isGrounded = true;
             var events = new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             events.SetSelectedObject(new GameObject("Chat").AddComponent<TMPro.TMP_InputField>().gameObject);
             Press(KeyCode.Alpha5);
@@ -404,8 +405,8 @@ namespace HelldiversMod.Tests
             Assert.Equal(10 * 0.02f / far.baseChargeDuration, far.charge, 5);
 
             // Leaving the ground ends it.
-            body.characterMotor.isGrounded = false;
-            GameHost.Step(2);
+            body.characterMotor.velocity = Vector3.up * 5f;
+            GameHost.Step(3);
             Assert.IsNotType<EmoteState>(machine.state);
             Object.Destroy(far.gameObject);
         }
