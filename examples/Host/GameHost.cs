@@ -62,6 +62,14 @@ namespace Host
             Physics.ReportTriggerStay(trigger, body.GetComponent<Collider>());
         }
 
+        /// <summary>The engine's character motor: the body comes down on the ground at the point.</summary>
+        public static void ReportLanding(CharacterBody body, Vector3 point)
+        {
+            body.transform.position = point;
+            var hit = new CharacterMotor.HitGroundInfo { position = point, velocity = body.characterMotor.velocity };
+            body.characterMotor.RaiseHitGround(ref hit);
+        }
+
         /// <summary>A monster body with that much health at the point, in the scene from the next frame.</summary>
         public static CharacterBody PlaceEnemy(Vector3 position, float health = 1000f)
         {

@@ -25,6 +25,8 @@ namespace RoR2.CharacterAI
             currentEnemy = new Target { gameObject = currentEnemy != null ? currentEnemy.gameObject : null };
             leader = new Target { gameObject = leader != null ? leader.gameObject : null };
             customTarget = new Target { gameObject = customTarget != null ? customTarget.gameObject : null };
+            // The drivers are the AISkillDriver components on the master, in order.
+            skillDrivers = GetComponents<AISkillDriver>();
         }
 
         /// <summary>Something the AI tracks: an object and the body on it.</summary>

@@ -77,13 +77,24 @@ namespace HelldiversMod.Tests
                 sentries[i] = master.GetBody();
                 Assert.Equal(masters[i].GetComponent<CharacterMaster>().bodyPrefab.name + "(Clone)", sentries[i].name);
             }
-            for (int s = 0; s < 30; s++)
+            var shootStates = new[] { typeof(ShootMGTurret), typeof(ShootACTurret), typeof(ShootMortarTurret), typeof(ShootFlameTurret) };
+            var seen = new bool[4];
+            for (int s = 0; s < 150; s++)
             {
-                GameHost.Step(5);
-                for (int i = 0; i < 4; i++) LandShots(sentries[i], enemies[i]);
+                GameHost.Step(1);
+                for (int i = 0; i < 4; i++)
+                {
+                    seen[i] |= shootStates[i].IsInstanceOfType(Weapon(sentries[i]).state);
+                    LandShots(sentries[i], enemies[i]);
+                }
             }
             for (int i = 0; i < 4; i++)
+            {
+                Assert.True(seen[i], types[i] + " never ran " + shootStates[i].Name);
                 Assert.True(enemies[i].healthComponent.health < 1e6f, types[i] + " did no damage");
+                // The turret's aim controller turned its gun onto the target.
+                Assert.True(Vector3.Angle(sentries[i].GetComponent<TurretAimController>().CurrentFireDirection, Vector3.right) < 10f);
+            }
 
             Kill(enemies);
             Wait(110f);
@@ -188,6 +199,125 @@ namespace HelldiversMod.Tests
 
             Wait(30f);
             Assert.False(relay);
+        }
+
+        /// <summary>SEAF Reinforcements called in by the player; the Pelican's squad once it is out of the bay.</summary>
+        private static CharacterMaster[] CallSquad(CharacterBody player, Vector3 at)
+        {
+            CallIn(player, StratagemType.SEAFReinforcements, at);
+            GameHost.Step(400);
+            CharacterMaster[] squad = CharacterMaster.readOnlyInstancesList.Where(m => m.GetComponent<SEAFSquadMember>() && m.minionOwnership.ownerMaster == player.master
+                && m.GetBody() && m.GetBody().healthComponent.alive).ToArray();
+            foreach (CharacterMaster m in squad)
+            {
+                Vector3 spot = m.GetBody().transform.position;
+                GameHost.ReportLanding(m.GetBody(), new Vector3(spot.x, 0f, spot.z));
+            }
+            return squad;
+        }
+
+        private static CharacterBody Trooper(CharacterMaster[] squad, SEAFKit kit) => squad.Single(m => m.GetComponent<SEAFSquadMember>().kit == kit).GetBody();
+
+        [Fact]
+        public void SeafReinforcementsFlyInAPelicanThatDropsOneTrooperPerKit()
+        {
+            Game.Start();
+            CharacterBody player = GameHost.SpawnSurvivor();
+            CallIn(player, StratagemType.SEAFReinforcements, new Vector3(60f, 0f, 0f));
+            GameHost.Step(10);
+            PelicanFlight pelican = PelicanFlight.Nearest(new Vector3(60f, 0f, 0f));
+            Assert.NotNull(pelican);
+            GameHost.Step(390);
+
+            var squad = CharacterMaster.readOnlyInstancesList.Where(m => m.minionOwnership && m.minionOwnership.ownerMaster == player.master).ToArray();
+            Assert.Equal(new[] { SEAFKit.Rifleman, SEAFKit.MachineGunner, SEAFKit.AntiTank, SEAFKit.Medic }, squad.Select(m => m.GetComponent<SEAFSquadMember>().kit).OrderBy(k => k));
+            foreach (CharacterMaster m in squad)
+            {
+                CharacterBody trooper = m.GetBody();
+                Assert.Equal(SEAFTrooper.BodyFor(m.GetComponent<SEAFSquadMember>().kit).name + "(Clone)", trooper.name);
+                Assert.True((trooper.transform.position - new Vector3(60f, PelicanFlight.hoverHeight, 0f)).magnitude < 15f);
+            }
+            Assert.Contains(squad, m => EntityStateMachine.FindByCustomName(m.GetBody().gameObject, "Body").state is SEAFBayRun);
+            foreach (CharacterMaster m in squad) Kill(m.GetBody());
+        }
+
+        [Fact]
+        public void SeafSquadFightsWithItsKitsStimsAWoundedAllyAndSalutesTheLeader()
+        {
+            Game.Start();
+            CharacterBody player = GameHost.SpawnSurvivor();
+            CharacterMaster[] squad = CallSquad(player, new Vector3(10f, 0f, 0f));
+            CharacterBody gunner = Trooper(squad, SEAFKit.MachineGunner), antiTank = Trooper(squad, SEAFKit.AntiTank), medic = Trooper(squad, SEAFKit.Medic);
+            Assert.Same(HelldiversAssets.lexingtonSkillDef, gunner.skillLocator.primary.skillDef);
+            Assert.Equal(SEAFSquadMember.lexingtonBelt, gunner.skillLocator.primary.stock);
+            Assert.Same(HelldiversAssets.recoillessSkillDef, antiTank.skillLocator.primary.skillDef);
+            Assert.Equal(SEAFSquadMember.recoillessRounds, antiTank.skillLocator.primary.stock);
+
+            // The squad's fire reaches an enemy, in bursts.
+            CharacterBody enemy = GameHost.PlaceEnemy(Trooper(squad, SEAFKit.Rifleman).transform.position + new Vector3(6f, 0f, 0f), 1e6f);
+            for (int s = 0; s < 60; s++)
+            {
+                GameHost.Step(5);
+                foreach (CharacterMaster m in squad) LandShots(m.GetBody(), enemy);
+            }
+            Assert.True(enemy.healthComponent.health < 1e6f);
+            Assert.True(gunner.skillLocator.primary.stock < SEAFSquadMember.lexingtonBelt);
+            Kill(enemy);
+
+            // The medic stims the wounded leader.
+            GameHost.ReportLanding(player, medic.transform.position + new Vector3(3f, 0f, 0f));
+            player.healthComponent.health = player.healthComponent.fullHealth * 0.3f;
+            GameHost.Step(100);
+            Assert.True(player.HasBuff(HelldiversBuffs.stimBuff));
+            Assert.True(player.healthComponent.health > player.healthComponent.fullHealth * 0.5f);
+
+            // The leader's emote (key 5) is saluted.
+            Input.SetKey(KeyCode.Alpha5, true);
+            GameHost.Step(1);
+            Input.SetKey(KeyCode.Alpha5, false);
+            bool saluted = false;
+            for (int s = 0; s < 100 && !saluted; s++)
+            {
+                GameHost.Step(1);
+                saluted = squad.Any(m => EntityStateMachine.FindByCustomName(m.GetBody().gameObject, "Body").state is SEAFSalute);
+            }
+            Assert.True(saluted);
+            foreach (CharacterMaster m in squad) Kill(m.GetBody());
+        }
+
+        [Fact]
+        public void AFullSquadBlocksTheSeafCallInAndOnlyLostKitsAreReplaced()
+        {
+            Game.Start();
+            // SEAF Reinforcements in the first stratagem slot, as the loadout picks it.
+            Loadout.BodyLoadoutManager loadout = LocalUserManager.GetFirstLocalUser().userProfile.loadout.bodyLoadoutManager;
+            BodyIndex helldiver = BodyCatalog.FindBodyIndex("HelldiversBody");
+            GenericSkill[] skills = GameHost.Survivor.bodyPrefab.GetComponents<GenericSkill>();
+            int slot = System.Array.FindIndex(skills, g => g.skillName == "StratagemSlot1");
+            uint before = loadout.GetSkillVariant(helldiver, slot);
+            loadout.SetSkillVariant(helldiver, slot, (uint)System.Array.FindIndex(skills[slot].skillFamily.variants,
+                v => StratagemCatalog.FromSkillDef(v.skillDef)?.Type == StratagemType.SEAFReinforcements));
+            try
+            {
+                CharacterBody player = GameHost.SpawnSurvivor();
+                StratagemDialer dialer = player.GetComponent<StratagemDialer>();
+                Assert.True(dialer.CanArm(0));
+                CharacterMaster[] squad = CallSquad(player, new Vector3(-60f, 0f, 0f));
+                Assert.True(SEAFTrooper.SquadFull(player.master));
+                Assert.False(dialer.CanArm(0));
+
+                Kill(Trooper(squad, SEAFKit.Medic));
+                Assert.False(SEAFTrooper.SquadFull(player.master));
+                Assert.True(dialer.CanArm(0));
+                CharacterMaster[] again = CallSquad(player, new Vector3(-120f, 0f, 0f));
+                Assert.Equal(SEAFKit.Medic, again.Except(squad).Single().GetComponent<SEAFSquadMember>().kit);
+                Assert.True(SEAFTrooper.SquadFull(player.master));
+                foreach (CharacterMaster m in again) Kill(m.GetBody());
+            }
+            finally
+            {
+                loadout.SetSkillVariant(helldiver, slot, before);
+            }
         }
     }
 }
