@@ -15,8 +15,9 @@ namespace RoR2.CharacterAI
 
         public CharacterBody body => master ? master.GetBody() : null;
 
-        // The AI runs on the master's "AI" state machine (added if the master has none).
-        protected virtual void Start()
+        // The AI runs on the master's "AI" state machine (added if the master has none), made with the
+        // master so that it runs before the body it drives, which sees its buttons in the same step.
+        private void AddStateMachine()
         {
             stateMachine = EntityStateMachine.FindByCustomName(gameObject, "AI");
             if (!stateMachine)
@@ -86,7 +87,7 @@ namespace EntityStates.AI.Walker
     /// <summary>
     /// Each fixed step: keeps a living enemy (the nearest; picked again after a driver that resets it)
     /// and the owner's body as leader, takes the first enabled driver whose skill, target, distance
-    /// and health conditions hold, aims as it says (through AimAt) and holds its skill's button.
+    /// and health conditions hold, aims as it says (through AimAt) and presses its skill's button.
     /// </summary>
     public partial class Combat : BaseAIState
     {
@@ -146,10 +147,12 @@ namespace EntityStates.AI.Walker
                 Vector3 to = AimPoint(moveTarget) - bank.aimOrigin;
                 press = to == Vector3.zero || Vector3.Dot(to.normalized, bank.aimDirection) > 0.95f;
             }
-            bank.skill1.down = press && chosen.skillSlot == SkillSlot.Primary;
-            bank.skill2.down = press && chosen.skillSlot == SkillSlot.Secondary;
-            bank.skill3.down = press && chosen.skillSlot == SkillSlot.Utility;
-            bank.skill4.down = press && chosen.skillSlot == SkillSlot.Special;
+            // Hold keeps the button down; TapContinuous presses it every other step.
+            bool tap = press && chosen.buttonPressType == AISkillDriver.ButtonPressType.TapContinuous;
+            bank.skill1.down = press && chosen.skillSlot == SkillSlot.Primary && !(tap && bank.skill1.down);
+            bank.skill2.down = press && chosen.skillSlot == SkillSlot.Secondary && !(tap && bank.skill2.down);
+            bank.skill3.down = press && chosen.skillSlot == SkillSlot.Utility && !(tap && bank.skill3.down);
+            bank.skill4.down = press && chosen.skillSlot == SkillSlot.Special && !(tap && bank.skill4.down);
         }
 
         private static BaseAI.Target TargetOf(BaseAI baseAI, AISkillDriver driver, CharacterBody body)

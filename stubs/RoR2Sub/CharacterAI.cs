@@ -27,6 +27,7 @@ namespace RoR2.CharacterAI
             customTarget = new Target { gameObject = customTarget != null ? customTarget.gameObject : null };
             // The drivers are the AISkillDriver components on the master, in order.
             skillDrivers = GetComponents<AISkillDriver>();
+            AddStateMachine();
         }
 
         /// <summary>Something the AI tracks: an object and the body on it.</summary>

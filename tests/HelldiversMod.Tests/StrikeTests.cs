@@ -268,6 +268,17 @@ namespace HelldiversMod.Tests
             }
             Assert.True(enemy.healthComponent.health < 1e6f);
             Assert.True(gunner.skillLocator.primary.stock < SEAFSquadMember.lexingtonBelt);
+
+            // The anti-tank trooper saves its rockets for an elite or a boss.
+            CharacterBody boss = GameHost.PlaceEnemy(antiTank.transform.position + new Vector3(0f, 0f, 30f), 1e6f);
+            boss.isBoss = true;
+            for (int s = 0; s < 100; s++)
+            {
+                GameHost.Step(2);
+                LandShots(antiTank, boss);
+            }
+            Assert.Same(boss.gameObject, antiTank.master.GetComponent<RoR2.CharacterAI.BaseAI>().customTarget.gameObject);
+            Assert.True(boss.healthComponent.health < 1e6f);
             ClearEnemies();
 
             // The medic stims the wounded leader.
