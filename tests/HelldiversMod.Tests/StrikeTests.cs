@@ -206,18 +206,16 @@ namespace HelldiversMod.Tests
             Assert.False(relay);
         }
 
-        /// <summary>SEAF Reinforcements called in by the player; the Pelican's squad once it is out of the bay.</summary>
+        /// <summary>SEAF Reinforcements called in by the player; the Pelican's squad once out of the bay and on the ground.</summary>
         private static CharacterMaster[] CallSquad(CharacterBody player, Vector3 at)
         {
             CallIn(player, StratagemType.SEAFReinforcements, at);
             GameHost.Step(400);
             CharacterMaster[] squad = CharacterMaster.readOnlyInstancesList.Where(m => m.GetComponent<SEAFSquadMember>() && m.minionOwnership.ownerMaster == player.master
                 && m.GetBody() && m.GetBody().healthComponent.alive).ToArray();
-            foreach (CharacterMaster m in squad)
-            {
-                Vector3 spot = m.GetBody().transform.position;
-                GameHost.ReportLanding(m.GetBody(), new Vector3(spot.x, 0f, spot.z));
-            }
+            // They come down in a row across the way from the landing spot, 2.5 m apart.
+            for (int i = 0; i < squad.Length; i++)
+                GameHost.ReportLanding(squad[i].GetBody(), at + new Vector3(4f, 0f, 2.5f * i - 3.75f));
             return squad;
         }
 
@@ -260,7 +258,7 @@ namespace HelldiversMod.Tests
             Assert.Equal(SEAFSquadMember.recoillessRounds, antiTank.skillLocator.primary.stock);
 
             // The squad's fire reaches an enemy, in bursts.
-            CharacterBody enemy = GameHost.PlaceEnemy(Trooper(squad, SEAFKit.Rifleman).transform.position + new Vector3(6f, 0f, 0f), 1e6f);
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(20f, 0f, 0f), 1e6f);
             for (int s = 0; s < 60; s++)
             {
                 GameHost.Step(5);
