@@ -8,12 +8,8 @@ namespace RoR2.CharacterAI
 {
     public partial class BaseAI
     {
-        public EntityStateMachine stateMachine;
-        public AISkillDriver skillDriverEvaluation;
-
-        public CharacterMaster master => GetComponent<CharacterMaster>();
-
-        public CharacterBody body => master ? master.GetBody() : null;
+        internal EntityStateMachine stateMachine;
+        internal AISkillDriver skillDriverEvaluation;
 
         // The AI runs on the master's "AI" state machine (added if the master has none), made with the
         // master so that it runs before the body it drives, which sees its buttons in the same step.
