@@ -8,8 +8,8 @@ namespace RoR2.CharacterAI
 {
     public partial class BaseAI
     {
-        public EntityStateMachine stateMachine;
-        public AISkillDriver skillDriverEvaluation;
+        internal EntityStateMachine stateMachine;
+        internal AISkillDriver skillDriverEvaluation;
 
         public CharacterMaster master => GetComponent<CharacterMaster>();
 
@@ -87,7 +87,7 @@ namespace EntityStates.AI.Walker
     /// <summary>
     /// Each fixed step: keeps a living enemy (the nearest; picked again after a driver that resets it)
     /// and the owner's body as leader, takes the first enabled driver whose skill, target, distance
-    /// and health conditions hold, aims as it says (through AimAt) and holds its skill's button.
+    /// and health conditions hold, aims as it says (through AimAt) and presses its skill's button.
     /// </summary>
     public partial class Combat : BaseAIState
     {
