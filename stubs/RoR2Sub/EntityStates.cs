@@ -251,7 +251,8 @@ namespace EntityStates
     }
 
     /// <summary>
-    /// The body's main state: each fixed step, a held skill button runs its slot's skill
+    /// The body's main state: each fixed step, the motor steers along the input bank's moveVector
+    /// (what the player or the AI points), and a held skill button runs its slot's skill
     /// (ExecuteIfReady); a mustKeyPress skill runs only on the step the button was pressed.
     /// </summary>
     public partial class GenericCharacterMain : BaseState
@@ -261,6 +262,10 @@ namespace EntityStates
             base.FixedUpdate();
             InputBankTest bank = inputBank;
             SkillLocator locator = skillLocator;
+            if (isAuthority && bank && characterMotor)
+            {
+                characterMotor.moveDirection = bank.moveVector;
+            }
             if (!isAuthority || !bank || !locator)
             {
                 return;

@@ -233,19 +233,31 @@ namespace HelldiversMod.Tests
             GameHost.Step(10);
             PelicanFlight pelican = PelicanFlight.Nearest(new Vector3(60f, 0f, 0f));
             Assert.NotNull(pelican);
-            GameHost.Step(390);
+            // Where each trooper first touches down (they then run on and follow the leader).
+            var touchdown = new System.Collections.Generic.Dictionary<CharacterMaster, Vector3>();
+            void Watch(int steps)
+            {
+                for (int s = 0; s < steps; s++)
+                {
+                    GameHost.Step(1);
+                    foreach (CharacterMaster m in CharacterMaster.readOnlyInstancesList.Where(m => m.minionOwnership && m.minionOwnership.ownerMaster == player.master))
+                        if (!touchdown.ContainsKey(m) && m.GetBody() && m.GetBody().characterMotor.isGrounded) touchdown[m] = m.GetBody().transform.position;
+                }
+            }
+            Watch(390);
 
             var squad = CharacterMaster.readOnlyInstancesList.Where(m => m.minionOwnership && m.minionOwnership.ownerMaster == player.master).ToArray();
             Assert.Equal(new[] { SEAFKit.Rifleman, SEAFKit.MachineGunner, SEAFKit.AntiTank, SEAFKit.Medic }, squad.Select(m => m.GetComponent<SEAFSquadMember>().kit).OrderBy(k => k));
+            Assert.Contains(squad, m => EntityStateMachine.FindByCustomName(m.GetBody().gameObject, "Body").state is SEAFBayRun);
+            Watch(150);
             foreach (CharacterMaster m in squad)
             {
                 CharacterBody trooper = m.GetBody();
                 Assert.Equal(SEAFTrooper.BodyFor(m.GetComponent<SEAFSquadMember>().kit).name + "(Clone)", trooper.name);
                 // Dropped from the hover point, they come down under it.
-                Vector3 off = trooper.transform.position - new Vector3(60f, 0f, 0f);
+                Vector3 off = touchdown[m] - new Vector3(60f, 0f, 0f);
                 Assert.True(new Vector3(off.x, 0f, off.z).magnitude < 15f);
             }
-            Assert.Contains(squad, m => EntityStateMachine.FindByCustomName(m.GetBody().gameObject, "Body").state is SEAFBayRun);
             foreach (CharacterMaster m in squad) Kill(m.GetBody());
         }
 
@@ -262,17 +274,7 @@ namespace HelldiversMod.Tests
             Assert.Same(HelldiversAssets.recoillessSkillDef, antiTank.skillLocator.primary.skillDef);
             Assert.Equal(SEAFSquadMember.recoillessRounds, antiTank.skillLocator.primary.stock);
 
-            // The squad's fire reaches an enemy, in bursts.
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(20f, 0f, 0f), 1e6f);
-            for (int s = 0; s < 60; s++)
-            {
-                GameHost.Step(5);
-                foreach (CharacterMaster m in squad) LandShots(m.GetBody(), enemy);
-            }
-            Assert.True(enemy.healthComponent.health < 1e6f);
-            Assert.True(gunner.skillLocator.primary.stock < SEAFSquadMember.lexingtonBelt);
-
-            // The anti-tank trooper saves its rockets for an elite or a boss.
+            // The anti-tank trooper turns its rockets on a boss (its priority target).
             CharacterBody boss = GameHost.PlaceEnemy(antiTank.transform.position + new Vector3(0f, 0f, 30f), 1e6f);
             boss.isBoss = true;
             for (int s = 0; s < 100; s++)
@@ -284,6 +286,17 @@ namespace HelldiversMod.Tests
             }
             Assert.Same(boss.gameObject, antiTank.master.GetComponent<RoR2.CharacterAI.BaseAI>().customTarget.gameObject);
             Assert.True(boss.healthComponent.health < 1e6f);
+            ClearEnemies();
+
+            // The squad's fire reaches an enemy, in bursts.
+            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(20f, 0f, 0f), 1e6f);
+            for (int s = 0; s < 60; s++)
+            {
+                GameHost.Step(5);
+                foreach (CharacterMaster m in squad) LandShots(m.GetBody(), enemy);
+            }
+            Assert.True(enemy.healthComponent.health < 1e6f);
+            Assert.True(gunner.skillLocator.primary.stock < SEAFSquadMember.lexingtonBelt);
             ClearEnemies();
 
             // The medic stims the wounded leader.

@@ -274,11 +274,11 @@ namespace HelldiversMod.Tests
             GameHost.Step(5);
             Assert.True(skills.secondary.stock < skills.secondary.maxStock);
 
-            enemy.transform.position = at + new Vector3(0f, 0f, 45f);
+            enemy.transform.position = ai.transform.position + new Vector3(0f, 0f, 45f);
             GameHost.Step(50);
             Assert.True(skills.primary.stock < skills.primary.maxStock);
 
-            enemy.transform.position = at + new Vector3(0f, 0f, 5f);
+            enemy.transform.position = ai.transform.position + new Vector3(0f, 0f, 5f);
             GameHost.Step(50);
             Assert.True(skills.utility.stock < skills.utility.maxStock);
 
