@@ -54,6 +54,12 @@ namespace HelldiversMod.Tests
             foreach (CharacterBody b in bodies) b.healthComponent.health = 0f;
         }
 
+        /// <summary>The player's SEAF troopers die, so none is left to fight in a later test, passed or failed.</summary>
+        private static void KillSquadOf(CharacterBody player)
+        {
+            Kill(CharacterMaster.readOnlyInstancesList.Where(m => m.minionOwnership && m.minionOwnership.ownerMaster == player.master && m.GetBody()).Select(m => m.GetBody()).ToArray());
+        }
+
         /// <summary>No living monster left anywhere (AI picks the nearest at any distance).</summary>
         private static void ClearEnemies()
         {
@@ -229,36 +235,46 @@ namespace HelldiversMod.Tests
         {
             Game.Start();
             CharacterBody player = GameHost.SpawnSurvivor();
-            CallIn(player, StratagemType.SEAFReinforcements, new Vector3(60f, 0f, 0f));
-            GameHost.Step(10);
-            PelicanFlight pelican = PelicanFlight.Nearest(new Vector3(60f, 0f, 0f));
-            Assert.NotNull(pelican);
-            // Where each trooper first touches down (they then run on and follow the leader).
-            var touchdown = new System.Collections.Generic.Dictionary<CharacterMaster, Vector3>();
-            void Watch(int steps)
+            try
             {
-                for (int s = 0; s < steps; s++)
+                CallIn(player, StratagemType.SEAFReinforcements, new Vector3(60f, 0f, 0f));
+                GameHost.Step(10);
+                PelicanFlight pelican = PelicanFlight.Nearest(new Vector3(60f, 0f, 0f));
+                Assert.NotNull(pelican);
+                // Where each trooper first touches down (they then run on and follow the leader).
+                var touchdown = new System.Collections.Generic.Dictionary<CharacterMaster, Vector3>();
+                bool ranOut = false;
+                void Watch(int steps)
                 {
-                    GameHost.Step(1);
-                    foreach (CharacterMaster m in CharacterMaster.readOnlyInstancesList.Where(m => m.minionOwnership && m.minionOwnership.ownerMaster == player.master))
-                        if (!touchdown.ContainsKey(m) && m.GetBody() && m.GetBody().characterMotor.isGrounded) touchdown[m] = m.GetBody().transform.position;
+                    for (int s = 0; s < steps; s++)
+                    {
+                        GameHost.Step(1);
+                        foreach (CharacterMaster m in CharacterMaster.readOnlyInstancesList.Where(m => m.minionOwnership && m.minionOwnership.ownerMaster == player.master && m.GetBody()))
+                        {
+                            if (!touchdown.ContainsKey(m) && m.GetBody().characterMotor.isGrounded) touchdown[m] = m.GetBody().transform.position;
+                            ranOut |= EntityStateMachine.FindByCustomName(m.GetBody().gameObject, "Body").state is SEAFBayRun;
+                        }
+                    }
+                }
+                Watch(540);
+
+                var squad = CharacterMaster.readOnlyInstancesList.Where(m => m.minionOwnership && m.minionOwnership.ownerMaster == player.master).ToArray();
+                Assert.Equal(new[] { SEAFKit.Rifleman, SEAFKit.MachineGunner, SEAFKit.AntiTank, SEAFKit.Medic }, squad.Select(m => m.GetComponent<SEAFSquadMember>().kit).OrderBy(k => k));
+                // They run out of the bay.
+                Assert.True(ranOut);
+                foreach (CharacterMaster m in squad)
+                {
+                    CharacterBody trooper = m.GetBody();
+                    Assert.Equal(SEAFTrooper.BodyFor(m.GetComponent<SEAFSquadMember>().kit).name + "(Clone)", trooper.name);
+                    // Dropped from the hover point, they come down under it.
+                    Vector3 off = touchdown[m] - new Vector3(60f, 0f, 0f);
+                    Assert.True(new Vector3(off.x, 0f, off.z).magnitude < 15f);
                 }
             }
-            Watch(390);
-
-            var squad = CharacterMaster.readOnlyInstancesList.Where(m => m.minionOwnership && m.minionOwnership.ownerMaster == player.master).ToArray();
-            Assert.Equal(new[] { SEAFKit.Rifleman, SEAFKit.MachineGunner, SEAFKit.AntiTank, SEAFKit.Medic }, squad.Select(m => m.GetComponent<SEAFSquadMember>().kit).OrderBy(k => k));
-            Assert.Contains(squad, m => EntityStateMachine.FindByCustomName(m.GetBody().gameObject, "Body").state is SEAFBayRun);
-            Watch(150);
-            foreach (CharacterMaster m in squad)
+            finally
             {
-                CharacterBody trooper = m.GetBody();
-                Assert.Equal(SEAFTrooper.BodyFor(m.GetComponent<SEAFSquadMember>().kit).name + "(Clone)", trooper.name);
-                // Dropped from the hover point, they come down under it.
-                Vector3 off = touchdown[m] - new Vector3(60f, 0f, 0f);
-                Assert.True(new Vector3(off.x, 0f, off.z).magnitude < 15f);
+                KillSquadOf(player);
             }
-            foreach (CharacterMaster m in squad) Kill(m.GetBody());
         }
 
         [Fact]
@@ -267,63 +283,69 @@ namespace HelldiversMod.Tests
             Game.Start();
             ClearEnemies();
             CharacterBody player = GameHost.SpawnSurvivor();
-            CharacterMaster[] squad = CallSquad(player, new Vector3(10f, 0f, 0f));
-            CharacterBody gunner = Trooper(squad, SEAFKit.MachineGunner), antiTank = Trooper(squad, SEAFKit.AntiTank), medic = Trooper(squad, SEAFKit.Medic);
-            Assert.Same(HelldiversAssets.lexingtonSkillDef, gunner.skillLocator.primary.skillDef);
-            Assert.Equal(SEAFSquadMember.lexingtonBelt, gunner.skillLocator.primary.stock);
-            Assert.Same(HelldiversAssets.recoillessSkillDef, antiTank.skillLocator.primary.skillDef);
-            Assert.Equal(SEAFSquadMember.recoillessRounds, antiTank.skillLocator.primary.stock);
-
-            // The anti-tank trooper turns its rockets on a boss (its priority target).
-            CharacterBody boss = GameHost.PlaceEnemy(antiTank.transform.position + new Vector3(0f, 0f, 30f), 1e6f);
-            boss.isBoss = true;
-            for (int s = 0; s < 100; s++)
+            try
             {
-                // The boss keeps its distance as the trooper moves.
-                boss.transform.position = antiTank.transform.position + new Vector3(0f, 0f, 30f);
-                GameHost.Step(2);
-                LandShots(antiTank, boss);
-            }
-            Assert.Same(boss.gameObject, antiTank.master.GetComponent<RoR2.CharacterAI.BaseAI>().customTarget.gameObject);
-            Assert.True(boss.healthComponent.health < 1e6f);
-            ClearEnemies();
+                CharacterMaster[] squad = CallSquad(player, new Vector3(10f, 0f, 0f));
+                CharacterBody gunner = Trooper(squad, SEAFKit.MachineGunner), antiTank = Trooper(squad, SEAFKit.AntiTank), medic = Trooper(squad, SEAFKit.Medic);
+                Assert.Same(HelldiversAssets.lexingtonSkillDef, gunner.skillLocator.primary.skillDef);
+                Assert.Equal(SEAFSquadMember.lexingtonBelt, gunner.skillLocator.primary.stock);
+                Assert.Same(HelldiversAssets.recoillessSkillDef, antiTank.skillLocator.primary.skillDef);
+                Assert.Equal(SEAFSquadMember.recoillessRounds, antiTank.skillLocator.primary.stock);
 
-            // The squad's fire reaches an enemy, in bursts.
-            CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(20f, 0f, 0f), 1e6f);
-            for (int s = 0; s < 60; s++)
-            {
-                GameHost.Step(5);
-                foreach (CharacterMaster m in squad) LandShots(m.GetBody(), enemy);
-            }
-            Assert.True(enemy.healthComponent.health < 1e6f);
-            Assert.True(gunner.skillLocator.primary.stock < SEAFSquadMember.lexingtonBelt);
-            ClearEnemies();
+                // The anti-tank trooper turns its rockets on a boss (its priority target).
+                CharacterBody boss = GameHost.PlaceEnemy(antiTank.transform.position + new Vector3(0f, 0f, 30f), 1e6f);
+                boss.isBoss = true;
+                for (int s = 0; s < 100; s++)
+                {
+                    // The boss keeps its distance as the trooper moves.
+                    boss.transform.position = antiTank.transform.position + new Vector3(0f, 0f, 30f);
+                    GameHost.Step(2);
+                    LandShots(antiTank, boss);
+                }
+                Assert.Same(boss.gameObject, antiTank.master.GetComponent<RoR2.CharacterAI.BaseAI>().customTarget.gameObject);
+                Assert.True(boss.healthComponent.health < 1e6f);
+                ClearEnemies();
 
-            // The medic stims the wounded leader.
-            player.transform.position = medic.transform.position + new Vector3(3f, 0f, 0f);
-            GameHost.Land(player);
-            player.healthComponent.health = player.healthComponent.fullHealth * 0.3f;
-            for (int s = 0; s < 100; s++)
-            {
-                // The leader stays beside the medic as it moves.
+                // The squad's fire reaches an enemy, in bursts.
+                CharacterBody enemy = GameHost.PlaceEnemy(new Vector3(20f, 0f, 0f), 1e6f);
+                for (int s = 0; s < 60; s++)
+                {
+                    GameHost.Step(5);
+                    foreach (CharacterMaster m in squad) LandShots(m.GetBody(), enemy);
+                }
+                Assert.True(enemy.healthComponent.health < 1e6f);
+                Assert.True(gunner.skillLocator.primary.stock < SEAFSquadMember.lexingtonBelt);
+                ClearEnemies();
+
+                // The medic stims the wounded leader.
                 player.transform.position = medic.transform.position + new Vector3(3f, 0f, 0f);
-                GameHost.Step(1);
-            }
-            Assert.True(player.HasBuff(HelldiversBuffs.stimBuff));
-            Assert.True(player.healthComponent.health > player.healthComponent.fullHealth * 0.5f);
+                GameHost.Land(player);
+                player.healthComponent.health = player.healthComponent.fullHealth * 0.3f;
+                for (int s = 0; s < 100; s++)
+                {
+                    // The leader stays beside the medic as it moves.
+                    player.transform.position = medic.transform.position + new Vector3(3f, 0f, 0f);
+                    GameHost.Step(1);
+                }
+                Assert.True(player.HasBuff(HelldiversBuffs.stimBuff));
+                Assert.True(player.healthComponent.health > player.healthComponent.fullHealth * 0.5f);
 
-            // The leader's emote (key 5) is saluted.
-            Input.SetKey(KeyCode.Alpha5, true);
-            GameHost.Step(1);
-            Input.SetKey(KeyCode.Alpha5, false);
-            bool saluted = false;
-            for (int s = 0; s < 100 && !saluted; s++)
-            {
+                // The leader's emote (key 5) is saluted.
+                Input.SetKey(KeyCode.Alpha5, true);
                 GameHost.Step(1);
-                saluted = squad.Any(m => EntityStateMachine.FindByCustomName(m.GetBody().gameObject, "Body").state is SEAFSalute);
+                Input.SetKey(KeyCode.Alpha5, false);
+                bool saluted = false;
+                for (int s = 0; s < 100 && !saluted; s++)
+                {
+                    GameHost.Step(1);
+                    saluted = squad.Any(m => EntityStateMachine.FindByCustomName(m.GetBody().gameObject, "Body").state is SEAFSalute);
+                }
+                Assert.True(saluted);
             }
-            Assert.True(saluted);
-            foreach (CharacterMaster m in squad) Kill(m.GetBody());
+            finally
+            {
+                KillSquadOf(player);
+            }
         }
 
         [Fact]
