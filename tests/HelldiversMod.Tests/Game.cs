@@ -15,6 +15,11 @@ namespace HelldiversMod.Tests
         /// <summary>The optional plug-ins installed beside it.</summary>
         public static readonly string[] OtherPlugins = { "com.rune580.riskofoptions", "LordVGames.CleanestHud", "com.weliveinasociety.CustomEmotesAPI" };
 
-        public static HelldiversPlugin Start() => GameHost.Start(ConfigFolder, OtherPlugins);
+        public static HelldiversPlugin Start()
+        {
+            // One seed for the engine's random numbers, so every run of the suite plays the same.
+            if (GameHost.Plugin == null) UnityEngine.Random.InitState(1);
+            return GameHost.Start(ConfigFolder, OtherPlugins);
+        }
     }
 }
