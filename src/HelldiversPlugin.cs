@@ -51,9 +51,9 @@ namespace HelldiversMod
             SkillGate.Init();
             StratagemDialer.Init();
 
-            // The dial widget lives on the HUD. It is added when a HUD gets its target, before
-            // StratagemDialHud's own handler binds it to the target's dialer.
-            HUD.onHudTargetChangedGlobal += AddDialHud;
+            // The dial widget lives on the HUD. It is added as each HUD wakes, so every HUD holds
+            // it; StratagemDialHud's own handler binds it to the target's dialer.
+            On.RoR2.UI.HUD.Awake += AddDialHud;
             StratagemDialHud.Init();
             StratagemLoadoutRows.Init();
 
@@ -72,9 +72,10 @@ namespace HelldiversMod
             new ContentPacks().Initialize();
         }
 
-        private static void AddDialHud(HUD hud)
+        private static void AddDialHud(On.RoR2.UI.HUD.orig_Awake orig, HUD hud)
         {
-            if (hud != null && hud.GetComponent<StratagemDialHud>() == null)
+            orig(hud);
+            if (hud.GetComponent<StratagemDialHud>() == null)
             {
                 hud.gameObject.AddComponent<StratagemDialHud>();
             }

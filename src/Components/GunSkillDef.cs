@@ -44,10 +44,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 return;
             }
 
-            // The pace speeds the restock on top of the game's own recharge.
-            if (data.pace != 1f) skillSlot.rechargeStopwatch += deltaTime * (data.pace - 1f);
-
+            // The pace speeds the restock on top of the game's own recharge, and like it runs at
+            // attack speed where the def says so.
             CharacterBody body = skillSlot.characterBody;
+            float speed = attackSpeedBuffsRestockSpeed && body ? body.attackSpeed : 1f;
+            if (data.pace != 1f) skillSlot.rechargeStopwatch += deltaTime * speed * (data.pace - 1f);
+
             if (!body || !body.hasEffectiveAuthority) return;
 
             EntityStateMachine machine = EntityStateMachine.FindByCustomName(skillSlot.gameObject, activationStateMachineName);

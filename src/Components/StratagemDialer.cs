@@ -17,11 +17,11 @@ namespace HelldiversMod.Survivors.Helldiver.Components
     public static class DialInputMode
     {
         /// <summary>
-        /// With True Democracy active, a configured ArrowKeys mode stays ArrowKeys; every other
-        /// setting is returned unchanged.
+        /// With True Democracy active, a configured QuickKeys mode becomes ArrowKeys, so the code
+        /// must be dialed; every other setting is returned unchanged.
         /// </summary>
         public static DialInput Current =>
-            HelldiversStaticValues.dialInput != DialInput.ArrowKeys || !TrueDemocracy.Active
+            HelldiversStaticValues.dialInput != DialInput.QuickKeys || !TrueDemocracy.Active
                 ? HelldiversStaticValues.dialInput : DialInput.ArrowKeys;
     }
 

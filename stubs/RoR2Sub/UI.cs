@@ -46,6 +46,11 @@ namespace RoR2.UI
 
         public GameObject targetBodyObject => _targetMaster ? _targetMaster.GetBodyObject() : null;
 
+        private void Awake()
+        {
+            global::On.RoR2.UI.HUD.Run_Awake(s => { }, this);
+        }
+
         private void OnEnable()
         {
             instancesList.Add(this);

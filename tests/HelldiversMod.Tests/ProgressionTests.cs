@@ -226,12 +226,15 @@ namespace HelldiversMod.Tests
             Transform panel = bar.transform.Find("StratagemDialPanel");
             Assert.NotNull(panel);
 
+            // A HUD that has just woken, with no target yet, is rearranged too.
+            var waking = new GameObject("WakingHUD", typeof(RectTransform)).AddComponent<HUD>();
             CleanestHud.HudChanges.HudStructure.FinishHudStructureEdits();
             GameHost.Step(3);
             Transform rebuilt = bar.transform.Find("StratagemDialPanel");
             Assert.False(panel);
             Assert.True(rebuilt);
             Object.Destroy(hudObject);
+            Object.Destroy(waking.gameObject);
             GameHost.Step(1);
         }
 

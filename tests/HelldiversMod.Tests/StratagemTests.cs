@@ -338,9 +338,20 @@ namespace HelldiversMod.Tests
                 Press(KeyCode.Alpha1);
                 Assert.False(dialer.IsArmed);
                 Assert.True(dialer.ErrorFlashUntil > Time.time);
+                PutAway(body);
+
+                // True Democracy makes dialing mandatory: key 1 arms nothing, the code still arms.
+                RunArtifactManager.instance.SetArtifactEnabled(TrueDemocracy.artifactDef, true);
+                dialer.Slot(0).stock = 1;
+                Special(body);
+                Press(KeyCode.Alpha1);
+                Assert.False(dialer.IsArmed);
+                Dial("RRU");
+                Assert.Equal(0, dialer.ArmedSlot);
             }
             finally
             {
+                RunArtifactManager.instance.SetArtifactEnabled(TrueDemocracy.artifactDef, false);
                 DialMode(DialInput.QuickKeys);
             }
         }

@@ -204,6 +204,15 @@ namespace HelldiversMod.Tests
             GameHost.Step(60);
             Assert.Equal(16, gun.stock);
             Assert.IsType<Idle>(State(body, "Weapon"));
+
+            // Under the stim the later shells come at attack speed times the pace.
+            body.AddBuff(HelldiversBuffs.stimBuff);
+            body.RecalculateStats();
+            gun.stock = 12;
+            for (int i = 0; i < 100 && gun.stock < 14; i++) GameHost.Step(1);
+            int frames = 0;
+            for (; frames < 100 && gun.stock < 15; frames++) GameHost.Step(1);
+            Assert.Equal(1.5f / (1.3f * 4f), frames * 0.02f, 0.02f);
         }
 
         [Fact]

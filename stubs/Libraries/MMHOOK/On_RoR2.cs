@@ -115,6 +115,16 @@ namespace On.RoR2
 
 namespace On.RoR2.UI
 {
+    public static partial class HUD
+    {
+        public delegate void orig_Awake(global::RoR2.UI.HUD self);
+        public delegate void hook_Awake(orig_Awake orig, global::RoR2.UI.HUD self);
+        public static event hook_Awake Awake;
+
+        public static void Run_Awake(orig_Awake body, global::RoR2.UI.HUD self)
+            => HookChain.Wrap(body, Awake, (h, next) => s => h(next, s))(self);
+    }
+
     public static partial class LoadoutPanelController
     {
         public delegate void orig_Rebuild(global::RoR2.UI.LoadoutPanelController self);
