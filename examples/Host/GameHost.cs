@@ -202,7 +202,7 @@ namespace Host
             panelObject.transform.SetParent(canvas.transform, false);
             panelObject.AddComponent<MPEventSystemLocator>();
             var panel = panelObject.AddComponent<LoadoutPanelController>();
-            panel.Rebuild();
+            panel.SetDisplayData(new LoadoutPanelController.DisplayData { userProfile = user.userProfile, bodyIndex = BodyCatalog.FindBodyIndex(Survivor.bodyPrefab) });
             return panel;
         }
 

@@ -81,8 +81,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             rb.angularVelocity = (out_ + Vector3.up * 0.3f).normalized * 8f;
 
             lid.enabled = false;
-            // The debris copy cleans itself up after 8 seconds.
+            // The debris copy and its baked mesh clean themselves up after 8 seconds.
             Object.Destroy(hatch, 8f);
+            Object.Destroy(mesh, 8f);
         }
 
         private const float ejectTime = 2.9f;

@@ -270,9 +270,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         private static void BakeHull(Swapped s)
         {
-            // Bakes the posed skinned mesh; clearing sharedMesh first forces the collider to take
+            // Bakes the posed skinned mesh without the renderer's scale, which the collider's
+            // parent transform applies; clearing sharedMesh first forces the collider to take
             // the new vertices.
-            s.skin.BakeMesh(s.hullMesh, true);
+            s.skin.BakeMesh(s.hullMesh, false);
             s.hull.sharedMesh = null;
             s.hull.sharedMesh = s.hullMesh;
 

@@ -148,6 +148,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 issued = false;
                 reissueTimer = 0f;
                 Patient = null;
+                if (medicDriver != null) medicDriver.enabled = false;
                 stimWait = 0f;
             }
             if (body == null)
@@ -347,6 +348,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                     {
                         return;
                     }
+                    // The wait ran out with no stim; the countdown may end just below zero.
+                    stimWait = 0f;
                 }
                 // When stimWait is -1 the stim has started; once it ends, the patient is released
                 // and a 12 s cooldown starts.

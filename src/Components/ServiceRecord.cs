@@ -119,9 +119,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             var credited = diver != null ? diver : minion;
 
             // A strike may have no attacker master, so its owner is found through the beacon or
-            // through the laser's owner body.
+            // through the laser's owner body, and the kill is that diver's own.
             if (credited == null && (beacon != null || laser != null))
-                credited = Diver(beacon != null ? MasterOf(beacon.Owner) : laser.ownerBody != null ? laser.ownerBody.master : null);
+                credited = diver = Diver(beacon != null ? MasterOf(beacon.Owner) : laser.ownerBody != null ? laser.ownerBody.master : null);
 
             if (credited == null) return;
 

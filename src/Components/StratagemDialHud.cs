@@ -104,6 +104,14 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             UnbindDialer();
         }
 
+        private void OnDisable()
+        {
+            // Deactivation stops the flash coroutine before it clears itself.
+            if (flash == null) return;
+            flash = null;
+            RefreshRows();
+        }
+
         private IEnumerator FirstBuild()
         {
             // Waits one frame so the HUD's skill and equipment icons exist and are laid out before

@@ -42,8 +42,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             }
 
             // Only the Helldiver gets stratagems to choose from.
-            // The body prefab is the one that actually owns its StratagemSlots
-            CharacterBody body = BodyCatalog.GetBodyPrefabBodyComponent(networkUser.bodyIndexPreference);
+            // The body prefab the panel shows is the one that actually owns its StratagemSlots
+            BodyIndex bodyIndex = self.currentDisplayData.bodyIndex;
+            CharacterBody body = BodyCatalog.GetBodyPrefabBodyComponent(bodyIndex);
             StratagemSlots slots = body != null ? body.GetComponent<StratagemSlots>() : null;
             if (slots == null) {
                 return;
@@ -68,7 +69,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             if (existing == null) {
                 existing = self.gameObject.AddComponent<StratagemLoadoutPanel>();
             }
-            existing.Build(self, localUser.userProfile, networkUser.bodyIndexPreference, body, slots, rowPrefab,
+            existing.Build(self, localUser.userProfile, bodyIndex, body, slots, rowPrefab,
                 buttonPrefab);
         }
     }

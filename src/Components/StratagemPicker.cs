@@ -138,6 +138,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             GameObject column = new GameObject("Column", typeof(RectTransform));
             column.transform.SetParent(transform, false);
+            Button inert = column.AddComponent<Button>();
+            inert.transition = Selectable.Transition.None;
+            Navigation nav1 = inert.navigation; nav1.mode = Navigation.Mode.None; inert.navigation = nav1;
             RectTransform colRect = (RectTransform)column.transform;
             colRect.anchorMin = colRect.anchorMax = new Vector2(0.5f, 0.5f);
             colRect.pivot = new Vector2(0.5f, 0.5f);
@@ -259,7 +262,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             fill.offsetMin = fill.offsetMax = Vector2.zero;
             Image fillImage = panel.AddComponent<Image>();
             fillImage.color = new Color(0.16f, 0.17f, 0.19f, 1f);
-            fillImage.raycastTarget = false;
+            // It catches clicks on the padding and gaps, which the column's inert button keeps
+            // from the backdrop.
+            fillImage.raycastTarget = true;
 
             GameObject edge = new GameObject("Edge", typeof(RectTransform));
             edge.transform.SetParent(panel.transform, false);
@@ -472,9 +477,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             active = Mathf.Clamp(slot, 0, slots.Length - 1);
             Refresh();
             MPEventSystem es = locator != null ? locator.eventSystem : null;
-            // Selection is moved onto the current pick only for the Keyboard input source;
-            // otherwise it is left where it is.
-            if (es != null && es.currentInputSource == MPEventSystem.InputSource.Keyboard)
+            // Selection is moved onto the current pick for every input source, so a gamepad
+            // navigates inside the picker rather than on a control behind it.
+            if (es != null)
             {
                 SkillDef current = Current(active);
                 for (int i = 0; i < entries.Count; i++)

@@ -235,12 +235,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         public static void Airstrike(StratagemOnImpact b, StrikeArgs a)
         {
-            Vector3 forward = b.transform.forward;
+            Vector3 forward = EagleDir(b);
             for (int i = 0; i < 3; i++)
             {
                 float delay = i * AirstrikeBombInterval;
-                // Three bombs land 6 units apart along the stratagem's forward axis, at -6, 0 and
-                // +6 from the aim point.
+                // Three bombs land 6 units apart along the eagle's level heading, the line the
+                // visible bombs fall on, at -6, 0 and +6 from the aim point.
                 Vector3 impact = a.pos + forward * (i - 1) * 6f;
                 float capDmg = 30f * a.dmg;
                 bool capCrit = a.crit;

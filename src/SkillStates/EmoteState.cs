@@ -32,6 +32,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
 
         private float nextRoll;
         private float flourishBusyUntil;
+        private bool keyPressed;
 
         public override void OnEnter()
         {
@@ -51,7 +52,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
                 || inputBank.skill2.justPressed
                 || inputBank.skill3.justPressed
                 || inputBank.skill4.justPressed
-                || (Input.GetKeyDown(KeyCode.Alpha5) && !Config.Typing())
+                || (keyPressed && !Config.Typing())
                 || !characterMotor.isGrounded)
             {
                 outer.SetNextStateToMain();
@@ -70,6 +71,14 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
                     flourishBusyUntil = base.fixedAge + 2.9f; // the clip's length
                 }
             }
+        }
+
+        public override void Update()
+        {
+            base.Update();
+            // The key-down lasts one frame, which a physics tick may skip, so it is kept for the
+            // next tick.
+            if (Input.GetKeyDown(KeyCode.Alpha5)) keyPressed = true;
         }
 
         public override void OnExit()

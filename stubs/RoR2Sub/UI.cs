@@ -200,6 +200,21 @@ namespace RoR2.UI
     {
         public LanguageTextMeshController hoverTextDescription;
         public UILayerKey requiredUILayerKey;
+        // The profile and body the panel shows (the game's field, public as in a publicized assembly).
+        public DisplayData currentDisplayData;
+
+        public struct DisplayData
+        {
+            public UserProfile userProfile;
+            public BodyIndex bodyIndex;
+        }
+
+        /// <summary>Shows that profile and body: the panel is rebuilt for them.</summary>
+        public void SetDisplayData(DisplayData displayData)
+        {
+            currentDisplayData = displayData;
+            Rebuild();
+        }
 
         public void Rebuild()
         {

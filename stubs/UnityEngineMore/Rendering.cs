@@ -64,7 +64,9 @@ namespace UnityEngine
         {
             if (mesh != null && sharedMesh != null)
             {
-                mesh.bounds = sharedMesh.bounds;
+                // With useScale the baked vertices carry the renderer's world scale.
+                Vector3 scale = useScale ? transform.lossyScale : Vector3.one;
+                mesh.bounds = new Bounds(Vector3.Scale(sharedMesh.bounds.center, scale), Vector3.Scale(sharedMesh.bounds.size, scale));
             }
         }
     }

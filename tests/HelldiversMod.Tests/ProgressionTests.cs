@@ -6,6 +6,7 @@ using HelldiversMod.Survivors.Helldiver;
 using HelldiversMod.Survivors.Helldiver.Components;
 using Host;
 using RoR2;
+using RoR2.Projectile;
 using RoR2.Skills;
 using RoR2.Stats;
 using RoR2.UI;
@@ -41,7 +42,15 @@ namespace HelldiversMod.Tests
             System.Action<CharacterMaster, Deed, float> listen = (m, d, v) => { Assert.Same(body.master, m); deeds.Add(d); };
             ServiceRecord.onDeed += listen;
             Fire(body, Vector3.forward);
+
+            // A blow with the beacon itself as attacker has no attacker master: the beacon's owner gets the stratagem kill.
+            CharacterBody far = GameHost.PlaceEnemy(body.corePosition + Vector3.forward * 40f, 1f);
+            ProjectileManager.instance.FireProjectile(new FireProjectileInfo { projectilePrefab = StratagemCatalog.Get(StratagemType.OrbitalPrecision).Beacon(), position = body.aimOrigin, rotation = Quaternion.identity, owner = body.gameObject });
+            GameObject beacon = Object.FindObjectsOfType<ProjectileController>().Single(p => p.owner == body.gameObject && p.GetComponent<StratagemOnImpact>()).gameObject;
+            far.healthComponent.TakeDamage(new DamageInfo { attacker = beacon, inflictor = beacon, damage = 10f, position = far.corePosition });
+            Object.DestroyImmediate(beacon);
             ServiceRecord.onDeed -= listen;
+            Assert.Equal(1, deeds.Count(d => d == Deed.StratagemKill));
 
             Assert.Equal(1, deeds.Count(d => d == Deed.CloseKill));
             int rounds = deeds.Count(d => d == Deed.RoundFired);

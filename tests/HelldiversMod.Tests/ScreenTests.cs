@@ -57,9 +57,13 @@ namespace HelldiversMod.Tests
         {
             Game.Start();
             CharacterBody body = GameHost.SpawnSurvivor();
-            // Rebuilt twice: the row is cleared before each rebuild, so there is one.
+            // Rebuilt twice: the row is cleared before each rebuild, so there is one. The panel shows the
+            // survivor while the networked preference is still another body.
+            NetworkUser user = LocalUserManager.GetFirstLocalUser().currentNetworkUser;
+            user.bodyIndexPreference = BodyCatalog.FindBodyIndex(HelldiversAssets.mgTurretBodyPrefab);
             LoadoutPanelController panel = GameHost.OpenLoadoutPanel();
             panel.Rebuild();
+            user.bodyIndexPreference = body.bodyIndex;
             GameHost.Step(1);
 
             Transform row = StratagemRow(panel);
@@ -108,6 +112,12 @@ namespace HelldiversMod.Tests
             int slot2 = System.Array.IndexOf(GameHost.Survivor.bodyPrefab.GetComponents<GenericSkill>(), slots[1]);
             Assert.Same(precision, Variant(slots[1], loadout.bodyLoadoutManager.GetSkillVariant(body.bodyIndex, slot2)));
             Assert.Equal(Language.GetString(precision.skillNameToken), Title(SlotButtons(StratagemRow(panel))[1]));
+
+            // With a gamepad too, going back to slot 2 selects its pick inside the picker.
+            MPEventSystem events = picker.GetComponent<MPEventSystemLocator>().eventSystem;
+            events.currentInputSource = MPEventSystem.InputSource.Gamepad;
+            SlotButtons(StratagemRow(panel))[1].onClick.Invoke();
+            Assert.Same(entry.gameObject, events.currentSelectedGameObject);
 
             // The next spawn carries it.
             CharacterBody next = GameHost.SpawnSurvivor();

@@ -202,6 +202,10 @@ namespace HelldiversMod.Tests
             Transform pelican = bone.Find("PelicanRescue");
             // The Pelican is 68% of the old ship's longest side (30 m); its own longest side is 20 m.
             Assert.Equal(30f / 20f * RescueShipSwap.sizeMult, pelican.localScale.x, 4);
+            // Its walkable hull is the size of the scaled Pelican: the scale applies once.
+            MeshCollider hull = pelican.GetComponentInChildren<MeshCollider>();
+            SkinnedMeshRenderer skin = hull.GetComponentInParent<SkinnedMeshRenderer>();
+            Assert.Equal(skin.sharedMesh.bounds.size.z * skin.transform.lossyScale.z, hull.sharedMesh.bounds.size.z * hull.transform.lossyScale.z, 4);
         }
     
         [Fact]
