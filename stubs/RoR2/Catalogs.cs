@@ -454,4 +454,12 @@ namespace RoR2
             return null;
         }
     }
+
+    public static partial class ViewablesCatalog
+    {
+        public partial class Node
+        {
+            public string fullName;
+        }
+    }
 }

@@ -50,6 +50,8 @@ namespace RoR2
         public float damage;
         public float attackSpeed = 1f;
         public float armor;
+        /// <summary>Crit chance in percent; BaseState copies it into critStat.</summary>
+        public float crit;
         public bool isSprinting;
         public bool isPlayerControlled;
         public bool isBoss;

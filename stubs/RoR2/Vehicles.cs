@@ -61,8 +61,10 @@ namespace RoR2
         }
     }
 
-    public partial class SurvivorPodController
+    public partial class SurvivorPodController : MonoBehaviour
     {
+        public bool exitAllowed;
+
         // The pod keeps its rider in until it allows the exit.
         protected virtual void Start()
         {
