@@ -240,11 +240,11 @@ namespace HelldiversMod.Survivors.Helldiver
                 {
                     UnityEngine.Object.Destroy(core);
                 }
-                foreach (ParticleSystemRenderer trailParticles in gatlingTracerPrefab.GetComponentsInChildren<ParticleSystemRenderer>(true))
+                foreach (ParticleSystemRenderer particleRenderer in gatlingTracerPrefab.GetComponentsInChildren<ParticleSystemRenderer>(true))
                 {
-                    if (trailParticles.renderMode == ParticleSystemRenderMode.Mesh)
+                    if (particleRenderer.renderMode == ParticleSystemRenderMode.Mesh)
                     {
-                        trailParticles.enabled = false;
+                        particleRenderer.enabled = false;
                     }
                 }
                 // Priority Always keeps these tracers from being culled by the effect budget.
@@ -494,7 +494,7 @@ namespace HelldiversMod.Survivors.Helldiver
             // The size multiplies the model's existing scale; it doesn't replace it.
             model.localScale *= size;
             Renderer r = model.GetComponent<Renderer>();
-            if ((bool)r && (bool)r.sharedMaterial)
+            if (r && r.sharedMaterial)
             {
                 Material m = new Material(r.sharedMaterial);
                 m.name = name + "Mat";
@@ -712,8 +712,8 @@ namespace HelldiversMod.Survivors.Helldiver
                 }
             }
 
-            CharacterModel model2 = clone.AddComponent<CharacterModel>();
-            model2.body = bodyPrefab.GetComponent<CharacterBody>();
+            CharacterModel characterModel = clone.AddComponent<CharacterModel>();
+            characterModel.body = bodyPrefab.GetComponent<CharacterBody>();
             Renderer[] renderers = clone.GetComponentsInChildren<Renderer>(true);
             List<CharacterModel.RendererInfo> baseRendererInfos = new List<CharacterModel.RendererInfo>();
             // Skull renderers are left out of the CharacterModel, so they never receive overlays
@@ -722,10 +722,9 @@ namespace HelldiversMod.Survivors.Helldiver
             {
                 if (!IsSkull(renderers[i]))
                 {
-                    Material sharedMaterial = renderers[i].sharedMaterial;
                     baseRendererInfos.Add(new CharacterModel.RendererInfo
                     {
-                        defaultMaterial = sharedMaterial,
+                        defaultMaterial = renderers[i].sharedMaterial,
                         renderer = renderers[i],
                         defaultShadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On,
                         ignoreOverlays = false,
@@ -733,7 +732,7 @@ namespace HelldiversMod.Survivors.Helldiver
                     });
                 }
             }
-            model2.baseRendererInfos = baseRendererInfos.ToArray();
+            characterModel.baseRendererInfos = baseRendererInfos.ToArray();
         }
 
         /// <summary>
@@ -1329,11 +1328,11 @@ namespace HelldiversMod.Survivors.Helldiver
             // instead of the Engi deploy sequence.
             bubbleStates.initialStateType = new SerializableEntityStateType(typeof(ShieldRelayDeployed));
             bubbleStates.mainStateType = new SerializableEntityStateType(typeof(ShieldRelayDeployed));
-            Rigidbody plate = bubble.GetComponent<Rigidbody>();
-            if (plate != null)
+            Rigidbody bubbleBody = bubble.GetComponent<Rigidbody>();
+            if (bubbleBody != null)
             {
                 // A kinematic body keeps physics from moving the placed relay.
-                plate.isKinematic = true;
+                bubbleBody.isKinematic = true;
             }
             bubble.AddComponent<ShieldRelayController>();
             bubble.SetActive(false);

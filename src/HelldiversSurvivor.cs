@@ -278,7 +278,7 @@ namespace HelldiversMod.Survivors.Helldiver
             if (aim) UnityEngine.Object.DestroyImmediate(aim);
             StripCapeProxies(displayPrefab);
 
-            var lobbyDriver = displayPrefab.AddComponent<LobbyDisplayController>();
+            displayPrefab.AddComponent<LobbyDisplayController>();
             displayPrefab.AddComponent<HelldiverCapeSim>();
         }
 
@@ -310,13 +310,13 @@ namespace HelldiversMod.Survivors.Helldiver
             // The dictionaries are static, so they are cleared first. Otherwise a second
             // initialization would keep entries from the first one.
             skinSwapMats.Clear();
-            Dictionary<string, string> yogurtMats = new Dictionary<string, string>
+            Dictionary<string, string> recolorSkinMaterials = new Dictionary<string, string>
             {
                 { "CALDAREX_HELLDIVER_SKIN_CHEESE_NAME", "Cheese" },
                 { "CALDAREX_HELLDIVER_SKIN_YOGURT_NAME", "Yogurt" },
             };
 
-            foreach (var kvp in yogurtMats)
+            foreach (var kvp in recolorSkinMaterials)
             {
                 foreach (string rendName in recolorRenderers)
                 {
@@ -471,7 +471,7 @@ namespace HelldiversMod.Survivors.Helldiver
             // add our own
             AddPrimarySkills();
             AddSecondarySkills();
-            AddUtiitySkills();
+            AddUtilitySkills();
             AddSpecialSkills();
         }
 
@@ -679,7 +679,7 @@ namespace HelldiversMod.Survivors.Helldiver
         /// dive roll, depending on whether the True Democracy artifact is active.</summary>
         private static void ApplyDiveMode()
         {
-            // TrueDemocracy.onChanged can fire before AddUtiitySkills has stored the def. In that
+            // TrueDemocracy.onChanged can fire before AddUtilitySkills has stored the def. In that
             // case this returns without doing anything.
             if (diveSkillDef == null) return; // survivor not loaded yet
             bool active = TrueDemocracy.Active;
@@ -693,7 +693,7 @@ namespace HelldiversMod.Survivors.Helldiver
             diveSkillDef.mustKeyPress = active;
         }
 
-        private void AddUtiitySkills()
+        private void AddUtilitySkills()
         {
             Modules.Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, SkillSlot.Utility);
 
@@ -826,7 +826,6 @@ namespace HelldiversMod.Survivors.Helldiver
         public override void InitializeSkins()
         {
             ModelSkinController skinController = prefabCharacterModel.gameObject.AddComponent<ModelSkinController>();
-            ChildLocator childLocator = prefabCharacterModel.GetComponent<ChildLocator>();
 
             // Base renderer infos: every renderer on the model.
             Renderer[] renderers = prefabCharacterModel.GetComponentsInChildren<Renderer>(true);
@@ -886,13 +885,13 @@ namespace HelldiversMod.Survivors.Helldiver
                 // part there, with an optional mesh replacement and material.
                 var gameObjects = new List<SkinDefParams.GameObjectActivation>();
                 var meshReplacements = new List<SkinDefParams.MeshReplacement>();
-                HelldiverSkinParts.Part[] look4k = HelldiverSkinParts.Look(look);
+                HelldiverSkinParts.Part[] lookParts = HelldiverSkinParts.Look(look);
                 for (int s = 0; s < HelldiverSkinParts.Slots.Length; s++)
                 {
                     // Every slot name must exist as a child with a Renderer. A missing one throws
                     // here and stops the whole skin setup.
                     var slotRenderer = prefabCharacterModel.transform.Find(HelldiverSkinParts.Slots[s]).GetComponent<Renderer>();
-                    var part = look4k[s];
+                    var part = lookParts[s];
                     // A slot's own object, on exactly when the part is worn.
                     gameObjects.Add(new SkinDefParams.GameObjectActivation
                     {
@@ -904,12 +903,12 @@ namespace HelldiversMod.Survivors.Helldiver
                     // material is assigned to them.
                     if (!part.On) continue;
 
-                    Mesh promoted = HelldiverSkinParts.MeshOf(part);
-                    if (promoted)
+                    Mesh replacementMesh = HelldiverSkinParts.MeshOf(part);
+                    if (replacementMesh)
                         meshReplacements.Add(new SkinDefParams.MeshReplacement
                         {
                             renderer = slotRenderer,
-                            mesh = promoted
+                            mesh = replacementMesh
                         });
 
                     // Skin-specific swap material first, otherwise the part's own material.

@@ -96,13 +96,13 @@ namespace HelldiversMod.Survivors.Helldiver
         static GameObject KitBody(string name, string token, Texture portrait, SkinDef skin)
         {
             var clone = bodyPrefab.InstantiateClone(name);
-            var brc = clone.GetComponent<CharacterBody>();
-            brc.baseNameToken = "CALDAREX_HELLDIVER_" + token;
-            brc.portraitIcon = portrait;
+            var body = clone.GetComponent<CharacterBody>();
+            body.baseNameToken = "CALDAREX_HELLDIVER_" + token;
+            body.portraitIcon = portrait;
             if (skin != null)
             {
-                var msc = clone.GetComponent<ModelLocator>().modelTransform.GetComponent<ModelSkinController>();
-                if (msc != null) msc.skins = new SkinDef[] { skin };
+                var skinController = clone.GetComponent<ModelLocator>().modelTransform.GetComponent<ModelSkinController>();
+                if (skinController != null) skinController.skins = new SkinDef[] { skin };
             }
             Content.AddCharacterBodyPrefab(clone);
             return clone;
@@ -181,7 +181,7 @@ namespace HelldiversMod.Survivors.Helldiver
             // Stim beats Shoot, and Follow beats Idle whenever the leader is farther than
             // followRange.
             var ai = masterPrefab.GetComponent<BaseAI>();
-            ai.aimVectorDampTime = procScalar;
+            ai.aimVectorDampTime = 0.1f;
             ai.aimVectorMaxSpeed = 360f;
             ai.fullVision = true;
             ai.neverRetaliateFriendlies = true;
@@ -190,21 +190,21 @@ namespace HelldiversMod.Survivors.Helldiver
 
             // Starts disabled, so another component has to switch it on along with its custom move
             // target.
-            var enemy = masterPrefab.AddComponent<AISkillDriver>();
-            enemy.customName = "PriorityTarget";
-            enemy.skillSlot = SkillSlot.Primary;
-            enemy.requireSkillReady = true;
-            enemy.minDistance = 0f;
-            enemy.maxDistance = engageRange;
-            enemy.selectionRequiresTargetLoS = true;
-            enemy.activationRequiresTargetLoS = true;
-            enemy.activationRequiresAimConfirmation = true;
-            enemy.moveTargetType = AISkillDriver.TargetType.Custom;
-            enemy.movementType = AISkillDriver.MovementType.StrafeMovetarget;
-            enemy.moveInputScale = 0.4f;
-            enemy.aimType = AISkillDriver.AimType.AtMoveTarget;
-            enemy.buttonPressType = AISkillDriver.ButtonPressType.TapContinuous;
-            enemy.enabled = false;
+            var priorityTarget = masterPrefab.AddComponent<AISkillDriver>();
+            priorityTarget.customName = "PriorityTarget";
+            priorityTarget.skillSlot = SkillSlot.Primary;
+            priorityTarget.requireSkillReady = true;
+            priorityTarget.minDistance = 0f;
+            priorityTarget.maxDistance = engageRange;
+            priorityTarget.selectionRequiresTargetLoS = true;
+            priorityTarget.activationRequiresTargetLoS = true;
+            priorityTarget.activationRequiresAimConfirmation = true;
+            priorityTarget.moveTargetType = AISkillDriver.TargetType.Custom;
+            priorityTarget.movementType = AISkillDriver.MovementType.StrafeMovetarget;
+            priorityTarget.moveInputScale = 0.4f;
+            priorityTarget.aimType = AISkillDriver.AimType.AtMoveTarget;
+            priorityTarget.buttonPressType = AISkillDriver.ButtonPressType.TapContinuous;
+            priorityTarget.enabled = false;
 
             // Also disabled by default. It has no skill slot and an unlimited range, so once
             // enabled it only chases its custom target.

@@ -31,12 +31,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         {
             // Needs a child named Barrel_end under the bone; its offset sets both the kick axis
             // and the barrel length.
-            Transform skyLight = bone.Find("Barrel_end");
+            Transform barrelEnd = bone.Find("Barrel_end");
             // The rest pose is captured once in Awake, so the bone must already sit at rest when
             // the component is added.
             rest = bone.localPosition;
-            length = skyLight.localPosition.magnitude;
-            axis = (bone.localRotation * skyLight.localPosition).normalized;
+            length = barrelEnd.localPosition.magnitude;
+            axis = (bone.localRotation * barrelEnd.localPosition).normalized;
         }
 
         public void Kick()

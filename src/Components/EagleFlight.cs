@@ -78,9 +78,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             //the climb swings off toward the side picked above
             Vector3 climbOut = Quaternion.Euler(0f, side * sideSwing, 0f) * this.dir;
             d1 = pass + this.dir * 520f + Vector3.up * 12f;
-            // The lateral offset reuses flareStart (0.12) as a fraction of climbDistance, pushing
-            // the climb end about 156 units to the side.
-            d2 = pass + climbOut * climbDistance + Vector3.up * climbHeight + lateral * (side * climbDistance * flareStart);
+            // The lateral offset is 0.12 of climbDistance, pushing the climb end about 156 units to
+            // the side.
+            d2 = pass + climbOut * climbDistance + Vector3.up * climbHeight + lateral * (side * climbDistance * 0.12f);
 
             //past d2 the eagle carries on in a straight line
             exitVel = (d2 - d1) * (2f / climb);
@@ -226,12 +226,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             while (flaresPopped < due)
             {
                 float sign = flaresPopped % 2 == 0 ? -1f : 1f;
-                // Each flare is thrown sideways, down and back at 22 to 30 units per second;
-                // flareLife also sets the downward weight.
-                Vector3 local = ((transform.right * sign * 1.3f) - transform.up * flareLife - transform.forward * 0.6f).normalized * Random.Range(22f, 30f);
+                // Each flare is thrown sideways, down and back at 22 to 30 units per second.
                 ParticleSystem.EmitParams p = default;
                 p.position = flares.transform.position;
-                p.velocity = local;
+                p.velocity = ((transform.right * sign * 1.3f) - transform.up * 1.6f - transform.forward * 0.6f).normalized * Random.Range(22f, 30f);
                 p.startSize = Random.Range(1.3f, 1.9f) * (EagleFlight.scale * 2);
                 p.startLifetime = flareLife * Random.Range(0.85f, 1.15f);
                 flares.Emit(p, 1);

@@ -79,10 +79,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         private class SphereCol { public Transform t; public float radius; }
 
         /// <summary>Particles per k bones: each bone start, one midpoint per segment, two past the tip.</summary>
-        private static int ParticleCount(int boneCount) => (boneCount - 1) * 2 + 1 + 2;
+        private static int ParticleCount(int boneCount) => (boneCount - 1) * subdiv + 1 + subdiv;
         /// <summary>
         /// Particles per bone segment; CaptureAnim, Apply and ParticleCount all index with this
-        /// spacing, so changing it means changing ParticleCount too.
+        /// spacing.
         /// </summary>
         private const int subdiv = 2;
 
@@ -367,7 +367,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // sprint motion: cape flutters with stride and streams behind.
             // all sprint-direction math uses runDir so the chase direction is correct on steep hills
             var strideHz = 1.8f + 0.12f * runSpeed; // sprint frequency (Hz) + speed
-            var freq = Time.time * strideHz * 2f * Mathf.PI;
+            var strideAngle = Time.time * strideHz * 2f * Mathf.PI;
             // Points opposite the smoothed velocity, so the run forces push the cape backward;
             // near standstill it is zero.
             var runDir = runSpeed > 0.1f ? -runVel.normalized : Vector3.zero;
@@ -441,7 +441,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                         ch.pos[i] += bodyForce * (motionBlend * effTurbulence * dt * dt * p);
 
                         // coherent double-sine flag wave on top, phase offset by chain, travels from anchor to tip
-                        var wave = freq - p * 4.2f + phase;
+                        var wave = strideAngle - p * 4.2f + phase;
                         var flagDisp = runSide * (Mathf.Sin(wave) * 30f)
                                      + Vector3.up * (Mathf.Sin(wave * 0.5f + 1.3f) * 12f); // off-harmonic lift so the wave isn't a flat figure-8
                         // Scaling by p squared keeps the wave near zero close to the anchor; at p

@@ -93,16 +93,15 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             float halfHeight = canvasRect != null ? canvasRect.rect.height * 0.5f : 540f;
             // Pixels per unit of tangent at the screen edge: fov 60 on a 1080 canvas gives 540 /
             // tan(30°) ≈ 935.
-            float pxPerDeg = halfHeight / Mathf.Tan(fov * 0.5f * Mathf.Deg2Rad);
+            float pxPerTan = halfHeight / Mathf.Tan(fov * 0.5f * Mathf.Deg2Rad);
 
             // Offset is (pitch, yaw) in degrees; screen up +pitch, right +yaw.
             Vector2 offset = recoil.Offset;
-            const float toRad = Mathf.PI / 180f;
             // Tangent projection keeps the ring on the true aim point at large angles; 2 degrees
             // of yaw at 935 moves it about 32.7 right.
             ring.anchoredPosition = new Vector2(
-                Mathf.Tan(offset.y * toRad) * pxPerDeg,
-                Mathf.Tan(offset.x * toRad) * pxPerDeg);
+                Mathf.Tan(offset.y * Mathf.Deg2Rad) * pxPerTan,
+                Mathf.Tan(offset.x * Mathf.Deg2Rad) * pxPerTan);
         }
 
         public static GameObject CreatePrefab()
@@ -126,10 +125,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             // Gap is set per frame in LateUpdate from the body's spread;
             // rest positions here are the starting point only.
-            Child(root, "BarLeft", barSprite, barSize, false).anchoredPosition = new Vector2(-25f, 0f);
+            Child(root, "BarLeft", barSprite, barSize, false).anchoredPosition = new Vector2(-barRest, 0f);
             // Uses the left-bar sprite mirrored by negative x scale rather than a separate right
             // sprite.
-            Child(root, "BarRight", barSprite, barSize, true).anchoredPosition = new Vector2(25f, 0f);
+            Child(root, "BarRight", barSprite, barSize, true).anchoredPosition = new Vector2(barRest, 0f);
             Child(root, "Dot", dotSprite, dotSize, false);
             var ring = Child(root, "Ring", ringSprite, ringSize, false);
             var ringImage = ring.GetComponent<Image>();

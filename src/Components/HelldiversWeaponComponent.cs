@@ -75,10 +75,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             if (stratagemSlots)
             {
-                int beltMagazines = body.inventory ? body.inventory.GetItemCountEffective(DLC1Content.Items.EquipmentMagazineVoid) : 0;
+                int voidMagazines = body.inventory ? body.inventory.GetItemCountEffective(DLC1Content.Items.EquipmentMagazineVoid) : 0;
                 // Each void equipment magazine multiplies by 0.9. With a base of 0.75 and two
                 // magazines the scale is 0.75 * 0.81 = 0.6075.
-                float stratagemScale = (frenzy ? calmItemScale : itemScale) * Mathf.Pow(0.9f, beltMagazines);
+                float stratagemScale = (frenzy ? calmItemScale : itemScale) * Mathf.Pow(0.9f, voidMagazines);
 
                 GenericSkill utility = body.skillLocator.utility;
                 float flat = utility ? utility.flatCooldownReduction : 0f;

@@ -27,12 +27,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             prefab = PrefabAPI.InstantiateClone(vanilla, "HelldiverPod", true);
 
-            Transform lid = prefab.transform.Find("Base/mdlEscapePod/EscapePodArmature/Base");
+            Transform podBase = prefab.transform.Find("Base/mdlEscapePod/EscapePodArmature/Base");
 
             // The vanilla hull, door and door debris are hidden so only the hellpod model shows.
-            lid.Find("EscapePodMesh").gameObject.SetActive(false);
-            lid.Find("Door/EscapePodDoorMesh").gameObject.SetActive(false);
-            lid.Find("ReleaseExhaustFX/Door,Physics").gameObject.SetActive(false);
+            podBase.Find("EscapePodMesh").gameObject.SetActive(false);
+            podBase.Find("Door/EscapePodDoorMesh").gameObject.SetActive(false);
+            podBase.Find("ReleaseExhaustFX/Door,Physics").gameObject.SetActive(false);
 
             VehicleSeat seat = prefab.GetComponent<VehicleSeat>();
             Transform anchor = seat.seatPosition;
@@ -44,18 +44,18 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 Object.DestroyImmediate(each);
             }
 
-            Collider hull = lid.GetComponent<Collider>();
+            Collider hull = podBase.GetComponent<Collider>();
             if (hull) hull.enabled = false;
 
-            GameObject model = Object.Instantiate(pod, lid);
+            GameObject model = Object.Instantiate(pod, podBase);
             model.name = "HellpodModel";
             model.transform.localPosition = podOffset;
             model.transform.localRotation = Quaternion.Euler(podEuler);
             model.transform.localScale = Vector3.one * podScale;
 
-            ChildLocator hullChild = model.GetComponent<ChildLocator>();
-            SkinnedMeshRenderer hullRenderer = hullChild.FindChildComponent<SkinnedMeshRenderer>("Lid");
-            SkinnedMeshRenderer innerRenderer = hullChild.FindChildComponent<SkinnedMeshRenderer>("Hull");
+            ChildLocator podLocator = model.GetComponent<ChildLocator>();
+            SkinnedMeshRenderer lidRenderer = podLocator.FindChildComponent<SkinnedMeshRenderer>("Lid");
+            SkinnedMeshRenderer hullRenderer = podLocator.FindChildComponent<SkinnedMeshRenderer>("Hull");
 
             foreach (SkinnedMeshRenderer renderer in model.GetComponentsInChildren<SkinnedMeshRenderer>(true))
             {
@@ -66,8 +66,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
                     materials[i] = Materials.SetHopooMaterial(materials[i]);
                     materials[i].SetColor("_Color", Color.white);
-                    // platformSink is reused here as the specular strength value.
-                    materials[i].SetFloat("_SpecularStrength", platformSink);
+                    materials[i].SetFloat("_SpecularStrength", 0.1f);
                     materials[i].SetFloat("_SpecularExponent", 8f);
                 }
                 renderer.sharedMaterials = materials;
@@ -75,27 +74,27 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             // Collision comes from the new inner hull's bounds on the world layer, and replaces
             // the vanilla collider turned off above.
-            BoxCollider landing = innerRenderer.rootBone.gameObject.AddComponent<BoxCollider>();
-            Bounds bounds = innerRenderer.localBounds;
+            BoxCollider landing = hullRenderer.rootBone.gameObject.AddComponent<BoxCollider>();
+            Bounds bounds = hullRenderer.localBounds;
             landing.center = bounds.center;
             landing.size = bounds.size;
-            innerRenderer.rootBone.gameObject.layer = LayerIndex.world.intVal;
+            hullRenderer.rootBone.gameObject.layer = LayerIndex.world.intVal;
 
-            GameObject ground = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
-            ground.name = "HellpodPlatform";
+            GameObject platform = GameObject.CreatePrimitive(PrimitiveType.Cylinder);
+            platform.name = "HellpodPlatform";
             // The platform disc is visual only; its primitive collider is removed so it cannot
             // block the passenger.
-            Object.DestroyImmediate(ground.GetComponent<Collider>());
-            ground.transform.SetParent(anchor, false);
-            ground.transform.localPosition = new Vector3(0f, -1f, 0f);
-            ground.transform.localScale = new Vector3(2f * platformRadius * podScale, 0.02f, 2f * platformRadius * podScale);
+            Object.DestroyImmediate(platform.GetComponent<Collider>());
+            platform.transform.SetParent(anchor, false);
+            platform.transform.localPosition = new Vector3(0f, -1f, 0f);
+            platform.transform.localScale = new Vector3(2f * platformRadius * podScale, 0.02f, 2f * platformRadius * podScale);
 
-            Material mat = new Material(innerRenderer.sharedMaterial);
+            Material mat = new Material(hullRenderer.sharedMaterial);
             mat.SetTexture("_MainTex", null);
             mat.SetTexture("_NormalTex", null);
             mat.SetColor("_Color", Color.black);
             mat.SetFloat("_SpecularStrength", 0f);
-            ground.GetComponent<Renderer>().sharedMaterial = mat;
+            platform.GetComponent<Renderer>().sharedMaterial = mat;
 
             HelldiverPodMarker marker = prefab.AddComponent<HelldiverPodMarker>();
             // Starts off so LateUpdate does not level the pod in flight. BeginLevel turns it on at
@@ -103,9 +102,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             marker.enabled = false;
             marker.model = model.transform;
             marker.seat = anchor;
-            marker.platform = ground.transform;
-            marker.lid = hullRenderer;
-            marker.hatchMat = new Material(hullRenderer.sharedMaterial);
+            marker.platform = platform.transform;
+            marker.lid = lidRenderer;
+            marker.hatchMat = new Material(lidRenderer.sharedMaterial);
             // Culling is turned off on the hatch copy so both faces render. The shared lid
             // material is left as it was.
             marker.hatchMat.SetInt("_Cull", 0);

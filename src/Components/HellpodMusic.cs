@@ -20,7 +20,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
         /// result is track 1.
         /// </summary>
         private static int PickTrack() {
-            ulong seed = (ulong)(Run.instance != null ? Run.instance.seed : 0);
+            ulong seed = Run.instance != null ? Run.instance.seed : 0;
             int total = 0;
             foreach (int w in TrackWeights) total += w;
             int r = (int)(seed % (ulong)total);

@@ -38,10 +38,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             if (music != null) music.Open();
 
             CharacterBody passenger = vehicleSeat != null ? vehicleSeat.currentPassengerBody : null;
-            EntityStateMachine passengerBody = passenger != null ? EntityStateMachine.FindByCustomName(passenger.gameObject, "Body") : null;
+            EntityStateMachine bodyMachine = passenger != null ? EntityStateMachine.FindByCustomName(passenger.gameObject, "Body") : null;
             // Only a passenger whose "Body" machine is in HellpodSalute gets the salute cue; any
             // other state is left alone.
-            if (passengerBody != null && passengerBody.state is SkillStates.HellpodSalute salute) {
+            if (bodyMachine != null && bodyMachine.state is SkillStates.HellpodSalute salute) {
                 salute.Salute();
             }
         }
@@ -74,11 +74,11 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             // 1 is the fallback when there is no NetworkIdentity.
             ulong seed = net != null ? net.netId.Value : 1UL;
             float a = new Xoroshiro128Plus(seed).nextNormalizedFloat * Mathf.PI * 2f;
-            Vector3 out_ = new Vector3(Mathf.Cos(a), 0f, Mathf.Sin(a));
+            Vector3 outward = new Vector3(Mathf.Cos(a), 0f, Mathf.Sin(a));
             // Mostly upward throw: up 1.2 plus outward 0.6, normalised, gives roughly a 63 degree
             // climb at 16 m/s.
-            rb.velocity = (Vector3.up * 1.2f + out_ * 0.6f).normalized * 16f;
-            rb.angularVelocity = (out_ + Vector3.up * 0.3f).normalized * 8f;
+            rb.velocity = (Vector3.up * 1.2f + outward * 0.6f).normalized * 16f;
+            rb.angularVelocity = (outward + Vector3.up * 0.3f).normalized * 8f;
 
             lid.enabled = false;
             // The debris copy and its baked mesh clean themselves up after 8 seconds.

@@ -124,8 +124,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
 
             }
 
-            Transform enforcerRoot = FindInRoots(roots, "mdlCaptain");
-            if (enforcerRoot != null) ReplaceCharacter(enforcerRoot, bundle, "enforcer", 0);
+            Transform captainRoot = FindInRoots(roots, "mdlCaptain");
+            if (captainRoot != null) ReplaceCharacter(captainRoot, bundle, "enforcer", 0);
 
             // Helldiver indices start at 1, because index 0 is given to the captain replacement.
             int helldiverIndex = 0;
@@ -166,8 +166,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
                 }
             }
 
-            Transform victimCmesh = FindInRoots(roots, "CommandoMesh");
-            if (victimCmesh != null && victimCmesh.GetComponent<MeshRenderer>()) victimCmesh.GetComponent<MeshRenderer>().enabled = false;
+            Transform commandoMesh = FindInRoots(roots, "CommandoMesh");
+            if (commandoMesh != null && commandoMesh.GetComponent<MeshRenderer>()) commandoMesh.GetComponent<MeshRenderer>().enabled = false;
         }
 
         private static readonly string[] WeaponMeshes = {

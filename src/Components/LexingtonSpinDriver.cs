@@ -60,9 +60,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             float t = FireTime();
             // A new shot is either entry into Fire or normalizedTime moving backwards, which means
             // Fire restarted without leaving the state.
-            bool firing = t >= 0f && (prevFireTime < 0f || t < prevFireTime);
+            bool newShot = t >= 0f && (prevFireTime < 0f || t < prevFireTime);
             prevFireTime = t;
-            if (firing) targetAngle += stepDegrees;
+            if (newShot) targetAngle += stepDegrees;
         }
 
         private void LateUpdate() {

@@ -95,7 +95,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             float dAng = Random.Range(45f, 85f);
             // Opposite sign to the approach swing, so the exit leaves on the other side of the
             // heading.
-            Vector3 deps = Quaternion.Euler(0, -swing * dAng, 0) * dir;
+            Vector3 departDir = Quaternion.Euler(0, -swing * dAng, 0) * dir;
             Vector3 side = Vector3.Cross(Vector3.up, dir) * (Random.value < 0.5f ? -1f : 1f);
 
             a0 = hover - far * approachDistance;
@@ -105,7 +105,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // is a real bend rather than a wide U-turn parallel to the approach
             d1 = hover + dir * (departDistance * Random.Range(0.25f, 0.45f))
                + side * (departDistance * Random.Range(0.10f, 0.30f));
-            d2 = hover + deps * departDistance;
+            d2 = hover + departDir * departDistance;
 
             transform.localScale = Vector3.one * scale;
 
@@ -207,15 +207,14 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             float pitch = 0f;
             float bank = 0f;
-            float ramp = 0f;
+            float rampOpen = 0f;
             float flare = 0f;
 
             if (t < approachEnd)
             {
                 float n = t / approachDuration;
-                // The upper clamp reuses departDuration (18) as a degree limit, so approach pitch
-                // ranges from -10 to 18 degrees.
-                pitch = Mathf.Clamp(Mathf.Atan2(-vel.y, Mathf.Max(1f, flat.magnitude)) * Mathf.Rad2Deg, -10f, departDuration);
+                // Approach pitch ranges from -10 to 18 degrees.
+                pitch = Mathf.Clamp(Mathf.Atan2(-vel.y, Mathf.Max(1f, flat.magnitude)) * Mathf.Rad2Deg, -10f, 18f);
                 bank = BankFor(t, travel) * (1f - Smooth(n));
                 flare = Smooth((t - (approachEnd - flareDuration)) / flareDuration);
                 travel = Vector3.Slerp(travel, dir, Smooth((n - 0.7f) / 0.3f));
@@ -231,11 +230,11 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 float into = t - approachEnd;
                 // The ramp opens over the first rampDuration of the hold; the close term reaches 0
                 // at into = 0.6 + 3.4 + 0.6 = 4.6, which is exactly holdEnd.
-                if (into < rampDuration) ramp = Smooth(into / rampDuration);
-                else if (into < 4f) ramp = 1f;
+                if (into < rampDuration) rampOpen = Smooth(into / rampDuration);
+                else if (into < 4f) rampOpen = 1f;
                 // retract before the hold ends so the ship is shut by the time
                 // it starts turning for home
-                else ramp = 1f - Smooth((into - rampDuration - holdDuration) / rampDuration);
+                else rampOpen = 1f - Smooth((into - rampDuration - holdDuration) / rampDuration);
             }
             else
             {
@@ -268,8 +267,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             }
             transform.rotation = smoothRot;
 
-            float rampAngle = Mathf.Lerp(rampClosedAngle, rampOpenAngle, ramp);
-            this.ramp.localRotation = rampRest * Quaternion.AngleAxis(rampAngle, Vector3.forward);
+            float rampAngle = Mathf.Lerp(rampClosedAngle, rampOpenAngle, rampOpen);
+            ramp.localRotation = rampRest * Quaternion.AngleAxis(rampAngle, Vector3.forward);
 
             nacelleL.localRotation = nacLRest * Quaternion.AngleAxis(nacelleAngle * flare, Vector3.forward);
             nacelleR.localRotation = nacRRest * Quaternion.AngleAxis(-nacelleAngle * flare, Vector3.forward);

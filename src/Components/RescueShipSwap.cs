@@ -100,18 +100,18 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         private static void Swap(Transform ship, GameObject prefab, bool rampOpen, bool space)
         {
-            Transform skin = ship.Find("DropshipMesh");
+            Transform meshTransform = ship.Find("DropshipMesh");
             Transform bone = ship.Find("DropshipArmature/ROOT/Base");
-            SkinnedMeshRenderer mesh = skin ? skin.GetComponent<SkinnedMeshRenderer>() : null;
-            if (mesh == null || bone == null)
+            SkinnedMeshRenderer skin = meshTransform ? meshTransform.GetComponent<SkinnedMeshRenderer>() : null;
+            if (skin == null || bone == null)
             {
                 Log.Warning(ship.name + ": rig not as expected, rescue ship left alone");
                 return;
             }
 
             // Longest world-space side of the old mesh bounds; Abs guards against mirrored scale.
-            Bounds bounds = mesh.sharedMesh.bounds;
-            Vector3 world = Vector3.Scale(bounds.size, skin.lossyScale);
+            Bounds bounds = skin.sharedMesh.bounds;
+            Vector3 world = Vector3.Scale(bounds.size, meshTransform.lossyScale);
             float fit = Mathf.Max(Mathf.Abs(world.x), Mathf.Abs(world.y), Mathf.Abs(world.z));
 
             if (pelicanSize < 0f)
@@ -125,7 +125,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             }
 
             // Hidden rather than destroyed so the rig and animator keep running.
-            mesh.enabled = false;
+            skin.enabled = false;
             Animator animator = ship.GetComponent<Animator>();
             if (animator != null)
             {
@@ -157,24 +157,24 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 HideJets(bone);
             }
 
-            GameObject pod = UnityEngine.Object.Instantiate(prefab, bone, false);
-            pod.name = "PelicanRescue";
+            GameObject pelican = UnityEngine.Object.Instantiate(prefab, bone, false);
+            pelican.name = "PelicanRescue";
 
             // The copy is purely local; removing network identities keeps it from being treated as
             // a networked spawn.
-            foreach (NetworkIdentity identity in pod.GetComponentsInChildren<NetworkIdentity>(true))
+            foreach (NetworkIdentity identity in pelican.GetComponentsInChildren<NetworkIdentity>(true))
             {
                 UnityEngine.Object.Destroy(identity);
             }
 
             Swapped s = new Swapped
             {
-                bone = bone, pelican = pod.transform, fit = fit, rampOpen = rampOpen, space = space
+                bone = bone, pelican = pelican.transform, fit = fit, rampOpen = rampOpen, space = space
             };
 
             // The prefab must have a ChildLocator with Ramp, WingL and WingR, or the code below
             // throws.
-            ChildLocator locator = pod.GetComponent<ChildLocator>();
+            ChildLocator locator = pelican.GetComponent<ChildLocator>();
             s.ramp = locator.FindChild("Ramp");
             s.wingL = locator.FindChild("WingL");
             s.wingR = locator.FindChild("WingR");

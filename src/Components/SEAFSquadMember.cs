@@ -72,13 +72,13 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // of the default point.
             if (aimTarget != null && baseAI != null && aimTarget == baseAI.leader && troopers.Contains(baseAI))
             {
-                CharacterBody lord = aimTarget.characterBody;
-                if (lord != null && self.bodyInputBank != null)
+                CharacterBody leader = aimTarget.characterBody;
+                if (leader != null && self.bodyInputBank != null)
                 {
-                    Vector3 toChest = lord.aimOrigin - self.bodyInputBank.aimOrigin;
-                    if (toChest != Vector3.zero)
+                    Vector3 toEyes = leader.aimOrigin - self.bodyInputBank.aimOrigin;
+                    if (toEyes != Vector3.zero)
                     {
-                        dest.desiredAimDirection = toChest.normalized;
+                        dest.desiredAimDirection = toEyes.normalized;
                         return;
                     }
                 }
@@ -127,10 +127,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             if (ai.leader.gameObject == null)
             {
                 CharacterMaster owner = master.minionOwnership ? master.minionOwnership.ownerMaster : null;
-                GameObject lordBody = owner ? owner.GetBodyObject() : null;
-                if (lordBody != null)
+                GameObject leaderBody = owner ? owner.GetBodyObject() : null;
+                if (leaderBody != null)
                 {
-                    ai.leader.gameObject = lordBody;
+                    ai.leader.gameObject = leaderBody;
                 }
             }
 
@@ -205,16 +205,16 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         private void TickSalute()
         {
-            GameObject lord = ai.leader.gameObject;
-            if (lord == null)
+            GameObject leader = ai.leader.gameObject;
+            if (leader == null)
             {
                 saluted = false;
                 return;
             }
-            if (lord != leaderSeen)
+            if (leader != leaderSeen)
             {
-                leaderSeen = lord;
-                leaderMachine = EntityStateMachine.FindByCustomName(lord, "Body");
+                leaderSeen = leader;
+                leaderMachine = EntityStateMachine.FindByCustomName(leader, "Body");
             }
             // Salute only while the leader is in the emote state; leaving it re-arms the salute.
             if (!(leaderMachine != null && leaderMachine.state is SkillStates.EmoteState))
@@ -244,7 +244,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             {
                 return;
             }
-            if ((lord.transform.position - body.transform.position).sqrMagnitude > saluteRange * saluteRange)
+            if ((leader.transform.position - body.transform.position).sqrMagnitude > saluteRange * saluteRange)
             {
                 return;
             }
@@ -260,7 +260,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             machine.SetNextState(new SkillStates.SEAFSalute
             {
                 hold = Random.Range(2f, 3.5f),
-                faceTo = lord.transform.position,
+                faceTo = leader.transform.position,
             });
         }
 

@@ -115,8 +115,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             var laser = inflictor != null ? inflictor.GetComponent<OrbitalLaserController>() : null;
 
             var diver = Diver(report.attackerMaster);
-            var minion = diver == null ? Diver(report.attackerOwnerMaster) : null;
-            var credited = diver != null ? diver : minion;
+            var minionOwner = diver == null ? Diver(report.attackerOwnerMaster) : null;
+            var credited = diver != null ? diver : minionOwner;
 
             // A strike may have no attacker master, so its owner is found through the beacon or
             // through the laser's owner body, and the kill is that diver's own.
@@ -139,8 +139,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             }
             else if (diver != null)
                 OwnKill(diver, report, inflictor, beacon, laser);
-            else if (minion != null)
-                MinionKill(minion, report.attackerMaster);
+            else if (minionOwner != null)
+                MinionKill(minionOwner, report.attackerMaster);
         }
 
         static void OwnKill(CharacterMaster diver, DamageReport report, GameObject inflictor, StratagemOnImpact beacon, OrbitalLaserController laser)
@@ -261,9 +261,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             if (!report.victimIsBoss || report.victimMaster == null || tp == null)
                 return false;
 
-            var boss = tp.bossGroup;
-            return boss != null && boss.combatSquad != null
-                && boss.combatSquad.ContainsMember(report.victimMaster);
+            var bossGroup = tp.bossGroup;
+            return bossGroup != null && bossGroup.combatSquad != null
+                && bossGroup.combatSquad.ContainsMember(report.victimMaster);
         }
 
         static bool IsRecoillessRocket(GameObject inflictor)

@@ -8,7 +8,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         public float spinRate = 1440f; // degrees per second about its own axis
 
         Vector3 last;
-        bool has;
+        bool hasLast;
         float roll;
         Quaternion heading;
 
@@ -19,9 +19,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             Vector3 step = now - last;
             last = now;
 
-            if (!has)
+            if (!hasLast)
             {
-                has = true;
+                hasLast = true;
                 // The first frame only records the position, since there is no step yet. The
                 // heading starts from the current facing.
                 heading = Quaternion.LookRotation(transform.forward, Vector3.up);

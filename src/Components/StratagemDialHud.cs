@@ -303,8 +303,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             for (int i = 0; i < 4; i++)
             {
-                StratagemHeroController.Direction[] core = codes[i];
-                int codeLength = core != null ? core.Length : 0;
+                StratagemHeroController.Direction[] code = codes[i];
+                int codeLength = code != null ? code.Length : 0;
                 // When closed or with no dialer, every row counts as a candidate and stays at full
                 // alpha.
                 bool candidate = !open || dialer == null || dialer.Candidate[i];
@@ -313,13 +313,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 {
                     Image arrow = codeArrows[i][j];
                     // arrow art points up
-                    arrow.rectTransform.localEulerAngles = new Vector3(0f, 0f, Rot(core[j]));
+                    arrow.rectTransform.localEulerAngles = new Vector3(0f, 0f, Rot(code[j]));
                     // Lights the arrows of the typed prefix. Rows that no longer match stay dim.
                     arrow.color = candidate && j < typed ? CodeLit : CodeDim;
                 }
-                // Reuses ErrorFlash's 0.3 as the fade for non-matching rows, so changing the flash
-                // time also changes this alpha.
-                float rowAlpha = (open && !candidate) ? ErrorFlash : 1f;
+                // Rows that no longer match fade to 0.3.
+                float rowAlpha = (open && !candidate) ? 0.3f : 1f;
                 rowGroups[i].alpha = rowAlpha;
                 iconGroups[i].alpha = rowAlpha;
             }
@@ -429,23 +428,23 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 skill.GetWorldCorners(corners);
                 // Y is taken from the bottom-left corner of the first skill icon, and both groups
                 // sit on that line.
-                float equipY = spaceCleanest.InverseTransformPoint(corners[0]).y;
+                float baseY = spaceCleanest.InverseTransformPoint(corners[0]).y;
                 RectTransform leftSkill = LeftmostSkill();
                 // Unity's overloaded bool treats a destroyed or missing rect as false, so this
                 // falls back to the template.
                 if (!leftSkill) leftSkill = skill;
                 leftSkill.GetWorldCorners(corners);
-                float equipX = spaceCleanest.InverseTransformPoint(corners[0]).x;
+                float leftX = spaceCleanest.InverseTransformPoint(corners[0]).x;
                 equipment.GetWorldCorners(corners);
                 // The right group starts at the equipment icon's bottom-right x.
-                float skillX = spaceCleanest.InverseTransformPoint(corners[3]).x;
+                float rightX = spaceCleanest.InverseTransformPoint(corners[3]).x;
                 // the health bar's ends take precedence over the icons when present
-                RectTransform levelBar = hud.healthBar != null ? hud.healthBar.transform as RectTransform : null;
-                if (levelBar != null)
+                RectTransform healthBar = hud.healthBar != null ? hud.healthBar.transform as RectTransform : null;
+                if (healthBar != null)
                 {
-                    levelBar.GetWorldCorners(corners);
-                    equipX = spaceCleanest.InverseTransformPoint(corners[0]).x;
-                    skillX = spaceCleanest.InverseTransformPoint(corners[3]).x;
+                    healthBar.GetWorldCorners(corners);
+                    leftX = spaceCleanest.InverseTransformPoint(corners[0]).x;
+                    rightX = spaceCleanest.InverseTransformPoint(corners[3]).x;
                 }
 
                 Group left = BuildGroup(new[] { 0, 1 }, spaceCleanest, skill, true, 1.15f);
@@ -454,12 +453,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 // The pivot is bottom-right, so the group ends at the left edge. Subtracting
                 // iconBottom and pad drops the panel so its icons line up with the bar's bottom.
                 // The 1 adds a one-unit nudge.
-                left.root.localPosition = new Vector3(equipX, equipY - left.iconBottom - left.pad + 1f, 0f);
+                left.root.localPosition = new Vector3(leftX, baseY - left.iconBottom - left.pad + 1f, 0f);
 
                 Group right = BuildGroup(new[] { 2, 3 }, spaceCleanest, skill, false, 1.15f);
                 right.root.anchorMin = right.root.anchorMax = new Vector2(0.5f, 0.5f);
                 right.root.pivot = new Vector2(0f, 0f);
-                right.root.localPosition = new Vector3(skillX, equipY - right.iconBottom - right.pad + 1f, 0f);
+                right.root.localPosition = new Vector3(rightX, baseY - right.iconBottom - right.pad + 1f, 0f);
             }
             else
             {
@@ -509,12 +508,9 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         {
             // These sizes all come from the on-screen width of the template skill icon measured in
             // the parent's space, so the panel scales with the bar under any canvas scaling.
-            float sz = sizeFactor;
-            float vis = WidthIn(sk, parent) * sz;
-            float iconScale = sk.sizeDelta.x > 0f ? vis / sk.sizeDelta.x : sz;
-            // CloseTime and ErrorFlash are reused here as plain ratios, 0.08 and 0.3 of an icon
-            // width. Changing those timings also reshapes the layout.
-            float drop = vis * CloseTime;
+            float vis = WidthIn(sk, parent) * sizeFactor;
+            float iconScale = sk.sizeDelta.x > 0f ? vis / sk.sizeDelta.x : sizeFactor;
+            float drop = vis * 0.08f;
             // arrowSize and arrowGap are fields shared by every group. Both groups are built with
             // the same template and factor, so LayoutCodeRow sees equal values.
             arrowSize = vis * 0.42f;
@@ -522,12 +518,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             float iconSlot = vis * 0.2f;
             float row = vis + iconSlot;
-            float rowArrowSize = vis * ErrorFlash;
-            float rowArrowTop = rowArrowSize + arrowSize + vis * 0.04f;
-            float nameHeight = (row - rowArrowTop) * 0.5f;
-            float drawerWidth = vis * 4.7f;
+            float nameBoxHeight = vis * 0.3f;
+            float rowContentHeight = nameBoxHeight + arrowSize + vis * 0.04f;
+            float rowPad = (row - rowContentHeight) * 0.5f;
+            float rowWidth = vis * 4.7f;
             // For example, with vis 100: drop is 8, and the drawer width is 470 + 24 + 100 = 594.
-            float drawerX = drawerWidth + drop * 3f + vis;
+            float drawerWidth = rowWidth + drop * 3f + vis;
             float drawerHeight = slots.Length * row + drop;
             float drawerLift = vis * 0.15f;
             float align = opensLeft ? 1f : 0f;
@@ -537,14 +533,14 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             g.root = NewRect("StratagemDialPanel", parent);
             // ignoreLayout keeps a layout group on the parent bar from repositioning the panel.
             g.root.gameObject.AddComponent<LayoutElement>().ignoreLayout = true;
-            g.root.sizeDelta = new Vector2(drawerX, drawerHeight + drawerLift);
+            g.root.sizeDelta = new Vector2(drawerWidth, drawerHeight + drawerLift);
             g.root.localScale = Vector3.one;
             g.root.localRotation = Quaternion.identity;
 
             g.drawer = NewRect("Drawer", g.root);
             g.drawer.anchorMin = g.drawer.anchorMax = new Vector2(align, 0f);
             g.drawer.pivot = new Vector2(align, 0f);
-            g.drawer.sizeDelta = new Vector2(drawerX, drawerHeight);
+            g.drawer.sizeDelta = new Vector2(drawerWidth, drawerHeight);
             g.drawer.anchoredPosition = new Vector2(0f, drawerLift);
             g.drawerGroup = g.drawer.gameObject.AddComponent<CanvasGroup>();
             Image backdrop = g.drawer.gameObject.AddComponent<Image>();
@@ -557,23 +553,23 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 // Per-slot state is written by whichever group owns the slot. Slot index, not row
                 // index, keys every array.
                 rowOpensLeft[slot] = opensLeft;
-                RectTransform rowGo = NewRect("Row" + (slot + 1), g.drawer);
-                rowGo.anchorMin = rowGo.anchorMax = new Vector2(align, 1f);
-                rowGo.pivot = new Vector2(align, 1f);
-                rowGo.sizeDelta = new Vector2(drawerWidth, row);
+                RectTransform rowRect = NewRect("Row" + (slot + 1), g.drawer);
+                rowRect.anchorMin = rowRect.anchorMax = new Vector2(align, 1f);
+                rowRect.pivot = new Vector2(align, 1f);
+                rowRect.sizeDelta = new Vector2(rowWidth, row);
                 // Rows are offset past the icon column, so the icons sit outside the drawer on its
                 // near side.
-                rowGo.anchoredPosition = new Vector2(dir * (vis + drop * 2f), -(drop * 0.5f + r * row));
-                rowGroups[slot] = rowGo.gameObject.AddComponent<CanvasGroup>();
+                rowRect.anchoredPosition = new Vector2(dir * (vis + drop * 2f), -(drop * 0.5f + r * row));
+                rowGroups[slot] = rowRect.gameObject.AddComponent<CanvasGroup>();
 
                 GameObject nameGo = new GameObject("Name", typeof(RectTransform));
                 RectTransform nameRect = nameGo.GetComponent<RectTransform>();
-                nameRect.SetParent(rowGo, false);
+                nameRect.SetParent(rowRect, false);
                 nameRect.anchorMin = new Vector2(0f, 1f);
                 nameRect.anchorMax = new Vector2(1f, 1f);
                 nameRect.pivot = new Vector2(align, 1f);
-                nameRect.offsetMin = new Vector2(0f, -(nameHeight + rowArrowSize));
-                nameRect.offsetMax = new Vector2(0f, -nameHeight);
+                nameRect.offsetMin = new Vector2(0f, -(rowPad + nameBoxHeight));
+                nameRect.offsetMax = new Vector2(0f, -rowPad);
                 HGTextMeshProUGUI text = nameGo.AddComponent<HGTextMeshProUGUI>();
                 text.fontSize = vis * 0.27f;
                 text.alignment = opensLeft ? TextAlignmentOptions.MidlineRight : TextAlignmentOptions.MidlineLeft;
@@ -586,10 +582,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 codeArrows[slot] = new Image[MaxCode];
                 for (int j = 0; j < MaxCode; j++)
                 {
-                    Image arrow = NewArrow("Code" + j, rowGo, arrowSize);
+                    Image arrow = NewArrow("Code" + j, rowRect, arrowSize);
                     arrow.rectTransform.anchorMin = arrow.rectTransform.anchorMax = new Vector2(align, 0f);
                     arrow.rectTransform.pivot = new Vector2(0.5f, 0.5f);
-                    arrow.rectTransform.anchoredPosition = new Vector2(0f, nameHeight + arrowSize * 0.5f);
+                    arrow.rectTransform.anchoredPosition = new Vector2(0f, rowPad + arrowSize * 0.5f);
                     codeArrows[slot][j] = arrow;
                     arrow.gameObject.SetActive(false);
                 }
@@ -630,7 +626,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         // the clone's key binding display is hidden; with a quick key set,
         // a copy of it beside the icon shows that key as plain text
-        private void MakeKeyLabel(int i, RectTransform slot, bool opensLeft, float iconVis, float iconScale)
+        private void MakeKeyLabel(int i, RectTransform iconRect, bool opensLeft, float iconVis, float iconScale)
         {
             InputBindingDisplayController controller = icons[i].GetComponentInChildren<InputBindingDisplayController>(true);
             if (controller == null) return;
@@ -651,7 +647,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 ? KeyName(HelldiversStaticValues.quickKeys[i]) : "";
             if (quick.Length == 0) return;
 
-            GameObject go = UnityEngine.Object.Instantiate(wrap.gameObject, slot, false);
+            GameObject go = UnityEngine.Object.Instantiate(wrap.gameObject, iconRect, false);
             go.name = "Key";
             foreach (InputBindingDisplayController c in go.GetComponentsInChildren<InputBindingDisplayController>(true))
             {
@@ -666,10 +662,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             float align = opensLeft ? 1f : 0f;
             rt.anchorMin = rt.anchorMax = new Vector2(align, 0.5f);
             // The pivot is opposite the anchor, so the label hangs outside the icon on the
-            // drawer's far side. OpenTime is reused as a 0.12 offset ratio.
+            // drawer's far side, 0.12 of an icon width away.
             rt.pivot = new Vector2(1f - align, 0.5f);
             rt.localScale = Vector3.one * iconScale * 1.25f;
-            rt.anchoredPosition = new Vector2((opensLeft ? 1f : -1f) * iconVis * OpenTime, 0f);
+            rt.anchoredPosition = new Vector2((opensLeft ? 1f : -1f) * iconVis * 0.12f, 0f);
             go.SetActive(true);
         }
 

@@ -119,8 +119,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // until it reopens.
             for (var i = 0; i < 4; i++)
             {
-                var code = Slot(i);
-                Codes[i] = code != null ? CodeFor(code.skillDef) : null;
+                var skill = Slot(i);
+                Codes[i] = skill != null ? CodeFor(skill.skillDef) : null;
             }
             ResetCandidates();
             Typed.Clear();
@@ -190,8 +190,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         {
             HideBeacon();
             var drv = body != null ? body.GetComponent<HelldiversAnimatorDriver>() : null;
-            var armR = drv != null ? drv.HandR : null;
-            if (armR == null) return;
+            var handR = drv != null ? drv.HandR : null;
+            if (handR == null) return;
             var model = body.modelLocator != null ? body.modelLocator.modelTransform : null;
             var locator = model != null ? model.GetComponent<ChildLocator>() : null;
             if (locator != null)
@@ -206,7 +206,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             var beacon = beaconPrefab != null ? beaconPrefab.GetComponent<ProjectileController>() : null;
             var ghost = beacon != null ? beacon.ghostPrefab : null;
             if (ghost == null) return;
-            heldBeacon = UnityEngine.Object.Instantiate(ghost, armR);
+            heldBeacon = UnityEngine.Object.Instantiate(ghost, handR);
             heldBeacon.name = "HeldBeacon";
             heldBeacon.transform.localPosition = heldOffset;
             heldBeacon.transform.localRotation = UnityEngine.Quaternion.identity;

@@ -140,7 +140,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         public static event System.Action<uint, bool> OnStartDenied;
 
         // Host-only, reset at stage start.
-        private static readonly System.Collections.Generic.HashSet<uint> playedThisRun = new System.Collections.Generic.HashSet<uint>();
+        private static readonly System.Collections.Generic.HashSet<uint> playedThisStage = new System.Collections.Generic.HashSet<uint>();
 
         // Host-only: users whose approved game has not reported a score yet.
         private static readonly System.Collections.Generic.HashSet<uint> awaitingScore = new System.Collections.Generic.HashSet<uint>();
@@ -151,7 +151,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             NetworkingAPI.RegisterMessageType<StartDenied>();
             NetworkingAPI.RegisterMessageType<ScoreReport>();
 
-            Stage.onStageStartGlobal += _ => playedThisRun.Clear();
+            Stage.onStageStartGlobal += _ => playedThisStage.Clear();
             Stage.onStageStartGlobal += _ => awaitingScore.Clear();
         }
 
@@ -178,7 +178,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             uint netId = user.netId.Value;
             uint cost = 1;
 
-            if (playedThisRun.Contains(netId))
+            if (playedThisStage.Contains(netId))
             {
                 new StartDenied { userNetId = netId, alreadyPlayed = true }.Send(NetworkDestination.Clients);
                 return;
@@ -195,7 +195,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 user.DeductLunarCoins(cost);
             }
 
-            playedThisRun.Add(netId);
+            playedThisStage.Add(netId);
             awaitingScore.Add(netId);
             new StartApproved { userNetId = netId }.Send(NetworkDestination.Clients);
         }
@@ -218,13 +218,13 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         private CharacterBody lockedPlayer;
 
         /// <summary>Whether this client has already played on the current stage.</summary>
-        private static bool localPlayedThisRun;
+        private static bool localPlayedThisStage;
 
         public static void Init()
         {
             BuildPrefab();
             Stage.onStageStartGlobal += OnStageStart;
-            Stage.onStageStartGlobal += _ => localPlayedThisRun = false;
+            Stage.onStageStartGlobal += _ => localPlayedThisStage = false;
         }
 
         private static void BuildPrefab()
@@ -368,7 +368,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         public string GetContextString(Interactor activator)
         {
-            if (localPlayedThisRun)
+            if (localPlayedThisStage)
             {
                 return Language.GetString(Token + "CONTEXT_PLAYED");
             }
@@ -429,7 +429,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 return;
             }
 
-            localPlayedThisRun = true;
+            localPlayedThisStage = true;
 
             Util.PlaySound("Play_Hero_Coin", gameObject);
 
@@ -449,7 +449,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             if (alreadyPlayed)
             {
-                localPlayedThisRun = true;
+                localPlayedThisStage = true;
             }
 
             Chat.AddMessage(Language.GetString(Token + (alreadyPlayed ? "DENIED_PLAYED" : "DENIED_COINS")));

@@ -262,33 +262,33 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
 
             // the two pairs of labels and numbers are each centered near their own edge of
             // the panel, Round on the left and Score on the right
-            const float pairGap = 4f;
-            const float labelW = 28f;
-            const float numW = 56f;
+            const float frameWidth = 4f;
+            const float labelH = 28f;
+            const float numH = 56f;
             float pairW = pw * 0.18f;
             // Centres the label and number stack, 28 + 56 = 84 tall, on the middle of the icon
             // row.
-            float numY = topY + row / 2f - (labelW + numW) / 2f;
+            float numY = topY + row / 2f - (labelH + numH) / 2f;
             // Both values are left edges, chosen so each pair centres on 10% and 90% of the panel
             // width.
-            float leftCenter = pw * 0.1f - pairW / 2f;
-            float rightCenter = pw * 0.9f - pairW / 2f;
+            float leftPairX = pw * 0.1f - pairW / 2f;
+            float rightPairX = pw * 0.9f - pairW / 2f;
 
-            Text("RoundLabel", contents, leftCenter, numY, pairW, labelW, LabelSize, NeonGreen, TextAlignmentOptions.Center, Language.GetString("CALDAREX_HELLDIVER_HERO_ROUND"));
-            round = Text("Round", contents, leftCenter, numY + labelW, pairW, numW, NumberSize, NeonGreen, TextAlignmentOptions.Center, "");
+            Text("RoundLabel", contents, leftPairX, numY, pairW, labelH, LabelSize, NeonGreen, TextAlignmentOptions.Center, Language.GetString("CALDAREX_HELLDIVER_HERO_ROUND"));
+            round = Text("Round", contents, leftPairX, numY + labelH, pairW, numH, NumberSize, NeonGreen, TextAlignmentOptions.Center, "");
 
-            Text("ScoreLabel", contents, rightCenter, numY, pairW, labelW, LabelSize, NeonGreen, TextAlignmentOptions.Center, Language.GetString("CALDAREX_HELLDIVER_HERO_SCORE"));
-            score = Text("Score", contents, rightCenter, numY + labelW, pairW, numW, NumberSize, NeonGreen, TextAlignmentOptions.Center, "");
+            Text("ScoreLabel", contents, rightPairX, numY, pairW, labelH, LabelSize, NeonGreen, TextAlignmentOptions.Center, Language.GetString("CALDAREX_HELLDIVER_HERO_SCORE"));
+            score = Text("Score", contents, rightPairX, numY + labelH, pairW, numH, NumberSize, NeonGreen, TextAlignmentOptions.Center, "");
 
             // ---- the icon the player has to watch, in its own yellow frame ----
-            Fill("FrameTop", contents, iconX - pairGap, topY - pairGap, row + 2f * pairGap, pairGap, Yellow);
-            Fill("FrameBottom", contents, iconX - pairGap, topY + row, row + 2f * pairGap, pairGap, Yellow);
-            Fill("FrameLeft", contents, iconX - pairGap, topY, pairGap, row, Yellow);
-            Fill("FrameRight", contents, iconX + row, topY, pairGap, row, Yellow);
+            Fill("FrameTop", contents, iconX - frameWidth, topY - frameWidth, row + 2f * frameWidth, frameWidth, Yellow);
+            Fill("FrameBottom", contents, iconX - frameWidth, topY + row, row + 2f * frameWidth, frameWidth, Yellow);
+            Fill("FrameLeft", contents, iconX - frameWidth, topY, frameWidth, row, Yellow);
+            Fill("FrameRight", contents, iconX + row, topY, frameWidth, row, Yellow);
             currentIcon = Picture("Current", contents, iconX, topY, row, row, null);
 
             // every icon after it, in a row out to the right while they fit
-            float next = iconX + row + pairGap + LabelSize;
+            float next = iconX + row + frameWidth + 22f;
             float nextY = topY + row / 2f - icon / 2f;
             for (int idx = 0; idx < QueueLength; idx++) {
                 queue[idx] = Picture("Next" + (idx + 1), contents, next, nextY, icon, icon, null);
@@ -301,13 +301,13 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             }
 
             // ---- the directions, between the icon row and the timer ----
-            float arrowsTop = topY + row + pairGap + 14f;
+            float arrowsTop = topY + row + frameWidth + 14f;
 
             // ---- the stratagem name, on a yellow banner over the arrow row ----
             const float nameH = 40f;
             float bandW = pw * 0.6f;
-            Fill("Banner", contents, iconX - pairGap, arrowsTop, bandW, nameH, Yellow);
-            nameText = Text("Name", contents, iconX - pairGap, arrowsTop, bandW, nameH, NameSize, BannerText, TextAlignmentOptions.Center, "");
+            Fill("Banner", contents, iconX - frameWidth, arrowsTop, bandW, nameH, Yellow);
+            nameText = Text("Name", contents, iconX - frameWidth, arrowsTop, bandW, nameH, NameSize, BannerText, TextAlignmentOptions.Center, "");
 
             // The arrows are rotated in place rather than swapping sprites, so every one
             // of them is built here and only shown and hidden afterwards
@@ -327,7 +327,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
             const float trackH = 18f;
             // The track sits 6% of the field height above its bottom edge.
             float trackY = screen - trackH - screen * 0.06f;
-            float trackX = iconX - pairGap;
+            float trackX = iconX - frameWidth;
             timerWidth = bandW;
             Fill("TimerTrack", contents, trackX, trackY, timerWidth, trackH, TrackGray);
             // The fill starts full width on top of the track; Update shrinks only its width,

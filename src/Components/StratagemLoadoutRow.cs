@@ -47,7 +47,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             row.SetSiblingIndex(Mathf.Max(0, panel.transform.childCount - 2));
 
             // The section head, in the body's own colour.
-            var label = (Transform)row.Find("SlotLabel");
+            var label = row.Find("SlotLabel");
             label.GetComponent<LanguageTextMeshController>().token =
                 "CALDAREX_HELLDIVER_LOADOUT_STRATAGEMS";
             label.GetComponent<HGTextMeshProUGUI>().color = bodyColor;
@@ -62,11 +62,11 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 rim.transform.SetParent(row, false);
                 // Drawn after the other children, so the rim sits on top of them.
                 rim.transform.SetAsLastSibling();
-                var fx = (RectTransform)rim.transform;
-                fx.anchorMin = Vector2.zero;
-                fx.anchorMax = Vector2.one;
-                fx.offsetMin = new Vector2(-4f, -4f);
-                fx.offsetMax = new Vector2(4f, 4f);
+                var rimRect = (RectTransform)rim.transform;
+                rimRect.anchorMin = Vector2.zero;
+                rimRect.anchorMax = Vector2.one;
+                rimRect.offsetMin = new Vector2(-4f, -4f);
+                rimRect.offsetMax = new Vector2(4f, 4f);
 
                 var image = rim.AddComponent<Image>();
                 image.sprite = sourceImage.sprite;
@@ -102,12 +102,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 {
                     continue;
                 }
-                var otherLayout = rowButtons.GetComponent<HorizontalLayoutGroup>();
-                if (otherLayout != null)
+                var buttonLayout = rowButtons.GetComponent<HorizontalLayoutGroup>();
+                if (buttonLayout != null)
                 {
                     // Only the left padding changes; the other three sides keep their values.
-                    otherLayout.padding = new RectOffset(136, otherLayout.padding.right,
-                        otherLayout.padding.top, otherLayout.padding.bottom);
+                    buttonLayout.padding = new RectOffset(136, buttonLayout.padding.right,
+                        buttonLayout.padding.top, buttonLayout.padding.bottom);
                 }
                 break;
             }

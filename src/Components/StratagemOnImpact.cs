@@ -255,7 +255,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             {
                 // The sphere grows over 80% of the delay. With the default 4 s delay, that is 3.2
                 // s.
-                float growDuration = delayBeforeStrike * HellpodImpactDelay;
+                float growDuration = delayBeforeStrike * 0.8f;
                 float progress = Mathf.Clamp01(elapsed / growDuration);
                 // This is an ease-out curve. At progress 0.5 the eased value is 0.75, so with a
                 // radius of 16 the diameter is 2 × 16 × 0.75 = 24.
@@ -327,11 +327,11 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             InvokeDelayed(() =>
             {
                 if (!NetworkServer.active) return;
-                float itemDmg = projectileDamage != null ? projectileDamage.damage : 0f;
-                TeamIndex itemTeam = teamFilter != null ? teamFilter.teamIndex : TeamIndex.Player;
+                float beaconDamage = projectileDamage != null ? projectileDamage.damage : 0f;
+                TeamIndex beaconTeam = teamFilter != null ? teamFilter.teamIndex : TeamIndex.Player;
                 // A thin column 120 units tall over the pod. With a beacon damage of 10 it deals
                 // 60 × 10 = 600. Its blastRadius of 0 excludes no one.
-                KineticColumn(impactPos + Vector3.up * 120f, impactPos, 2.5f, 60f * itemDmg, false, itemTeam, 0f);
+                KineticColumn(impactPos + Vector3.up * 120f, impactPos, 2.5f, 60f * beaconDamage, false, beaconTeam, 0f);
             }, HellpodGroundContact);
 
             InvokeDelayed(() =>

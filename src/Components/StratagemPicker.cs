@@ -42,7 +42,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
             GameObject go = new GameObject("StratagemPicker", typeof(RectTransform));
             // Built inactive so the added components only wake once the layer, events and fields
-            // are set; it is switched on at 65, after Build.
+            // are set; it is switched on after Build.
             go.SetActive(false);
             // Parented to the root canvas as the last sibling so it draws over the loadout panel;
             // the anchors stretch it over the whole screen.
@@ -134,13 +134,13 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             Button backdrop = gameObject.AddComponent<Button>();
             backdrop.transition = Selectable.Transition.None;
             backdrop.onClick.AddListener(Close);
-            Navigation nav0 = backdrop.navigation; nav0.mode = Navigation.Mode.None; backdrop.navigation = nav0;
+            Navigation backdropNav = backdrop.navigation; backdropNav.mode = Navigation.Mode.None; backdrop.navigation = backdropNav;
 
             GameObject column = new GameObject("Column", typeof(RectTransform));
             column.transform.SetParent(transform, false);
             Button inert = column.AddComponent<Button>();
             inert.transition = Selectable.Transition.None;
-            Navigation nav1 = inert.navigation; nav1.mode = Navigation.Mode.None; inert.navigation = nav1;
+            Navigation inertNav = inert.navigation; inertNav.mode = Navigation.Mode.None; inert.navigation = inertNav;
             RectTransform colRect = (RectTransform)column.transform;
             colRect.anchorMin = colRect.anchorMax = new Vector2(0.5f, 0.5f);
             colRect.pivot = new Vector2(0.5f, 0.5f);
@@ -199,7 +199,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // whichever slot is active. So variant index i must mean the same skill in every
             // slot's family.
             SkillFamily family = slots[0].skillFamily;
-            foreach (StratagemFamily group0 in FamilyOrder)
+            foreach (StratagemFamily stratagemFamily in FamilyOrder)
             {
                 Transform row = null;
                 List<Entry> line = null;
@@ -207,7 +207,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 {
                     SkillDef def = family.variants[i].skillDef;
                     StratagemProfile prof = StratagemCatalog.FromSkillDef(def);
-                    if (prof == null || prof.Family != group0) continue;
+                    if (prof == null || prof.Family != stratagemFamily) continue;
 
                     // The header and row are created only when the family has its first matching
                     // variant, so empty families leave no gap.
@@ -215,7 +215,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                     {
                         // Orbital gives LOADOUT_FAMILY_ORBITAL, which Label prefixes to
                         // CALDAREX_HELLDIVER_LOADOUT_FAMILY_ORBITAL.
-                        Label(column.transform, "LOADOUT_FAMILY_" + group0.ToString().ToUpperInvariant(), 22f, 34f, 10f);
+                        Label(column.transform, "LOADOUT_FAMILY_" + stratagemFamily.ToString().ToUpperInvariant(), 22f, 34f, 10f);
                         row = IconRow(column.transform);
                         line = new List<Entry>();
                         rows.Add(line);

@@ -157,7 +157,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                     // Each scattered point is snapped down onto world geometry from 40 units
                     // above, searching up to 120 units; with no hit it keeps the aim point's
                     // height.
-                    if (Physics.Raycast(hit + Vector3.up * Bomb500kgBlastRadius, Vector3.down,
+                    if (Physics.Raycast(hit + Vector3.up * 40f, Vector3.down,
                             out RaycastHit ground, 120f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                         hit.y = ground.point.y;
 
@@ -199,12 +199,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // all rounds come in at the same slant.
             Vector2 heading = UnityEngine.Random.insideUnitCircle.normalized;
             Vector3 skyGun = center + new Vector3(
-                heading.x * Bomb500kgBlastRadius, 110f, heading.y * Bomb500kgBlastRadius);
+                heading.x * 40f, 110f, heading.y * 40f);
             // The aim point walks randomly 3.2 units per round; whenever it leaves the scatter
             // radius it is clamped to the edge and turned back toward the centre with ±0.5 rad of
             // noise.
             Vector2 drift = UnityEngine.Random.insideUnitCircle *
-                            (approximateSpread * AirstrikeBombLead);
+                            (approximateSpread * 0.4f);
             float heading2D = UnityEngine.Random.Range(0f, Mathf.PI * 2f);
 
             EffectManager.SimpleSoundEffect(HelldiversAssets.gatlingDroneSound.index, center, true);
@@ -271,7 +271,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             const int shots = 50;
             const float interval = 0.008f;
 
-            float span = Bomb500kgBlastRadius;
+            float span = 40f;
 
             float capDmg = 3f * a.dmg;
             bool capCrit = a.crit;
@@ -330,7 +330,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 if (!NetworkServer.active) return;
                 b.KineticColumn(kineticPos + Vector3.up * 150f, kineticPos,
                     2.5f, capDmg, capCrit, capTeam, 0f);
-            }, 1f);
+            }, BombFall);
             b.PlayAirstrikeLanding(a.pos, 1f,
                 HelldiversAssets.eagle500kgLandingVFXPrefab, 2f,
                 Quaternion.LookRotation(-EagleDir(b)),
@@ -338,7 +338,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 {
                     if (!NetworkServer.active) return;
                     b.FireBlast(impactPos, capDmg, capCrit, capTeam, Bomb500kgBlastRadius);
-                    b.ApplyBossShear(impactPos, Bomb500kgBlastRadius, AirstrikeBombLead, capTeam);
+                    b.ApplyBossShear(impactPos, Bomb500kgBlastRadius, 0.4f, capTeam);
                     GameObject vfx = HelldiversAssets.eagle500kgExplosionVFXPrefab;
                     if (vfx != null)
                         EffectManager.SpawnEffect(vfx,
@@ -357,7 +357,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 MasterSummon summon = new MasterSummon
                 {
                     masterPrefab = masterPrefab,
-                    position = impactPos + Vector3.up * AirstrikeBombInterval,
+                    position = impactPos + Vector3.up * 0.1f,
                     rotation = Quaternion.identity,
                     summonerBodyObject = b.Owner,
                     ignoreTeamMemberLimit = true,
@@ -421,17 +421,15 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         public static void Landed500kg(StratagemOnImpact b)
         {
-            const float crossLead = 0.45f;
-
             // The eagle crosses 0.45s after the strike time, and the bomb leaves from the dive
             // point 0.45s before the crossing.
-            float dropAt = b.delayBeforeStrike + crossLead;
+            float dropAt = b.delayBeforeStrike + BombCrossAfterStrike;
             EagleInbound(b, dropAt, bombPace);
 
             Vector3 dir = EagleDir(b);
-            Vector3 from = EagleFlight.DivePoint(b.LandPosition, dir, crossLead, bombPace);
+            Vector3 from = EagleFlight.DivePoint(b.LandPosition, dir, BombLead, bombPace);
             Vector3 to = b.LandPosition;
-            b.InvokeDelayed(() => EagleFlight.DropBomb(from, to, BombFall, bombPace), dropAt - crossLead);
+            b.InvokeDelayed(() => EagleFlight.DropBomb(from, to, BombFall, bombPace), dropAt - BombLead);
         }
 
         public static void LandedStrafing(StratagemOnImpact b)
@@ -519,10 +517,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                     if (ship != null)
                     {
                         // Each trooper is pushed out the bay door along its exit direction.
-                        SEAFBayExit yeet = body.gameObject.AddComponent<SEAFBayExit>();
-                        yeet.direction = exitDir;
-                        yeet.speed = UnityEngine.Random.Range(8f, 11f);
-                        yeet.duration = UnityEngine.Random.Range(2.0f, 2.4f);
+                        SEAFBayExit bayExit = body.gameObject.AddComponent<SEAFBayExit>();
+                        bayExit.direction = exitDir;
+                        bayExit.speed = UnityEngine.Random.Range(8f, 11f);
+                        bayExit.duration = UnityEngine.Random.Range(2.0f, 2.4f);
                     }
                 }, spacing);
             }

@@ -169,8 +169,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
                 for (int attempt = 0; attempt < 32; attempt++) {
                     float angle = (float)rng.NextDouble() * 360f;
                     // Escort distance is uniform in [1000, 2400) from the lead ship.
-                    float dist = fleetDistMin + (float)rng.NextDouble() * (fleetDistMax - fleetDistMin);
-                    offset = Quaternion.Euler(0f, angle, 0f) * Vector3.forward * dist;
+                    float escortDist = fleetDistMin + (float)rng.NextDouble() * (fleetDistMax - fleetDistMin);
+                    offset = Quaternion.Euler(0f, angle, 0f) * Vector3.forward * escortDist;
                     bool clear = true;
                     foreach (Vector3 placed in fleetOffsets) {
                         if ((placed - offset).sqrMagnitude < fleetMinGap * fleetMinGap) { clear = false; break; }

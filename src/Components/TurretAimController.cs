@@ -61,10 +61,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             pitchBone.localRotation = Quaternion.RotateTowards(pitchBone.localRotation, pitchTarget, turnSpeed * dt);
 
             // fire direction: the flat yaw heading, dropped by the pitch bone's angle off its rest orientation.
-            Vector3 restDir = yawBone.parent.TransformDirection(yawBone.localRotation * Vector3.forward);
-            restDir.y = 0f;
-            if (restDir.sqrMagnitude < 0.0001f) restDir = Vector3.forward;
-            restDir.Normalize();
+            Vector3 yawHeading = yawBone.parent.TransformDirection(yawBone.localRotation * Vector3.forward);
+            yawHeading.y = 0f;
+            if (yawHeading.sqrMagnitude < 0.0001f) yawHeading = Vector3.forward;
+            yawHeading.Normalize();
             // Reads the actual, rate-limited bone angle rather than the target, so shots follow
             // where the barrel visibly points.
             float drop = (Quaternion.Inverse(pitchRest) * pitchBone.localRotation).eulerAngles.x;
@@ -72,7 +72,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // negative.
             if (drop > 180f) drop -= 360f;
             float dropRad = drop * Mathf.Deg2Rad;
-            CurrentFireDirection = (restDir * Mathf.Cos(dropRad) - Vector3.up * Mathf.Sin(dropRad)).normalized;
+            CurrentFireDirection = (yawHeading * Mathf.Cos(dropRad) - Vector3.up * Mathf.Sin(dropRad)).normalized;
         }
     }
 }

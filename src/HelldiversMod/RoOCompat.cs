@@ -3,7 +3,6 @@ using HelldiversMod.Survivors.Helldiver.Components;
 using R2API;
 using UnityEngine;
 using HelldiversMod.Survivors.Helldiver;
-using HelldiversMod.Survivors.Helldiver.Components;
 
 namespace HelldiversMod
 {

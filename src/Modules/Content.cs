@@ -55,9 +55,9 @@ namespace HelldiversMod.Modules
             survivorDefs.Add(survivorDef);
         }
 
-        internal static void AddCharacterBodyPrefab(GameObject bprefab)
+        internal static void AddCharacterBodyPrefab(GameObject bodyPrefab)
         {
-            bodyPrefabs.Add(bprefab);
+            bodyPrefabs.Add(bodyPrefab);
         }
 
         internal static void AddMasterPrefab(GameObject prefab)

@@ -36,44 +36,44 @@ namespace HelldiversMod.Modules
         /// Switches the material to the game's shader. The main texture, normal map and emission map
         /// are carried over to the names that shader uses.
         /// </summary>
-        public static Material SetHopooMaterial(Material tempMat)
+        public static Material SetHopooMaterial(Material material)
         {
-            if (!tempMat) return tempMat;
+            if (!material) return material;
             Shader shader = HopooShader;
-            if (!shader || tempMat.shader == shader) return tempMat;
+            if (!shader || material.shader == shader) return material;
 
             // Read before the shader changes, because the old shader's properties go with it.
-            Color color = tempMat.HasProperty("_Color") ? tempMat.GetColor("_Color") : Color.white;
-            Texture mainTex = tempMat.HasProperty("_MainTex") ? tempMat.GetTexture("_MainTex") : null;
-            Texture bumpMap = tempMat.HasProperty("_BumpMap") ? tempMat.GetTexture("_BumpMap") : null;
-            Texture emissionMap = tempMat.HasProperty("_EmissionMap") ? tempMat.GetTexture("_EmissionMap") : null;
+            Color color = material.HasProperty("_Color") ? material.GetColor("_Color") : Color.white;
+            Texture mainTex = material.HasProperty("_MainTex") ? material.GetTexture("_MainTex") : null;
+            Texture bumpMap = material.HasProperty("_BumpMap") ? material.GetTexture("_BumpMap") : null;
+            Texture emissionMap = material.HasProperty("_EmissionMap") ? material.GetTexture("_EmissionMap") : null;
 
-            tempMat.shader = shader;
+            material.shader = shader;
 
-            tempMat.SetColor("_Color", color);
-            tempMat.SetTexture("_MainTex", mainTex);
-            if (bumpMap) tempMat.SetTexture("_NormalTex", bumpMap);
+            material.SetColor("_Color", color);
+            material.SetTexture("_MainTex", mainTex);
+            if (bumpMap) material.SetTexture("_NormalTex", bumpMap);
             if (emissionMap)
             {
-                tempMat.SetTexture("_EmTex", emissionMap);
-                tempMat.SetColor("_EmColor", Color.white);
-                tempMat.SetFloat("_EmPower", 1f);
+                material.SetTexture("_EmTex", emissionMap);
+                material.SetColor("_EmColor", Color.white);
+                material.SetFloat("_EmPower", 1f);
             }
-            return tempMat;
+            return material;
         }
 
         /// <summary>
         /// Converts only materials still on Unity's default shader ("Standard"); others are
         /// returned unchanged.
         /// </summary>
-        public static Material ConvertDefaultShaderToHopoo(Material tempMat)
+        public static Material ConvertDefaultShaderToHopoo(Material material)
         {
-            if (!tempMat || !tempMat.shader) return tempMat;
-            if (tempMat.shader.name == "Standard" || tempMat.shader.name.StartsWith("Standard ("))
+            if (!material || !material.shader) return material;
+            if (material.shader.name == "Standard" || material.shader.name.StartsWith("Standard ("))
             {
-                return SetHopooMaterial(tempMat);
+                return SetHopooMaterial(material);
             }
-            return tempMat;
+            return material;
         }
 
         public static Material SetColor(Material material, Color color)

@@ -31,14 +31,14 @@ namespace HelldiversMod.Modules
         /// </summary>
         public static GameObject CreateBodyPrefab(GameObject model, BodyInfo bodyInfo)
         {
-            GameObject clonedBody = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/" + bodyInfo.bodyNameToClone + "Body");
-            if (!clonedBody)
+            GameObject bodyToClone = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/" + bodyInfo.bodyNameToClone + "Body");
+            if (!bodyToClone)
             {
                 Log.Error(bodyInfo.bodyNameToClone + "Body is not a valid body to clone, character creation failed");
                 return null;
             }
 
-            GameObject newBodyPrefab = PrefabAPI.InstantiateClone(clonedBody, bodyInfo.bodyName, true);
+            GameObject newBodyPrefab = PrefabAPI.InstantiateClone(bodyToClone, bodyInfo.bodyName, true);
 
             CharacterBody bodyComponent = newBodyPrefab.GetComponent<CharacterBody>();
             bodyComponent.baseNameToken = bodyInfo.bodyNameToken;

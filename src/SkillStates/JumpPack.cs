@@ -213,16 +213,15 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
             Vector3 v = new Vector3(flight.x, 0f, flight.z);
             base.characterMotor.velocity = v;
 
-            Vector3 heading = v;
-            if (base.characterDirection != null && heading.sqrMagnitude > 0.1f)
+            if (base.characterDirection != null && v.sqrMagnitude > 0.1f)
             {
-                base.characterDirection.moveVector = heading.normalized;
+                base.characterDirection.moveVector = v.normalized;
             }
 
             if (driver != null)
             {
                 // The driver, when present, owns upSpeed; otherwise the animator is set directly.
-                driver.UpSpeedOverride = new float?(velocityY);
+                driver.UpSpeedOverride = velocityY;
             }
             else if (animator != null)
             {

@@ -69,7 +69,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
                     muzzleName = muzzleString,
                     smartCollision = true,
                     procChainMask = default(ProcChainMask),
-                    procCoefficient = procCoefficient * (discipline != null ? 0.1f : 1f),
+                    procCoefficient = procCoefficient * (discipline != null ? SEAFTrooper.procScalar : 1f),
                     radius = 0.85f,
                     sniper = false,
                     stopperMask = LayerIndex.CommonMasks.bullet,

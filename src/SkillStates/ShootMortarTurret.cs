@@ -115,12 +115,11 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
             // Elevation is fixed; only the horizontal heading and speed vary, speed going in
             // through speedOverride.
             Vector3 direction = horizontal.normalized * cosE + Vector3.up * Mathf.Sin(angle);
-            Vector3 velocity = direction.normalized;
             ProjectileManager.instance.FireProjectile(new FireProjectileInfo
             {
                 projectilePrefab = HelldiversAssets.mortarShellPrefab,
                 position = firePos,
-                rotation = Util.QuaternionSafeLookRotation(velocity),
+                rotation = Util.QuaternionSafeLookRotation(direction.normalized),
                 owner = base.gameObject,
                 damage = damageStat * 8f,
                 force = 800f,

@@ -62,11 +62,11 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
 
             if (dialer != null && dialer.PendingFire >= 0)
             {
-                int fire = dialer.PendingFire;
+                int slotIndex = dialer.PendingFire;
                 // Cleared before trying so one code entry is handled once, whether or not arming
                 // succeeds.
                 dialer.PendingFire = -1;
-                if (!TryArm(fire))
+                if (!TryArm(slotIndex))
                 {
                     dialer.Fail();
                 }
