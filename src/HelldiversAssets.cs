@@ -164,7 +164,7 @@ namespace HelldiversMod.Survivors.Helldiver
                 }
                 else if (self.stock < self.maxStock)
                 {
-                    self.rechargeStopwatch += self.finalRechargeInterval * 0.05f;
+                    self.rechargeStopwatch += self.finalRechargeInterval * HelldiversStaticValues.ammoPackStratagemRefundFraction;
                 }
             };
         }
@@ -360,7 +360,7 @@ namespace HelldiversMod.Survivors.Helldiver
             grenade.destroyOnEnemy = false;
             grenade.destroyOnWorld = false;
             grenade.timerAfterImpact = false;
-            grenade.lifetime = 3f;
+            grenade.lifetime = HelldiversStaticValues.fragGrenadeFuse;
             ProjectileStickOnImpact stickOnImpact = fragGrenadeProjectilePrefab.AddComponent<ProjectileStickOnImpact>();
             stickOnImpact.ignoreCharacters = true;
             stickOnImpact.ignoreWorld = false;
@@ -972,7 +972,7 @@ namespace HelldiversMod.Survivors.Helldiver
                 activationState = new SerializableEntityStateType(typeof(ShootRecoilless)),
                 activationStateMachineName = "Weapon",
                 interruptPriority = InterruptPriority.Any,
-                baseMaxStock = 4,
+                baseMaxStock = HelldiversStaticValues.recoillessAmmo,
                 stockToConsume = 1,
                 requiredStock = 1,
                 rechargeStock = 0,
@@ -1058,7 +1058,7 @@ namespace HelldiversMod.Survivors.Helldiver
                 activationState = new SerializableEntityStateType(typeof(ShootAutocannon)),
                 activationStateMachineName = "Weapon",
                 interruptPriority = InterruptPriority.Any,
-                baseMaxStock = 20,
+                baseMaxStock = HelldiversStaticValues.autocannonAmmo,
                 stockToConsume = 1,
                 requiredStock = 1,
                 rechargeStock = 0,
@@ -1089,7 +1089,7 @@ namespace HelldiversMod.Survivors.Helldiver
                 activationState = new SerializableEntityStateType(typeof(ShootLexington)),
                 activationStateMachineName = "Weapon",
                 interruptPriority = InterruptPriority.Any,
-                baseMaxStock = 300,
+                baseMaxStock = HelldiversStaticValues.lexingtonAmmo,
                 stockToConsume = 1,
                 requiredStock = 1,
                 rechargeStock = 0,
@@ -1117,10 +1117,10 @@ namespace HelldiversMod.Survivors.Helldiver
             UnityEngine.Object.DestroyImmediate(source);
             emsFieldPrefab.AddComponent<TeamFilter>();
             // Roots enemies within 15 m for 0.7 s per tick. The whole field expires after 12 s.
-            BuffWard ward = AddWard(emsFieldPrefab, HelldiversBuffs.emsRootBuff, 15f, 0.7f);
+            BuffWard ward = AddWard(emsFieldPrefab, HelldiversBuffs.emsRootBuff, HelldiversStaticValues.orbitalEMSRadius, 0.7f);
             ward.invertTeamFilter = true;
             ward.expires = true;
-            ward.expireDuration = 12f;
+            ward.expireDuration = HelldiversStaticValues.orbitalEMSDuration;
             Content.AddNetworkedObjectPrefab(emsFieldPrefab);
         }
 
@@ -1157,14 +1157,14 @@ namespace HelldiversMod.Survivors.Helldiver
             supplyDropPrefab.AddComponent<TeamFilter>();
             // Both the buff and the healing reach 15 m and tick every 0.5 s, healing 3% per tick.
             // The zone expires after 60 s.
-            BuffWard ward = AddWard(supplyDropPrefab, HelldiversBuffs.supplyDropBuff, 15f, 0.75f);
+            BuffWard ward = AddWard(supplyDropPrefab, HelldiversBuffs.supplyDropBuff, HelldiversStaticValues.supplyDropRadius, 0.75f);
             ward.expires = true;
-            ward.expireDuration = 60f;
+            ward.expireDuration = HelldiversStaticValues.supplyDropDuration;
             HealingWard heal = supplyDropPrefab.AddComponent<HealingWard>();
-            heal.radius = 15f;
+            heal.radius = HelldiversStaticValues.supplyDropRadius;
             heal.interval = 0.5f;
-            heal.healFraction = 0.03f;
-            AddRangeIndicatorSphere(supplyDropPrefab, 15f);
+            heal.healFraction = HelldiversStaticValues.supplyDropHealFraction;
+            AddRangeIndicatorSphere(supplyDropPrefab, HelldiversStaticValues.supplyDropRadius);
             supplyDropPrefab.SetActive(false);
 
             Content.AddNetworkedObjectPrefab(supplyDropPrefab);

@@ -78,8 +78,8 @@ namespace HelldiversMod.Survivors.Helldiver
         {
             if (body.HasBuff(supplyDropBuff))
             {
-                args.attackSpeedMultAdd += 0.3f;
-                args.armorAdd += 30f;
+                args.attackSpeedMultAdd += HelldiversStaticValues.supplyDropAtkSpdBonus;
+                args.armorAdd += HelldiversStaticValues.supplyDropArmorBonus;
             }
         }
 

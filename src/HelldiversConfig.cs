@@ -12,7 +12,7 @@ namespace HelldiversMod.Survivors.Helldiver
         public static ConfigEntry<float> podMusicVolume;
         public static ConfigEntry<bool> unlockEverything;
         public static ConfigEntry<DialInput> dialInput;
-        public static ConfigEntry<KeyboardShortcut>[] quickKeys = new ConfigEntry<KeyboardShortcut>[4];
+        public static ConfigEntry<KeyboardShortcut>[] quickKeys = new ConfigEntry<KeyboardShortcut>[StratagemSlots.Count];
         public static ConfigEntry<bool> dialShowCodesAlways;
         public static ConfigEntry<bool> customIntro;
         public static ConfigEntry<bool> shoulderCamera;

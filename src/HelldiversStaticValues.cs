@@ -170,7 +170,7 @@ namespace HelldiversMod.Survivors.Helldiver {
         public static DialInput dialInput = DialInput.QuickKeys;
 
         /// <summary>The four quick-select keys.</summary>
-        public static KeyboardShortcut[] quickKeys = new KeyboardShortcut[4];
+        public static KeyboardShortcut[] quickKeys = new KeyboardShortcut[StratagemSlots.Count];
 
         /// <summary>When true the dial shows every available code at once.</summary>
         public static bool dialShowCodesAlways = false;

@@ -113,7 +113,7 @@ namespace HelldiversMod.Survivors.Helldiver
             add(prefix + "STRATAGEM_SUPPLYDROP_DESCRIPTION",
                 $"Drop an orbital supply pod that creates a support zone for <style=cIsUtility>60s</style>. " +
                 $"Allies inside gain <style=cIsHealing>6% HP/s</style>, " +
-                $"<style=cIsUtility>+{30.000002f}% attack speed</style>, and " +
+                $"<style=cIsUtility>+{HelldiversStaticValues.supplyDropAtkSpdBonus * 100f}% attack speed</style>, and " +
                 $"<style=cIsUtility>+30 armor</style>." + Charges(StratagemType.SupplyDrop));
 
             add(prefix + "STRATAGEM_SHIELDRELAY_DESCRIPTION",
@@ -217,9 +217,9 @@ namespace HelldiversMod.Survivors.Helldiver
             #region Primary
 
             Language.Add(prefix + "PRIMARY_LIBERATOR_NAME", "AR-23 Liberator");
-            // The percentage here is formatted from a float literal rather than typed as text, so
-            // the number shown depends on how that float is formatted.
-            Language.Add(prefix + "PRIMARY_LIBERATOR_DESCRIPTION", $"Automatic rifle. Fire for <style=cIsDamage>{120.00001f}% damage</style>.");
+            // The percentage here is formatted from the damage coefficient rather than typed as
+            // text, so the number shown depends on how that float is formatted.
+            Language.Add(prefix + "PRIMARY_LIBERATOR_DESCRIPTION", $"Automatic rifle. Fire for <style=cIsDamage>{HelldiversStaticValues.liberatorDamageCoefficient * 100f}% damage</style>.");
 
             Language.Add(prefix + "PRIMARY_COYOTE_NAME", "AR-2 Coyote");
             Language.Add(prefix + "PRIMARY_COYOTE_DESCRIPTION", $"<style=cIsDamage>Incendiary</style> automatic rifle. Fire for <style=cIsDamage>110% damage</style>. Each bullet has a <style=cIsDamage>35% chance to ignite</style>.");
@@ -290,7 +290,7 @@ namespace HelldiversMod.Survivors.Helldiver
             Language.Add(prefix + "SPECIAL_UPLINK_NAME", "Stratagem Uplink");
 
             // Per-slot labels
-            for (int i = 1; i <= 4; i++)
+            for (int i = 1; i <= StratagemSlots.Count; i++)
                 Language.Add(prefix + $"STRATAGEM_SLOT_{i}", $"Stratagem {i}");
 
             Language.Add(prefix + "LOADOUT_STRATAGEMS", "Stratagems");

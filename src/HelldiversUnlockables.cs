@@ -5,7 +5,6 @@ using RoR2;
 using RoR2.Skills;
 using System.Collections.Generic;
 using UnityEngine;
-using HelldiversMod.Modules;
 using RoR2.ExpansionManagement;
 
 namespace HelldiversMod.Survivors.Helldiver

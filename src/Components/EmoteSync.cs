@@ -26,7 +26,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // Only the server changes charge rate; clients return at once.
             if (!NetworkServer.active || zone == null) return;
 
-            float mult = 0.2f;
+            float mult = HelldiversStaticValues.saluteTeleporterBoost;
             if (mult <= 0f) return;
 
             int count = 0;

@@ -279,7 +279,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             CharacterBody victim = report.victimBody;
             // Pain lines play only while alive at or below 30% combined health, on an 8 second
             // cooldown.
-            if (victim && victim.healthComponent && victim.healthComponent.alive && SkillGate.IsHelldiver(victim) && victim.healthComponent.combinedHealthFraction <= 0.3f)
+            if (victim && victim.healthComponent && victim.healthComponent.alive && SkillGate.IsHelldiver(victim) && victim.healthComponent.combinedHealthFraction <= HelldiversStaticValues.painVOHealthFraction)
             {
                 Say(victim, Pain, 8f);
             }

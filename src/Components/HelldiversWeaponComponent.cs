@@ -43,7 +43,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         /// Last known max stock per stratagem slot, indexed like stratagemSlots.slots. Only the
         /// first four slots have an entry.
         /// </summary>
-        private readonly int[] charges = new int[4];
+        private readonly int[] charges = new int[StratagemSlots.Count];
 
         private CharacterBody body;
         private StratagemSlots stratagemSlots;
@@ -78,7 +78,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 int voidMagazines = body.inventory ? body.inventory.GetItemCountEffective(DLC1Content.Items.EquipmentMagazineVoid) : 0;
                 // Each void equipment magazine multiplies by 0.9. With a base of 0.75 and two
                 // magazines the scale is 0.75 * 0.81 = 0.6075.
-                float stratagemScale = (frenzy ? calmItemScale : itemScale) * Mathf.Pow(0.9f, voidMagazines);
+                float stratagemScale = (frenzy ? calmItemScale : itemScale) * Mathf.Pow(HelldiversStaticValues.lysateStratagemCooldown, voidMagazines);
 
                 GenericSkill utility = body.skillLocator.utility;
                 float flat = utility ? utility.flatCooldownReduction : 0f;
@@ -134,7 +134,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         {
             if (!stratagemSlots || !body.HasBuff(RoR2Content.Buffs.NoCooldowns)) return;
 
-            float dt = 2f * Time.fixedDeltaTime;
+            float dt = (HelldiversStaticValues.brainstalksStratagemSpeed - 1f) * Time.fixedDeltaTime;
             if (dt <= 0f) return;
 
             foreach (GenericSkill slot in stratagemSlots.slots)

@@ -14,7 +14,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
     public class OrbitalLaserController : NetworkBehaviour
     {
         // -- tunable --
-        public float duration = 20f;
+        public float duration = HelldiversStaticValues.orbitalLaserDuration;
         public float moveSpeed = 10f;
         public float searchRadius = 80f;
         public float arrivalThresh = 2f;

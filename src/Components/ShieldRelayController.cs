@@ -11,7 +11,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             var blinker = GetComponent<BeginRapidlyActivatingAndDeactivating>();
 
             if (blinker != null)
-                blinker.delayBeforeBeginningBlinking = Mathf.Max(0f, 27f);
+                blinker.delayBeforeBeginningBlinking = Mathf.Max(0f, HelldiversStaticValues.shieldRelayDuration - 3f);
 
             if (!NetworkServer.active) return;
 

@@ -42,15 +42,15 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         private SkillIcon[] icons;
         private StratagemDialer dialer;
         private readonly List<Group> groups = new List<Group>();
-        private CanvasGroup[] rowGroups = new CanvasGroup[4];
-        private CanvasGroup[] iconGroups = new CanvasGroup[4];
-        private HGTextMeshProUGUI[] names = new HGTextMeshProUGUI[4];
-        private Image[][] codeArrows = new Image[4][];
+        private CanvasGroup[] rowGroups = new CanvasGroup[StratagemSlots.Count];
+        private CanvasGroup[] iconGroups = new CanvasGroup[StratagemSlots.Count];
+        private HGTextMeshProUGUI[] names = new HGTextMeshProUGUI[StratagemSlots.Count];
+        private Image[][] codeArrows = new Image[StratagemSlots.Count][];
         private float arrowSize;
         private float arrowGap;
-        private bool[] rowOpensLeft = new bool[4];
+        private bool[] rowOpensLeft = new bool[StratagemSlots.Count];
         private StratagemHeroController.Direction[][] codes
-            = new StratagemHeroController.Direction[4][];
+            = new StratagemHeroController.Direction[StratagemSlots.Count][];
         private bool open;
         private bool animating;
         private bool rebuildQueued;
@@ -228,7 +228,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         private IEnumerator FlashError()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < StratagemSlots.Count; i++)
                 for (int j = 0; j < MaxCode; j++)
                     if (codeArrows[i][j].gameObject.activeSelf)
                         codeArrows[i][j].color = CodeErr;
@@ -280,7 +280,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         {
             if (groups.Count == 0) return;
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < StratagemSlots.Count; i++)
             {
                 GenericSkill slot = dialer != null ? dialer.Slot(i) : null;
                 SkillDef def = slot != null ? slot.skillDef : null;
@@ -301,7 +301,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // While closed, typed is 0, so no arrow is lit.
             int typed = open && dialer != null ? dialer.Typed.Count : 0;
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < StratagemSlots.Count; i++)
             {
                 StratagemHeroController.Direction[] code = codes[i];
                 int codeLength = code != null ? code.Length : 0;
@@ -405,7 +405,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             groups.Clear();
             // Fresh icons are allocated on every rebuild. If the build bails out below, all
             // entries stay null and BindIcons skips them.
-            icons = new SkillIcon[4];
+            icons = new SkillIcon[StratagemSlots.Count];
 
             RectTransform equipment = EquipmentRect();
             RectTransform skill = SkillRect();

@@ -60,8 +60,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         public float ErrorFlashUntil { get; private set; }
 
         public readonly List<Direction> Typed = new List<Direction>();
-        public readonly Direction[][] Codes = new Direction[4][];
-        public readonly bool[] Candidate = new bool[4];
+        public readonly Direction[][] Codes = new Direction[StratagemSlots.Count][];
+        public readonly bool[] Candidate = new bool[StratagemSlots.Count];
         public int PendingFire = -1;
 
         public event Action OnOpened;
@@ -117,7 +117,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         {
             // Codes are snapshotted on open; slot changes made while the menu is open aren't seen
             // until it reopens.
-            for (var i = 0; i < 4; i++)
+            for (var i = 0; i < StratagemSlots.Count; i++)
             {
                 var skill = Slot(i);
                 Codes[i] = skill != null ? CodeFor(skill.skillDef) : null;
@@ -291,7 +291,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         {
             Typed.Add(d);
             int winner = -1, survivors = 0;
-            for (var i = 0; i < 4; i++)
+            for (var i = 0; i < StratagemSlots.Count; i++)
             {
                 var code = Codes[i];
                 // A slot stays a candidate only while its code is at least as long as the input,
@@ -336,7 +336,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         private void ResetCandidates()
         {
-            for (var i = 0; i < 4; i++) Candidate[i] = Codes[i] != null && CanArm(i);
+            for (var i = 0; i < StratagemSlots.Count; i++) Candidate[i] = Codes[i] != null && CanArm(i);
         }
     }
 }

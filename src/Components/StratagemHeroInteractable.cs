@@ -83,19 +83,19 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 }
 
                 int tierRewards = 0;
-                if (score >= 3000)
+                if (score >= HelldiversStaticValues.stratagemHeroWhiteScore)
                 {
                     GrantRandom(master, Run.instance.availableTier1DropList);
                     tierRewards++;
                 }
 
-                if (score >= 6500)
+                if (score >= HelldiversStaticValues.stratagemHeroGreenScore)
                 {
                     GrantRandom(master, Run.instance.availableTier2DropList);
                     tierRewards++;
                 }
 
-                if (score >= 8200)
+                if (score >= HelldiversStaticValues.stratagemHeroRedScore)
                 {
                     GrantRandom(master, Run.instance.availableTier3DropList);
                     tierRewards++;
@@ -176,7 +176,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             }
 
             uint netId = user.netId.Value;
-            uint cost = 1;
+            uint cost = HelldiversStaticValues.stratagemHeroCost;
 
             if (playedThisStage.Contains(netId))
             {
@@ -373,7 +373,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 return Language.GetString(Token + "CONTEXT_PLAYED");
             }
 
-            int cost = 1;
+            int cost = HelldiversStaticValues.stratagemHeroCost;
             string coinLabel = Language.GetStringFormatted(Token + (cost == 1 ? "COIN" : "COINS"), cost);
 
             NetworkUser user = UserOf(activator);

@@ -30,8 +30,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components {
         private HGTextMeshProUGUI score;
         private HGTextMeshProUGUI nameText;
         private Image currentIcon;
-        private readonly Image[] queue = new Image[5];
-        private readonly Image[] arrows = new Image[12];
+        private readonly Image[] queue = new Image[QueueLength];
+        private readonly Image[] arrows = new Image[MaxArrows];
         private HGTextMeshProUGUI resultText;
 
         private RectTransform timerFill;

@@ -331,7 +331,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 TeamIndex beaconTeam = teamFilter != null ? teamFilter.teamIndex : TeamIndex.Player;
                 // A thin column 120 units tall over the pod. With a beacon damage of 10 it deals
                 // 60 × 10 = 600. Its blastRadius of 0 excludes no one.
-                KineticColumn(impactPos + Vector3.up * 120f, impactPos, 2.5f, 60f * beaconDamage, false, beaconTeam, 0f);
+                KineticColumn(impactPos + Vector3.up * 120f, impactPos, 2.5f, HelldiversStaticValues.hellpodKineticDamageCoefficient * beaconDamage, false, beaconTeam, 0f);
             }, HellpodGroundContact);
 
             InvokeDelayed(() =>

@@ -52,7 +52,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             // so the shell arrives at the explosion rather than ahead of it.
             b.Cue(HelldiversAssets.precisionWhistleSound, b.delayBeforeStrike - 1.4f);
             Vector3 at = b.LandPosition;
-            b.InvokeDelayed(() => b.SpawnShell(at + Vector3.up * ShellHeight, at, 7f), b.delayBeforeStrike - 0.45f);
+            b.InvokeDelayed(() => b.SpawnShell(at + Vector3.up * ShellHeight, at, HelldiversAssets.shellSizePrecision), b.delayBeforeStrike - 0.45f);
         }
 
         public static void LeadInEMS(StratagemOnImpact b)
@@ -107,7 +107,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 var fx = go.AddComponent<ElectricSmokeFX>();
                 fx.radius = 12f;
                 fx.Begin();
-                UnityEngine.Object.Destroy(go, 12f);
+                UnityEngine.Object.Destroy(go, HelldiversStaticValues.orbitalEMSDuration);
             }, b.delayBeforeStrike);
         }
 
@@ -120,15 +120,15 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         /// <summary>
         /// 120 rounds at 0.0835s is about 10s of fire plus a 2s margin, roughly 12s.
         /// </summary>
-        public static float CleanupGatling() => 120 * 0.0835f + 2f;
+        public static float CleanupGatling() => (HelldiversStaticValues.orbitalGatlingRoundCount * HelldiversStaticValues.OrbitalGatlingFireInterval) + 2f;
         /// <summary>
         /// 50 shots at 0.008s is 0.4s of fire plus a 2s margin, 2.4s.
         /// </summary>
-        public static float CleanupStrafing() => 50 * 0.008f + 2f;
+        public static float CleanupStrafing() => (HelldiversStaticValues.eagleStrafingHitCount * HelldiversStaticValues.EagleStrafingHitInterval) + 2f;
 
         public static void Precision(StratagemOnImpact b, StrikeArgs a)
         {
-            b.SpawnExplosion(a.pos, 60f * a.dmg, a.crit, a.team, PrecisionBlastRadius,
+            b.SpawnExplosion(a.pos, HelldiversStaticValues.orbitalPrecisionDamageCoefficient * a.dmg, a.crit, a.team, PrecisionBlastRadius,
                 HelldiversAssets.precisionImpactSound);
         }
 
@@ -136,14 +136,14 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         {
             // Eighteen shells in total: six volleys 3.3s apart, each firing three shells 0.75s
             // apart with ±0.15s jitter.
-            const int barrages = 6;
-            const int shellsPerBarrage = 3;
+            const int barrages = HelldiversStaticValues.orbital120mmSalvoCount;
+            const int shellsPerBarrage = HelldiversStaticValues.Orbital120mmRoundsPerSalvo;
             const float interval = 0.75f;
             const float spacing = 3.3f;
 
             // Values are copied into locals so the delayed lambdas don't depend on StrikeArgs
             // later.
-            float capDmg = 20f * a.dmg;
+            float capDmg = HelldiversStaticValues.orbital120mmDamageCoefficient * a.dmg;
             bool capCrit = a.crit;
             TeamIndex capTeam = a.team;
             Vector3 center = a.pos;
@@ -168,7 +168,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                     Vector3 capPos = hit;
                     float boom = fire + 0.45f;
                     b.InvokeDelayed(
-                        () => b.SpawnShell(capPos + Vector3.up * ShellHeight, capPos, 5f),
+                        () => b.SpawnShell(capPos + Vector3.up * ShellHeight, capPos, HelldiversAssets.shellSize120mm),
                         fire);
                     b.InvokeDelayed(() =>
                         b.SpawnExplosion(capPos, capDmg, capCrit, capTeam, Shell120BlastRadius,
@@ -186,10 +186,10 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         public static void Gatling(StratagemOnImpact b, StrikeArgs a)
         {
-            const int rounds = 120;
-            const float interval = 0.0835f;
+            const int rounds = HelldiversStaticValues.orbitalGatlingRoundCount;
+            const float interval = HelldiversStaticValues.OrbitalGatlingFireInterval;
 
-            float capDmg = 5.5f * a.dmg;
+            float capDmg = HelldiversStaticValues.orbitalGatlingDamageCoefficient * a.dmg;
             bool capCrit = a.crit;
             TeamIndex capTeam = a.team;
             Vector3 center = a.pos;
@@ -226,7 +226,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 Vector3 capPos = target;
                 // Only every other round plays its impact sound.
                 bool capSound = r % 2 == 0;
-                b.InvokeDelayed(() => b.SpawnShell(skyGun, capPos, 2.2f), fire);
+                b.InvokeDelayed(() => b.SpawnShell(skyGun, capPos, HelldiversAssets.shellSizeGatling), fire);
                 b.InvokeDelayed(() => b.SpawnGatlingRound(
                     skyGun, capPos, capDmg, capCrit, capTeam, capSound,
                     GatlingBlastRadius, HelldiversAssets.gatlingImpactSound), fire + 0.45f);
@@ -236,13 +236,13 @@ namespace HelldiversMod.Survivors.Helldiver.Components
         public static void Airstrike(StratagemOnImpact b, StrikeArgs a)
         {
             Vector3 forward = EagleDir(b);
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < HelldiversStaticValues.eagleAirstrikeClusterCount; i++)
             {
                 float delay = i * AirstrikeBombInterval;
                 // Three bombs land 6 units apart along the eagle's level heading, the line the
                 // visible bombs fall on, at -6, 0 and +6 from the aim point.
                 Vector3 impact = a.pos + forward * (i - 1) * 6f;
-                float capDmg = 30f * a.dmg;
+                float capDmg = HelldiversStaticValues.eagleAirstrikeDamageCoefficient * a.dmg;
                 bool capCrit = a.crit;
                 TeamIndex capTeam = a.team;
                 Vector3 capPos = impact;
@@ -268,12 +268,12 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         public static void Strafing(StratagemOnImpact b, StrikeArgs a)
         {
-            const int shots = 50;
-            const float interval = 0.008f;
+            const int shots = HelldiversStaticValues.eagleStrafingHitCount;
+            const float interval = HelldiversStaticValues.EagleStrafingHitInterval;
 
-            float span = 40f;
+            float span = HelldiversStaticValues.EagleStrafingLineLength;
 
-            float capDmg = 3f * a.dmg;
+            float capDmg = HelldiversStaticValues.eagleStrafingDamageCoefficient * a.dmg;
             bool capCrit = a.crit;
             TeamIndex capTeam = a.team;
             Vector3 center = a.pos;
@@ -317,7 +317,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
 
         public static void Bomb500kg(StratagemOnImpact b, StrikeArgs a)
         {
-            float capDmg = 80f * a.dmg;
+            float capDmg = HelldiversStaticValues.eagle500kgDamageCoefficient * a.dmg;
             bool capCrit = a.crit;
             TeamIndex capTeam = a.team;
 
@@ -338,7 +338,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
                 {
                     if (!NetworkServer.active) return;
                     b.FireBlast(impactPos, capDmg, capCrit, capTeam, Bomb500kgBlastRadius);
-                    b.ApplyBossShear(impactPos, Bomb500kgBlastRadius, 0.4f, capTeam);
+                    b.ApplyBossShear(impactPos, Bomb500kgBlastRadius, HelldiversStaticValues.eagle500kgBossShearFraction, capTeam);
                     GameObject vfx = HelldiversAssets.eagle500kgExplosionVFXPrefab;
                     if (vfx != null)
                         EffectManager.SpawnEffect(vfx,
@@ -406,7 +406,7 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             EagleInbound(b, crossAt, airstrikePace);
 
             Vector3 forward = EagleDir(b);
-            const int bombs = 3;
+            const int bombs = HelldiversStaticValues.eagleAirstrikeClusterCount;
             for (int i = 0; i < bombs; i++)
             {
                 float delay = crossAt - AirstrikeBombLead + i * AirstrikeBombInterval;
@@ -583,8 +583,8 @@ namespace HelldiversMod.Survivors.Helldiver.Components
             OrbitalLaserController controller = go.GetComponent<OrbitalLaserController>();
             if (controller != null)
             {
-                controller.duration = 20f;
-                controller.damagePerTick = 4f * a.dmg;
+                controller.duration = HelldiversStaticValues.orbitalLaserDuration;
+                controller.damagePerTick = HelldiversStaticValues.orbitalLaserDamageCoefficient * a.dmg;
                 controller.isCrit = a.crit;
                 controller.teamIndex = a.team;
                 GameObject owner = b.Owner;

@@ -23,7 +23,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates {
             base.FixedUpdate();
             // After 30 s the server destroys the relay, and that removal runs OnExit, which spawns
             // the end effect. Clients do not destroy the relay themselves.
-            if (NetworkServer.active && fixedAge >= 30f) {
+            if (NetworkServer.active && fixedAge >= HelldiversStaticValues.shieldRelayDuration) {
                 // Expired: the server removes the relay.
                 Destroy(gameObject);
                 return;

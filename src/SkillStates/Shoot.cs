@@ -12,8 +12,8 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates {
         /// spread, cuts the proc coefficient and moves the sound to the gun emitter.
         /// </summary>
         private SEAFFireDiscipline conscript;
-        public static float baseDuration = 0.09375f;
-        public static float damageCoefficient = 1.2f;
+        public static float baseDuration = HelldiversStaticValues.liberatorFireInterval;
+        public static float damageCoefficient = HelldiversStaticValues.liberatorDamageCoefficient;
         public static float procCoefficient = 0.85f;
         public static float force = 150f;
         public static float range = 256f;

@@ -10,7 +10,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates {
         public static int burstCount = 3;
         public static float burstFireInterval = 0.22f;
         public static float burstEndDelay = 1.2f;
-        public static float damageCoefficient = 4.5f;
+        public static float damageCoefficient = HelldiversStaticValues.acTurretDamageCoefficient;
         public static float procCoefficient = 1f;
         public static float force = 400f;
         public static float range = 80f;

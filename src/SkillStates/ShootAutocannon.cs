@@ -9,7 +9,7 @@ using UnityEngine.Networking;
 namespace HelldiversMod.Survivors.Helldiver.SkillStates {
     public class ShootAutocannon : BaseSkillState {
         public static float baseDuration = 0.2f;
-        public static float damageCoefficient = 6f;
+        public static float damageCoefficient = HelldiversStaticValues.autocannonDamageCoefficient;
         public static float procCoefficient = 1f;
         public static float force = 800f;
 

@@ -6,26 +6,26 @@ using UnityEngine;
 
 namespace HelldiversMod.Survivors.Helldiver.SkillStates {
     public class ShootBreaker : BaseSkillState {
-        public static float baseDuration = 0.2f;
+        public static float baseDuration = HelldiversStaticValues.breakerFireInterval;
         /// <summary>
         /// Eleven pellets at 0.55 each add up to 6.05 × damage if every pellet lands, and the
         /// falloff cuts that down with distance.
         /// </summary>
-        public static float damageCoefficient = 0.55f; // per pellet
-        public static int pelletCount = 11;
+        public static float damageCoefficient = HelldiversStaticValues.breakerDamageCoefficient; // per pellet
+        public static int pelletCount = HelldiversStaticValues.breakerPelletCount;
         /// <summary>
         /// This is low per pellet so that a full hit procs about as often as one bullet does: 11 ×
         /// 0.17 ≈ 1.9.
         /// </summary>
         public static float procCoefficient = 0.17f;
-        public static float force = 150f;
+        public static float force = HelldiversStaticValues.breakerForce;
         public static float range = 48f;
-        public static float minSpread = 1.5f;
+        public static float minSpread = HelldiversStaticValues.breakerMinSpread;
         /// <summary>
         /// The pellets spread between 1.5 and 5 degrees, and the scales below stretch that wide and
         /// flat: yaw up to 10 degrees and pitch about 0.75 degrees.
         /// </summary>
-        public static float maxSpread = 5f;
+        public static float maxSpread = HelldiversStaticValues.breakerMaxSpread;
 
         private float duration;
 

@@ -6,8 +6,8 @@ using UnityEngine;
 
 namespace HelldiversMod.Survivors.Helldiver.SkillStates {
     public class ShootCoyote : BaseSkillState {
-        public static float baseDuration = 0.133f;
-        public static float damageCoefficient = 1.1f;
+        public static float baseDuration = HelldiversStaticValues.coyoteFireInterval;
+        public static float damageCoefficient = HelldiversStaticValues.coyoteDamageCoefficient;
         /// <summary>
         /// This is a percentage out of 100, rolled once per shot and affected by the master's luck.
         /// It is not rolled per hit.

@@ -6,8 +6,8 @@ using UnityEngine;
 
 namespace HelldiversMod.Survivors.Helldiver.SkillStates {
     public class ShootDiligenceCS : BaseSkillState {
-        public static float baseDuration = 0.1f;
-        public static float damageCoefficient = 4f;
+        public static float baseDuration = HelldiversStaticValues.diligenceCSFireInterval;
+        public static float damageCoefficient = HelldiversStaticValues.diligenceCSDamageCoefficient;
         public static float procCoefficient = 1f;
         public static float force = 400f;
         /// <summary>

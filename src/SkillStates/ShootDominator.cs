@@ -7,8 +7,8 @@ using UnityEngine;
 
 namespace HelldiversMod.Survivors.Helldiver.SkillStates {
     public class ShootDominator : BaseSkillState {
-        public static float baseDuration = 0.1f;
-        public static float damageCoefficient = 3F;
+        public static float baseDuration = HelldiversStaticValues.dominatorFireInterval;
+        public static float damageCoefficient = HelldiversStaticValues.dominatorDamageCoefficient;
         public static float procCoefficient = 1f;
         /// <summary>
         /// The bolt hits with heavy force (2000), and the projectile prefab decides how that is

@@ -94,7 +94,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
                 bulletCount = 1,
                 aimVector = FireDirection(),
                 origin = muzzlePos,
-                damage = damageStat * 0.28f,
+                damage = damageStat * HelldiversStaticValues.flameTurretDamageCoefficient,
                 damageColorIndex = DamageColorIndex.Default,
                 damageType = IgnitingPrimary(),
                 falloffModel = BulletAttack.FalloffModel.None,

@@ -13,8 +13,8 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
     /// </summary>
     public class ShootLexington : BaseSkillState
     {
-        public static float baseDuration = 0.15f;
-        public static float damageCoefficient = 3.3f;
+        public static float baseDuration = HelldiversStaticValues.lexingtonFireInterval;
+        public static float damageCoefficient = HelldiversStaticValues.lexingtonDamageCoefficient;
         public static float procCoefficient = 0.6f;
         public static float force = 400f;
         public static float range = 256f;

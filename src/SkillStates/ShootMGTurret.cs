@@ -13,7 +13,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
     public class ShootMGTurret : BaseSkillState
     {
         public static float baseDuration = 0.08f;
-        public static float damageCoefficient = 0.7f;
+        public static float damageCoefficient = HelldiversStaticValues.mgTurretDamageCoefficient;
         public static float range = 80f;
         public static float procCoefficient = 0.5f;
         public static float force = 20f;

@@ -121,7 +121,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
                 position = firePos,
                 rotation = Util.QuaternionSafeLookRotation(direction.normalized),
                 owner = base.gameObject,
-                damage = damageStat * 8f,
+                damage = damageStat * HelldiversStaticValues.mortarTurretDamageCoefficient,
                 force = 800f,
                 crit = base.RollCrit(),
                 speedOverride = speed,

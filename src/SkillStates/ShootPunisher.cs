@@ -12,9 +12,9 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
     /// </summary>
     public class ShootPunisher : BaseSkillState
     {
-        public static float baseDuration = 0.6f;
-        public static float damageCoefficient = 0.8f;
-        public static int pelletCount = 9;
+        public static float baseDuration = HelldiversStaticValues.punisherFireInterval;
+        public static float damageCoefficient = HelldiversStaticValues.punisherDamageCoefficient;
+        public static int pelletCount = HelldiversStaticValues.punisherPelletCount;
         public static float procCoefficient = 0.6f;
         public static float force = 200f;
         public static float range = 150f;

@@ -14,7 +14,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
     public class ShootRecoilless : BaseSkillState
     {
         public static float baseDuration = 1.5f;
-        public static float damageCoefficient = 30f;
+        public static float damageCoefficient = HelldiversStaticValues.recoillessDamageCoefficient;
         public static float procCoefficient = 1f;
         public static float force = 2000f;
 

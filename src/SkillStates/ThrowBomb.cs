@@ -15,7 +15,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
     {
         public static float BaseDuration = 0.65f;
         public static float BaseDelayDuration = 0.28f;
-        public static float DamageCoefficient = 20f;
+        public static float DamageCoefficient = HelldiversStaticValues.fragGrenadeDamageCoefficient;
 
         public float cookedSeconds;
 
@@ -56,7 +56,7 @@ namespace HelldiversMod.Survivors.Helldiver.SkillStates
             // The fuse starts from 3 seconds less the cooked time, never below 0.4. For example,
             // 1.2 s cooked gives 1.8 s, and 2.9 s gives 0.4.
             if (cookedSeconds > 0f)
-                fireProjectileInfo.fuseOverride = Mathf.Max(3f - cookedSeconds, 0.4f);
+                fireProjectileInfo.fuseOverride = Mathf.Max(HelldiversStaticValues.fragGrenadeFuse - cookedSeconds, 0.4f);
         }
 
         public override InterruptPriority GetMinimumInterruptPriority()
