@@ -17,8 +17,8 @@ namespace HelldiversMod.Tests
 
         public static HelldiversPlugin Start()
         {
-            // One seed for the engine's random numbers, so every run of the suite plays the same.
-            if (GameHost.Plugin == null) UnityEngine.Random.InitState(1);
+            // One seed for the engine's random numbers at each test's start, so a test's rolls start the same whatever ran before it.
+            UnityEngine.Random.InitState(1);
             return GameHost.Start(ConfigFolder, OtherPlugins);
         }
     }

@@ -81,9 +81,10 @@ namespace HelldiversMod.Tests
         public void CoyoteShotsHitAndSomeIgnite()
         {
             CharacterBody body = Spawn("HelldiversCoyote");
-            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 20f, 100000f);
+            // Near enough that the burst's climbing kick (at most 12 degrees) keeps every shot on the enemy, and long enough for some shot to ignite.
+            CharacterBody enemy = GameHost.PlaceEnemy(Aim * 5f, 100000f);
             body.inputBank.skill1.down = true;
-            GameHost.Step(60);
+            GameHost.Step(120);
             body.inputBank.skill1.down = false;
             int shots = 45 - body.skillLocator.primary.stock;
 
